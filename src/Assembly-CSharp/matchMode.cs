@@ -1,0 +1,216 @@
+using Microsoft.CSharp.RuntimeBinder;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Text;
+using UnityEngine;
+
+public class matchMode : Mode
+{
+    private pinballController game;
+    public bool modeStarted;
+    public bool rightIn;
+    public bool leftIn;
+    public bool terminateOverlay;
+    private List<string> playerNumbers = new List<string>();
+    private List<GameObject> blinkTens = new List<GameObject>();
+    private string winningMatchNumber = "00";
+    public matchMode(pinballController game) : base(game, 99999, "matchmode", "system")
+	{
+		this.game = game;
+		modeStarted = false;
+		leftIn = false;
+		rightIn = false;
+	}
+    public bool evt_match_started()
+    {
+        playerNumbers.Clear();
+        blinkTens.Clear();
+        game.removeAllEvents();
+        modeStarted = true;
+        audioHelper.stopSFX(9);
+        audioHelper.stopMusic();
+        game.scoring_enabled = false;
+        winningMatchNumber = get_false_number();
+        game.display.videoBase("matchStart", -1.0);
+        audioHelper.playSFX("match_start", -1, false);
+        drawMatchPlayerScores(false);
+        if (terminateOverlay)
+        {
+            terminateOverlay = false;
+            delaySystem.delay("matchA", Name, 0.4, delegate
+            {
+                game.display.stopSplashVideo();
+            }, null);
+        }
+        delaySystem.delay("matchB", Name, 1.9, delegate
+        {
+            this.match_Reveal();
+        }, null);
+        delaySystem.delay("matchC", Name, 1.0, delegate
+        {
+            game.knockershakermode.shakeItBaby(1000, 16);
+        }, null);
+        game.machinemode.restarted_during_match = false;
+        return true;
+    }
+    public void match_Reveal()
+    {
+        StringBuilder stringBuilder = new StringBuilder("match");
+        stringBuilder.Append(this.winningMatchNumber);
+        game.display.videoBase(stringBuilder.ToString(), -1.0);
+        audioHelper.playSFX("match_number", -1, false);
+        drawMatchPlayerScores(true);
+        delaySystem.delay("matchD", Name, 1.2, delegate
+        {
+            this.checkForMatchNumber();
+        }, null);
+        delaySystem.delay("matchE", Name, 5.5, delegate
+        {
+            game.display.baseVideoControl("pause", 65535);
+            game.display.baseVideoReleasePause();
+            this.match_finished();
+        }, null);
+    }
+    public void checkForMatchNumber()
+    {
+        int num = 0;
+        int playerCount = game.getPlayerCount();
+        for (int i = 0; i < playerCount; i++)
+        {
+            appendTextX component = blinkTens[i].GetComponent<appendTextX>();
+            if (playerNumbers[i].Contains(winningMatchNumber))
+            {
+                num++;
+                component.blink_speed = 1;
+                component.set_color(game.TCMoffwhite);
+            }
+            else
+            {
+                component.textOn();
+                component.blink_speed = 0;
+                component.isBlinking = false;
+            }
+        }
+        if (num > 0)
+        {
+            game.knockershakermode.knockerCounts(num);
+        }
+        if (!game.freeplay)
+        {
+            game.coindropmode.credits += num;
+        }
+    }
+    public void matchSkip()
+    {
+        modeStarted = false;
+        delaySystem.cancel_delayed_mode(Name);
+        game.match_global_finished();
+    }
+    public void match_finished()
+    {
+        modeStarted = false;
+        if (UnityEngine.Random.Range(0, 2) == 0)
+        {
+            audioHelper.speechRange("gameOverH_", 10, useReplace: false, doEndPause: false, setLastOne: false);
+        }
+        else
+        {
+            audioHelper.speechRange("gameOverN_", 9, useReplace: false, doEndPause: false, setLastOne: false);
+        }
+        game.match_global_finished();
+    }
+    public string get_false_number()
+    {
+        System.Random random = new System.Random();
+        bool flag = false;
+        int playerCount = game.getPlayerCount();
+        int num = (int)game.machine_pricing.match_boost.value / 10;
+        bool flag2 = false;
+        if (random.Next(0, 9) >= num)
+        {
+            num = (int)game.machine_pricing.match_boost.value / 10;
+            if (random.Next(0, 9) >= num)
+            {
+                flag2 = false;
+            }
+        }
+        ArrayList arrayList = new ArrayList();
+        for (int i = 0; i < 10; i++)
+        {
+            arrayList.Add(i + "0");
+        }
+        for (int j = 0; j < playerCount; j++)
+        {
+            string text = "";
+            long playerScore = game.getPlayerScore(j + 1);
+            text = ((playerScore != 0) ? playerScore.ToString() : "00");
+            string text2 = text[text.Length - 2].ToString();
+            if (flag)
+            {
+                return text2;
+            }
+            if (flag2 && arrayList.Contains(text2))
+            {
+                arrayList.Remove(text2);
+            }
+        }
+        int index = random.Next(0, arrayList.Count);
+        return arrayList[index].ToString();
+    }
+    public void drawMatchPlayerScores(bool getReference)
+    {
+        int playerCount = game.getPlayerCount();
+        int[,] array = new int[4, 2]
+        {
+            { 100, 550 },
+            { 720, 550 },
+            { 100, 635 },
+            { 720, 635 }
+        };
+        for (int i = 0; i < playerCount; i++)
+        {
+            drawMatchScore((i + 1), array[i, 0], array[i, 1], getReference);
+        }
+    }
+    public void drawMatchScore(int playerNumber, int x, int y, bool getReference)
+    {
+        StringBuilder stringBuilder = new StringBuilder("P");
+        stringBuilder.Append(playerNumber.ToString());
+        game.display.baseTextChunky(stringBuilder.ToString(), game.TCMyellow, game.TCMblack, -5, 0f, 7, stringBuilder.ToString(), x, y, 0, "TCM_1", "center");
+        stringBuilder.Append("_score");
+        StringBuilder stringBuilder2 = new StringBuilder(game.convertScore(game.getPlayerScore(playerNumber)));
+        int length = stringBuilder2.Length;
+        stringBuilder2.Remove(length - 1, 1);
+        StringBuilder stringBuilder3 = new StringBuilder("");
+        stringBuilder3.Append(stringBuilder2[length - 2]);
+        stringBuilder3.Append("0");
+        playerNumbers.Add(stringBuilder3.ToString());
+        stringBuilder2.Remove(length - 2, 1);
+        game.display.baseTextChunky(stringBuilder.ToString(), game.TCMyellow, game.TCMblack, -5, 0f, 7, stringBuilder2.ToString(), x + 428, y, 0, "TCM_1", "right");
+        stringBuilder.Append("_digits");
+        GameObject item = game.display.baseTextChunky(stringBuilder.ToString(), game.TCMyellow, game.TCMblack, -5, 0f, 7, stringBuilder3.ToString(), x + 500, y, 5, "TCM_1", "right");
+        if (getReference)
+        {
+            blinkTens.Add(item);
+        }
+    }
+    public bool sw_startButton_active()
+    {
+        if (!modeStarted)
+        {
+            return true;
+        }
+        if (game.coindropmode.freeplay)
+        {
+            game.machinemode.restarted_during_match = true;
+            matchSkip();
+        }
+        else if (game.coindropmode.credits > 0)
+        {
+            game.machinemode.restarted_during_match = true;
+            matchSkip();
+        }
+        return true;
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class textObject
+{
+	GameObject thisObject;
+    public textObject(GameObject thisObject)
+    {
+		this.thisObject = thisObject;
+    }
+
+}
