@@ -472,7 +472,7 @@ public class grandpaMode : Mode
         game.doorMode.doorScoopAutoKick = false;
         chaseSound = 1;
 
-        game.logicMode.giFade(5.0, 255, -1.0, 255, false);
+        game.logicMode.giFade(5, 255, -1.0, 255, false);
         
         game.doorMode.changeDoor("open", true);
         chaseActive = true;
@@ -730,7 +730,7 @@ public class grandpaMode : Mode
 
             failReason = "DOOR STARTS SUCK";
         }
-            game.logicMode.giFade(15.0, 255, -1.0, 255, false);
+            game.logicMode.giFade(15, 255, -1.0, 255, false);
         
     }
 
@@ -1099,7 +1099,7 @@ public class grandpaMode : Mode
         timerActive = true;
 
         game.doorMode.leatherfaceSpin(20, true);
-        game.logicMode.giFade(30.0, 255, -1.0, 255, false);
+        game.logicMode.giFade(30, 255, -1.0, 255, false);
     }
 
     void bloodEndBonus()

@@ -32,8 +32,8 @@ public class setting_options
     {
         if (increments > 0)
         {
-            var min = options[0];
-            var max = options[1];
+            dynamic min = options[0];
+            dynamic max = options[1];
             this.which = this.which + this.increments;
             if (this.which > max)
             {
@@ -63,8 +63,8 @@ public class setting_options
     {
         if (increments > 0)
         {
-            var min = options[0];
-            var max = options[1];
+            dynamic min = options[0];
+            dynamic max = options[1];
             this.which = this.which - this.increments;
             if (this.which < min)
             {

@@ -348,7 +348,7 @@ public class jerryMode : Mode
 			return true;
 		}
 		game.display.videoSplash("jerryEscaped", 100, 0.0, false, true);
-		game.display.splashTextChunky("jerrybolee", game.TCMyellow, game.TCMblack, 0, 12f, "JERRY ESCAPED!", 640, 600, 4, 0, 1999, "center", -5);
+		game.display.splashTextChunky("jerrybolee", game.TCMyellow, game.TCMblack, 0, 12, "JERRY ESCAPED!", 640, 600, 4, 0, 1999, "center", -5);
 		game.display.addAnimatedText(new textAnimate(game, "jerrybolee", "chunky", 640, 600, 5, 5, "shake", "single"), "splash");
 		audioHelper.playSFX("wrong_path", -1, false, 1, 0.5f);
 		game.doorMode.doorScoopAutoKick = true;

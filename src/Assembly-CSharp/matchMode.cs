@@ -112,11 +112,11 @@ public class matchMode : Mode
         modeStarted = false;
         if (UnityEngine.Random.Range(0, 2) == 0)
         {
-            audioHelper.speechRange("gameOverH_", 10, useReplace: false, doEndPause: false, setLastOne: false);
+            audioHelper.speechRange("gameOverH_", 10, false, false, false);
         }
         else
         {
-            audioHelper.speechRange("gameOverN_", 9, useReplace: false, doEndPause: false, setLastOne: false);
+            audioHelper.speechRange("gameOverN_", 9, false, false, false);
         }
         game.match_global_finished();
     }

@@ -2875,7 +2875,7 @@ public class logicMode:Mode
 		return true;
     }
 
-	public void combo_settings(bool splashTrue, bool lightTrue)
+	public void combo_settings(bool splashTrue = true, bool lightTrue = true)
 	{
         comboSplashEnable = splashTrue;
         comboLightEnable = lightTrue;
@@ -3424,7 +3424,7 @@ public class logicMode:Mode
         }
     }
 
-    public void dumpGrinder(bool disableOnExit)
+    public void dumpGrinder(bool disableOnExit = true)
     {
         grinderDumping = true;
         disableGrinderAfterDump = disableOnExit;
@@ -4515,7 +4515,7 @@ public class logicMode:Mode
         }
     }
 
-    public void giFlash(int speed, int bright, double durationSeconds, int doneLevel = 255, bool withApron = false)
+    public void giFlash(int speed, int bright, double durationSeconds = 1.0, int doneLevel = 255, bool withApron = false)
     {
         if(speed < 1)
         {

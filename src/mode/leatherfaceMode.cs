@@ -154,8 +154,8 @@ public class leatherfaceMode : Mode {
         game.statusmode.clearInfoScreens();
         game.statusmode.addInfoScreen(modeScoreObject.modeName, winStatusString);
         game.statusmode.addInfoDetail(1, "SMASH DOOR TO GET VICTIM", 2, 0);
-        game.statusmode.addInfoDetail(infoLine: 3, "MODE SCORE:", game.convertScore(modeTotalScore), posFormat: 0, multiLine: 0);
-        game.statusmode.addInfoDetail(4, "TOP: " + game.parseCurrentPlayer(player_name, modeTopName), game.convertScore(modeTopScore), posFormat: 0, multiLine: 0);
+        game.statusmode.addInfoDetail(3, "MODE SCORE:", game.convertScore(modeTotalScore), 0, 0);
+        game.statusmode.addInfoDetail(4, "TOP: " + game.parseCurrentPlayer(player_name, modeTopName), game.convertScore(modeTopScore), 0, 0);
 
         game.statusmode.addInfoScreen(modeScoreObject.modeName, winStatusString);
         game.statusmode.addInfoDetail(1, "WOODS VICTIM MUX", modeMultiplier, 0);
@@ -168,8 +168,8 @@ public class leatherfaceMode : Mode {
         game.statusmode.clearInfoScreens();
         game.statusmode.addInfoScreen(modeScoreObject.modeName, winStatusString);
         game.statusmode.addInfoDetail(1, "JACKPOTS LITE NEW VICTIM", 2, 0);
-        game.statusmode.addInfoDetail(infoLine: 3, "MODE SCORE:", game.convertScore(modeTotalScore), posFormat: 0, multiLine: 0);
-        game.statusmode.addInfoDetail(4, "TOP: " + game.parseCurrentPlayer(player_name, modeTopName), game.convertScore(modeTopScore), posFormat: 0, multiLine: 0);
+        game.statusmode.addInfoDetail(3, "MODE SCORE:", game.convertScore(modeTotalScore), 0, 0);
+        game.statusmode.addInfoDetail(4, "TOP: " + game.parseCurrentPlayer(player_name, modeTopName), game.convertScore(modeTopScore), 0, 0);
     }
     public override void mode_tick() {
         // timer stuff
@@ -555,7 +555,7 @@ public class leatherfaceMode : Mode {
         delaySystem.delay("update_BG", Name, 0.5, delegate { update_display(); });
     }
     public void resumeLFcabChop() {
-        rgbMode.runShow(17, reverse: true, flash: false, topper: true, brand: true, speakers: true);
+        rgbMode.runShow(17, true, false, true, true, true);
         rgbMode.setFade("speakers", 30, true, game.kitRed, game.kitOff);
     }
     public void delayScream() {

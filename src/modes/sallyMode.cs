@@ -1183,7 +1183,7 @@ public class sallyMode : Mode
 
 
 				game.logicMode.grinderEnableTicks(20);
-				game.logicMode.grinderEnable(duration: 0, YellowArrows: true, reOpenDiverter: true, dynamicSlowdown: true, enableColor: new Color32(255, 255, 0, 255));
+				game.logicMode.grinderEnable(0, true, true, true, new Color32(255, 255, 0, 255));
 				game.hookLockMode.shakerIgnore = false;
 
 				pinAPI.led_color("door_mode_square", 0, 0, 255, 1, true);

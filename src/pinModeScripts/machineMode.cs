@@ -505,7 +505,7 @@ public class machineMode : Mode {
         return true;
     }
 
-    public void setStuckBallState(bool state, bool saveIt) {
+    public void setStuckBallState(bool state, bool saveIt = true) {
         game.display.Text("Stuck ball state set to: " + state.ToString());
         game.stuckBall = state; 
         if (state) {

@@ -174,7 +174,7 @@ public class ballsearchMode : Mode
 				if (!switchMaskStandard.Contains(name) && !switchMaskCurrent.Contains(name))
 				{
 					game.display.Text("Ball search switch hit: " + name);
-					game.myballsearch.endGameSearch(result: "found");
+					game.myballsearch.endGameSearch("found");
 				}
 			}
 			else if (game.machinemode.gameActive)
@@ -248,7 +248,7 @@ public class ballsearchMode : Mode
 
 	public void cancelAllSearches()
 	{
-		game.myballsearch.endGameSearch(result: "cancel");
+		game.myballsearch.endGameSearch("cancel");
 		searchStarted = false;
 	}
 
@@ -324,7 +324,7 @@ public class ballsearchMode : Mode
 
 	public void clearMissingInfo()
 	{
-		game.display.remove_chunky_text_by_name("balls_missing_text", immediate: false);
-		game.display.remove_image_by_name("balls_missing_info_slice", immediate: false);
+		game.display.remove_chunky_text_by_name("balls_missing_text", false);
+		game.display.remove_image_by_name("balls_missing_info_slice", false);
 	}
 }

@@ -275,7 +275,7 @@ public class attractMode : Mode
 		{
 			game.logicMode.giSetBrightness(255);
 		}
-		game.lightShows.ralbevio[which_ls].play(2, true, null);
+		game.lightShows.corwin[which_ls].play(2, true, null);
 		delaySystem.delay("next_ls", Name, 4.0, delegate
 		{
 			next_ls();

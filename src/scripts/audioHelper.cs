@@ -222,7 +222,7 @@ public static class audioHelper
         manager.panSFXChannelSet(whichChannel, panTo);
     }
 
-    public static void fadeSFXChannelTo(int whichChannel, float toWhere, float fadeTime)
+    public static void fadeSFXChannelTo(int whichChannel, float toWhere, float fadeTime = 0f)
     {
         manager.fadeSFX(whichChannel, toWhere, fadeTime);
     }

@@ -66,6 +66,11 @@ public class kirkMode : Mode
     List<int> correctPaths;
     int correctPathIndex;
 
+    public kirkMode(pinballController game) : base(game, 100, "kirkMode", "game")
+    {
+        this.game = game;
+    }
+
     public void updateKirkInfoPhase1()
     {
         game.statusmode.clearInfoScreens();
@@ -1261,7 +1266,7 @@ public class kirkMode : Mode
                 game.display.baseImage("meat_slice_" + i, "meat_" + i + c, 340, 181, -5);
             }
         }
-        game.display.baseImage("meat_BG", "meat_BG", 340, 181);
+        game.display.baseImage("meat_BG", "meat_BG", 340, 181, -4);
 
     }
 

@@ -147,7 +147,7 @@ public class videoHelper
         baseText(driver.currentBaseParentObject, xPos, yPos, offsetD, thisRotation, (whatLayer + 2), whatSize, name + "_drop", justified, dropColor, theText, "TCM_1", startF, endF, true, false, false, 0, "appendText_DH_outline_black");
     }
 
-    public GameObject baseTextFlat(string name, Color32 textColor, int whatLayer, float thisRotation = 0, float whatSize = 0, string theText = null, int xPos = 640, int yPos = 360, int blinkSpeed = 2, double startTime = 0, double endTime = 1999, string justified = "center", string fontName = "TCM_1", bool standalone = false, string prefab = "appendText_DH_flat")
+    public GameObject baseTextFlat(string name, Color32 textColor, int whatLayer, float thisRotation = 0, float whatSize = 0, string theText = null, int xPos = 640, int yPos = 360, int blinkSpeed = 2, double startTime = 0, double endTime = 1999, string text_justify = "center", string layout = "TCM_1", bool appendTextBool = false, string text_behavior = "appendText_DH_flat")
     {
         startTime = startTime * (double)30.0;
         endTime = endTime * (double)30.0;
@@ -155,7 +155,7 @@ public class videoHelper
         int startF = (int)startTime;
         int endF = (int)endTime;
 
-        return baseText(driver.currentBaseParentObject, xPos, yPos, 0, thisRotation, whatLayer, whatSize, name, justified, textColor, theText, fontName, startF, endF, false, standalone, standalone, blinkSpeed, prefab);
+        return baseText(driver.currentBaseParentObject, xPos, yPos, 0, thisRotation, whatLayer, whatSize, name, text_justify, textColor, theText, layout, startF, endF, false, appendTextBool, appendTextBool, blinkSpeed, text_behavior);
     }
 
     public void baseScoreScale(int playerNum, int matrixRow, int whatLayer, string theText = null, int xPos = 640, int yPos = 360)

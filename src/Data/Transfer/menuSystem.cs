@@ -73,8 +73,8 @@ public class menuSystem : Mode
 
         if(!game.gameStarted)
         {
-            game.logicMode.apronControl(allOn: true);
-            game.logicMode.giBinaryControl(enableAll: true);
+            game.logicMode.apronControl(true);
+            game.logicMode.giBinaryControl(true);
             pinAPI.disable_48Vcoil();
             audioHelper.stopMusic();
             delaySystem.cancel_all_delays();
@@ -84,29 +84,29 @@ public class menuSystem : Mode
          categories = new List<menuCategory>
             {
                 //MACHINE
-                cat_switchTest = new menuCategory(game, "SWITCH TEST"),
-                cat_stuckswitchTest = new menuCategory(game, "STUCK SWITCH TEST"),				
-                cat_lightTest = new menuCategory(game, "LIGHT TEST"),
+                (cat_switchTest = new menuCategory(game, "SWITCH TEST")),
+                (cat_stuckswitchTest = new menuCategory(game, "STUCK SWITCH TEST")),				
+                (cat_lightTest = new menuCategory(game, "LIGHT TEST")),
                 //GAME
-                cat_GameSettings = new menuCategory(game, "GAMEPLAY SETTINGS"),
+                (cat_GameSettings = new menuCategory(game, "GAMEPLAY SETTINGS")),
                 //STANDARD
-                cat_Standardsettings = new menuCategory(game, "AUDIO/VIDEO SETTINGS"),
+                (cat_Standardsettings = new menuCategory(game, "AUDIO/VIDEO SETTINGS")),
                 
                 //COILS
-                cat_Coilsettings = new menuCategory(game, "COIL SETTINGS"),
-                cat_Coiltest = new menuCategory(game, "COIL TEST"),
+                (cat_Coilsettings = new menuCategory(game, "COIL SETTINGS")),
+                (cat_Coiltest = new menuCategory(game, "COIL TEST")),
 
                 //SERVOS
-                cat_ServoTest = new menuCategory(game, "SERVO SETTINGS"),
+                (cat_ServoTest = new menuCategory(game, "SERVO SETTINGS")),
                 
                 //COIN
-                cat_pricing = new menuCategory(game, "PRICING/REPLAY"),
+                (cat_pricing = new menuCategory(game, "PRICING/REPLAY")),
               
-                cat_Utilities = new menuCategory(game, "UTILITIES"),
+                (cat_Utilities = new menuCategory(game, "UTILITIES")),
                 //AUDITS
-                cat_audits = new menuCategory(game, "AUDITS"),
-                cat_SwitchReports = new menuCategory(game, "SWITCH REPORTS"),
-                cat_BurnInTest = new menuCategory(game, "BURN-IN TESTS"),
+                (cat_audits = new menuCategory(game, "AUDITS")),
+                (cat_SwitchReports = new menuCategory(game, "SWITCH REPORTS")),
+                (cat_BurnInTest = new menuCategory(game, "BURN-IN TESTS")),
             };
 
 
@@ -120,7 +120,7 @@ public class menuSystem : Mode
 
         game.coindropmode.clearInfoSplashes();
         game.coindropmode.startLightOff();
-        Warden.set_launch_light(enable:false);
+        Warden.set_launch_light(on:false);
 
         game.callEvent("menusystem_started");
         audioHelper.playSFX("selectForward");
@@ -157,8 +157,8 @@ public class menuSystem : Mode
             }
 
 
-            game.logicMode.apronControl(allOn: true);
-            game.logicMode.giBinaryControl(enableAll: true);
+            game.logicMode.apronControl(true);
+            game.logicMode.giBinaryControl(true);
             game.coindropmode.startLightUpdate();
             game.ballsearch.disableSearchDuringCoilTest = false;
             modeStarted = false;

@@ -827,7 +827,7 @@ public class hookLock : Mode
         return true;
     }
 
-    public void opengate(double theTime, bool makeSound = true)
+    public void opengate(double theTime = 0.5, bool makeSound = true)
     {
         int ticks = (int)(theTime * 1000);
         if (ticks > 2000) ticks = 2000;

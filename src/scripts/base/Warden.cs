@@ -770,7 +770,7 @@ public static class Warden
         IDictionary<string, int> dict = new Dictionary<string, int>();
         if(state)
         {
-           if(SwitchConfig.reverseState[whichswitch])
+           if ((bool)SwitchConfig.reverseState[whichswitch])
             {
                 updateSwitch(whichswitch, 0);
                 dict.Add("_inactive", whichswitch);
@@ -783,7 +783,7 @@ public static class Warden
         }
         else
         {
-            if(SwitchConfig.reverseState[whichswitch])
+            if ((bool)SwitchConfig.reverseState[whichswitch])
             {
                 updateSwitch(whichswitch, 1);
                 dict.Add("_active", whichswitch);
@@ -858,7 +858,7 @@ public static class Warden
                         int whichSwitch = serial.ReadByte();
                         if(serial.ReadByte() != 0x00)
                         {
-                            if (SwitchConfig.reverseState[whichSwitch])
+                            if ((bool)SwitchConfig.reverseState[whichSwitch])
                             {
                                 updateSwitch(whichSwitch, 0);
                             }
@@ -869,7 +869,7 @@ public static class Warden
                         }
                         else
                         {
-                            if (SwitchConfig.reverseState[whichSwitch])
+                            if ((bool)SwitchConfig.reverseState[whichSwitch])
                             {
                                 updateSwitch(whichSwitch, 1);
                             }
@@ -976,7 +976,7 @@ public static class Warden
                         int whichSwitch = serialManager.ReceiveByte();
                         if(serialManager.ReceiveByte() != 0x00)
                         {
-                            if (SwitchConfig.reverseState[whichSwitch])
+                            if ((bool)SwitchConfig.reverseState[whichSwitch])
                             {
                                 updateSwitch(whichSwitch, 0);
                             }
@@ -987,7 +987,7 @@ public static class Warden
                         }
                         else
                         {
-                            if (SwitchConfig.reverseState[whichSwitch])
+                            if ((bool)SwitchConfig.reverseState[whichSwitch])
                             {
                                 updateSwitch(whichSwitch, 1);
                             }

@@ -79,6 +79,10 @@ public class cookMode : Mode {
     string[] tempImages;
     int currentTempIndex;
 
+    public cookMode(pinballController game) : base(game, 100, "cookMode", "game") {
+        this.game = game;
+    }
+
     public override void mode_tick() {
 
         // nothing runs until the mode is started

@@ -413,7 +413,7 @@ public class menuBurnIn : Mode {
 		StringBuilder colorString = new StringBuilder("INSERT # ");
 		colorString.Append(rgbTestIndex.ToString());
 		colorString.Append("  ");
-		colorString.Append(LightConfig.getLightName(rgbTestIndex).ToUpper());
+		colorString.Append(LightConfig.getLightName(rgbTestIndex).ToString().ToUpper());
 		if (testAll) {
 			game.display.update_flat_text("insertStatus", colorString.ToString() + " " + colors[rgbWhichColor]);
 		}

@@ -135,7 +135,7 @@ public class arrow
         return (int)((float)this.game.scoreBase * this.shotMultiplier);
     }
 
-    public void setHandlerFlash(Color32 theColor, int theTime)
+    public void setHandlerFlash(Color32 theColor, int theTime = 25)
     {
         handlerFlashColor = theColor;
         handlerFlashTime = theTime;

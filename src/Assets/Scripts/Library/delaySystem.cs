@@ -80,6 +80,11 @@ public static class delaySystem
         delaySystem.delays.Add(new Delayed(stringBuilder.ToString(), Delay, Handler, Param, modeName));
     }
 
+    public static void delay(string Name, string modeName, double Delay, Action Handler, object Param = null)
+    {
+        delaySystem.delay(Name, modeName, Delay, (Delegate)Handler, Param);
+    }
+
     public static void dispatch_delays()
     {
         if (delaySystem.delays == null || delaySystem.delays.Count == 0)

@@ -493,7 +493,7 @@ public class showTotalsMode : Mode
     showTotalsCount++;
   }
 
-  public void runModeTotals(bool isEndOfBall)
+  public void runModeTotals(bool isEndOfBall = false)
   {
     endOfBallFlag = isEndOfBall;
 

@@ -33,7 +33,7 @@ public class freezerMode : Mode
 	public freezerMode(pinballController game) : base(game, 100, "freezerMode", "game")
 	{
 		this.game = game;
-		this.game.pinAPI.setServo(2, this.game.freezerPamClosed);
+		pinAPI.setServo(2, this.game.freezerPamClosed);
 		freezerDoorAngle = this.game.freezerPamClosed;
 		freezerDoorActive = false;
 		freezerMovingForAdvance = false;
@@ -100,7 +100,7 @@ public class freezerMode : Mode
 					game.callEvent("freezerMoveDone");
 					update_lamps();
                 }
-				this.game.pinAPI.setServo(2, freezerDoorAngle);
+				pinAPI.setServo(2, freezerDoorAngle);
             }
         }
 
@@ -156,7 +156,7 @@ public class freezerMode : Mode
 		freezerDoorTarget = whereTo;
 		freezerDoorTicks = startingTicks;
 		freezerDoorSpeed = howFast;
-		this.game.pinAPI.setServo(2, freezerDoorAngle);
+		pinAPI.setServo(2, freezerDoorAngle);
 
 		return true;
     }
@@ -169,7 +169,7 @@ public class freezerMode : Mode
 			freezerDoorActive = false;
         }
 		freezerDoorAngle = whatAngle;
-		this.game.pinAPI.setServo(2, freezerDoorAngle);
+		pinAPI.setServo(2, freezerDoorAngle);
 	}
 
 	public bool sw_right_trap_ball_preload_active()
@@ -224,7 +224,7 @@ public class freezerMode : Mode
 		freezeSwitch[1]=0;
 		freezeSwitch[2]=0;
 		clearTries = 0;
-		this.game.pinAPI.setServo(2, this.game.freezerPamClosed);
+		pinAPI.setServo(2, this.game.freezerPamClosed);
 		freezerDoorAngle = this.game.freezerPamClosed;
 		freezerDoorActive = false;
 		freezerMovingForAdvance = false;
@@ -489,7 +489,7 @@ public class freezerMode : Mode
 
 	public bool freezer_post_down(double checkAfterSeconds = 1d)
     {
-		this.game.coilControl.coils["right_stop_post"].pulse(-1);
+		coilControl.coils["right_stop_post"].pulse(-1);
 		this.game.ballsavemode.riskyBallSaveTime(3);
 		clearCheck = true;
 		delaySystem.delay("freezerCheck",Name, checkAfterSeconds, () => {
@@ -553,7 +553,7 @@ public class freezerMode : Mode
 			for(int i=0;i < 3;i++)
             {
 
-				pinAPI.blinkLight("right_target_"+(i+1), game.arrowColorBuild, blinkTicks: 1);
+				pinAPI.blinkLight("right_target_"+(i+1), game.arrowColorBuild, 1);
 
 			}
 			game.players[p].pamSwitchIncrease += 1100;
@@ -618,7 +618,7 @@ public class freezerMode : Mode
 			for (int i = 0; i < 3; i++)
 			{
 
-				pinAPI.blinkLight("right_target_" + (i + 1), game.arrowColorJackpot, blinkTicks: 1);
+				pinAPI.blinkLight("right_target_" + (i + 1), game.arrowColorJackpot, 1);
 
 			}
 			delaySystem.delay("saveLightsOut", Name, 2, () => {

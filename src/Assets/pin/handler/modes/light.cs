@@ -2,6 +2,7 @@ using UnityEngine;
 
 public class Light
 {
+    public const int white = 0xFFFFFF, red = 0xFF0000, blue = 0x0000FF, yellow = 0xFFFF00;  // light show colour masks
     public string name;
     public byte num;
 

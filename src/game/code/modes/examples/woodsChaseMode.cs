@@ -868,8 +868,8 @@ public class woodsChaseMode : Mode
         }
         game.display.addAnimatedText(new textAnimate(game, "promptFINDTHEM", "chunky", 640, 80, 3, 3, "shake", "single"), "base");
 
-        game.display.arrowLCD("blueArrow", 75, 425, 10, anim: 4, stagger: 0, delay: 100, clrName: "blackArrow");
-        game.display.arrowLCD("blueArrow", 1205, 425, -10, anim: 4, stagger: 0, delay: 100, clrName: "blackArrow");
+        game.display.arrowLCD("blueArrow", 75, 425, 10, 4, 0, 100, "blackArrow");
+        game.display.arrowLCD("blueArrow", 1205, 425, -10, 4, 0, 100, "blackArrow");
         game.display.baseTextChunky("prompt1B", game.arrowColorLightBlue, game.TCMblack, -10, 0, 7, "BLUE ARROWS START COMBOS", 640, 490, 0, "TCM_1", "center");
         game.display.addAnimatedText(new textAnimate(game, "prompt1B", "chunky", 640, 490, 3, 3, "shake", "single"), "base");
         game.basegamemode.draw_base_scores();
@@ -883,15 +883,15 @@ public class woodsChaseMode : Mode
         if (victimValue == 0)
         {
             game.display.baseTextChunky("promptFINDTHEM", this.game.TCMyellow, this.game.TCMblack, -10, 0, 9, "FIND VICTIM " + victimNumber, 640, 80, 0, "TCM_1", "center");
-            game.display.arrowLCD("blueArrow", 75, 425, 10, anim: 4, stagger: 0, delay: 100, clrName: "blackArrow");
-            game.display.arrowLCD("blueArrow", 1205, 425, -10, anim: 4, stagger: 0, delay: 100, clrName: "blackArrow");
+            game.display.arrowLCD("blueArrow", 75, 425, 10, 4, 0, 100, "blackArrow");
+            game.display.arrowLCD("blueArrow", 1205, 425, -10, 4, 0, 100, "blackArrow");
             game.display.baseTextChunky("prompt1B", game.arrowColorLightBlue, game.TCMblack, -10, 0, 7, "BLUE ARROWS START COMBOS", 640, 490, 0, "TCM_1", "center");
             game.display.addAnimatedText(new textAnimate(game, "prompt1B", "chunky", 640, 490, 3, 3, "shake", "single"), "base");
         }
         else
         {
             game.display.baseTextChunky("promptFINDTHEM", this.game.TCMyellow, this.game.TCMblack, -10, 0, 9, "RE-ACQUIRE VICTIM " + victimNumber, 640, 80, 0, "TCM_1", "center");
-            game.display.arrowLCD("magentaArrow", 640, 255, 0, anim: 0, stagger: 5, delay: 100, clrName: "blackArrow");
+            game.display.arrowLCD("magentaArrow", 640, 255, 0, 0, 5, 100, "blackArrow");
             game.display.baseTextChunky("prompt1A", game.TCMmagenta, game.TCMblack, -10, 0, 7, "DOOR COLLECTS VICTIM VALUE", 640, 390, 5, "TCM_1", "center");
             game.display.addAnimatedText(new textAnimate(game, "prompt1A", "chunky", 640, 390, 380, 400, "vert", "single"), "base");
         }
@@ -947,7 +947,7 @@ public class woodsChaseMode : Mode
                     
                     game.display.baseTextChunky("comboValueB", game.TCMyellow, game.TCMblack, -10, 0, 7, "VICTIM " + victimNumber + " VALUE: " + game.convertScore(victimValue), 640, 80, 0, "TCM_1", "center");
                     game.drawTimer(secondsCounter, 80);
-                    game.display.arrowLCD("magentaArrow", 640, 255, 0, anim: 0, stagger: 5, delay: 100, clrName: "blackArrow");
+                    game.display.arrowLCD("magentaArrow", 640, 255, 0, 0, 5, 100, "blackArrow");
                     game.display.baseTextChunky("prompt1A", game.TCMmagenta, game.TCMblack, -10, 0, 7, "DOOR COLLECTS VICTIM VALUE", 640, 390, 5, "TCM_1", "center");
                     game.display.addAnimatedText(new textAnimate(game, "prompt1A", "chunky", 640, 390, 380, 400, "vert", "single"), "base");
                     if (game.logicMode.modSpeedBooster > 0)

@@ -9,7 +9,7 @@ using Newtonsoft.Json.Linq;
 
 using System.Text;
 
-using static delayHandler;
+using static delaySystem;
 public class highscoreMode : Mode {
 	pinballController game;
 
@@ -166,7 +166,7 @@ public class highscoreMode : Mode {
 			game.display.baseTextChunkyHighScore("newHighScore", game.TCMoffwhite, game.TCMblack, -5, 0, 15, " ", 640, 140, 0, "TCM_DB", "center");
 			 game.display.addAnimatedText(new textAnimate(game, "newHighScore", "chunky", 640, 140, 3, 3, "shake", "single"), "base");
 
-       	    game.display.baseTextChunky("_place_entering", game.TCMoffwhite, game.TCMblack, -5, 0, 8, " ", 50, 342, 0, layout: "TCM_1", justify: "left");
+       	    game.display.baseTextChunky("_place_entering", game.TCMoffwhite, game.TCMblack, -5, 0, 8, " ", 50, 342, 0, "TCM_1", "left");
  		   	game.display.baseTextFlat("_score_entering", game.TCMoffwhite, -5, 0, 10, " ", 1230, 342, 0, .5f, text_justify: "right", layout: "TCM_1", appendTextBool: false, text_behavior: "appendText_DH_flat");
        	    game.display.baseTextChunky("_player_entering", game.TCMoffwhite, game.TCMblack, -5, 0, 7, player_entering.Replace("_", " "), 50, 545, 0, "TCM_1", "left");
 
@@ -254,8 +254,8 @@ public class highscoreMode : Mode {
 		{
 			canTypeName = false;
 			delaySystem.cancel_delayed("nameTimeOut", Name);
-			delaySystem.delay(key: "IknowYourNameA", parent: Name, delaySec: 1, new AnonDelayedHandler(() => writeNameAuto()));
-			delaySystem.delay(key: "IknowYourNameB", parent: Name, delaySec: 1.5, new AnonDelayedHandler(() => nameAutoFill()));
+			delaySystem.delay(Name: "IknowYourNameA", modeName: Name, Delay: 1, new AnonDelayedHandler(() => writeNameAuto()));
+			delaySystem.delay(Name: "IknowYourNameB", modeName: Name, Delay: 1.5, new AnonDelayedHandler(() => nameAutoFill()));
 
 		}
 		else
@@ -437,7 +437,7 @@ public class highscoreMode : Mode {
 			init_texts[i].isBlinking = false;
 			init_texts[i].textOn();
 		}
-		audioHelper.playSFX("comboX1", dontRepeat: false, vol: .5f);
+		audioHelper.playSFX("comboX1", loops: false, volume_multiplier: .5f);
 	}
 
 	public void nameAutoFill()
@@ -471,7 +471,7 @@ public class highscoreMode : Mode {
 			}
 			else
 			{
-				audioHelper.playSFX("select_letter_left", dontRepeat: false, vol: .5f);
+				audioHelper.playSFX("select_letter_left", loops: false, volume_multiplier: .5f);
 				readyToEnd = false;
 				this.current_position--;
 				if (this.current_position < 0)
@@ -498,7 +498,7 @@ public class highscoreMode : Mode {
 			}
 			else
 			{
-				audioHelper.playSFX("select_letter_right", dontRepeat: false, vol: .5f);
+				audioHelper.playSFX("select_letter_right", loops: false, volume_multiplier: .5f);
 				readyToEnd = false;
 				this.current_position++;
 				if (this.current_position > 28)
@@ -533,7 +533,7 @@ public class highscoreMode : Mode {
 			}
 			else
 			{
-				audioHelper.playSFX("select_letter", dontRepeat: false, vol: .5f);
+				audioHelper.playSFX("select_letter", loops: false, volume_multiplier: .5f);
 				whichInitialChanging += 1;
 			}
 			this.update_char();
@@ -556,7 +556,7 @@ public class highscoreMode : Mode {
                 {
                     this.whichInitialChanging--;
 					this.update_char();
-					audioHelper.playSFX("select_letter_back", dontRepeat: false, vol: .5f);
+					audioHelper.playSFX("select_letter_back", loops: false, volume_multiplier: .5f);
 					delaySystem.delay("nameTimeOut", Name, nameTimeoutPer, new AnonDelayedHandler(() => nameTimeOut()));
 				}
                 return;
@@ -579,7 +579,7 @@ public class highscoreMode : Mode {
 						initials[whichInitialChanging] = " ";
 						init_texts[whichInitialChanging].update_(" ");
 						whichInitialChanging++;
-						audioHelper.playSFX("select_letter", dontRepeat: false, vol: .5f);
+						audioHelper.playSFX("select_letter", loops: false, volume_multiplier: .5f);
 						this.update_char();
 						delaySystem.delay("nameTimeOut", Name, nameTimeoutPer, new AnonDelayedHandler(() => nameTimeOut()));
 					}
@@ -635,7 +635,7 @@ public class highscoreMode : Mode {
 			badNameReset();
 			return;
 		}
-		audioHelper.playSFX("select_letter_final", dontRepeat: false, vol: .5f);
+		audioHelper.playSFX("select_letter_final", loops: false, volume_multiplier: .5f);
 		if(high_score_entries[0].isHighScore)
 		{
 			temp_high_score_table[place_entering] = (theName, score_entering);
@@ -669,13 +669,13 @@ public class highscoreMode : Mode {
 			//Save to file
 			update_last_scores();
 			delaySystem.cancel_delayed("exitHighScore", Name);
-		    delaySystem.delay(key: "highscore_ovah", parent: Name, delaySec: 2, new AnonDelayedHandler(() => highscore_delayed_end()));
+		    delaySystem.delay(Name: "highscore_ovah", modeName: Name, Delay: 2, new AnonDelayedHandler(() => highscore_delayed_end()));
 		}
 		else
 		{
 			game.display.Text("Moving to next entry...");
 			//Pause between next entry
-			delaySystem.delay(key: "pauseNextEntry", parent: Name, delaySec: 2, new AnonDelayedHandler(() => highscore_entry_single()));
+			delaySystem.delay(Name: "pauseNextEntry", modeName: Name, Delay: 2, new AnonDelayedHandler(() => highscore_entry_single()));
 		}
 
 
@@ -699,7 +699,7 @@ public class highscoreMode : Mode {
 		}
 		whichInitialChanging = 0;
 		readyToEnd = false;
-		audioHelper.playSFX("wrong_path", dontRepeat: false, vol: .5f);
+		audioHelper.playSFX("wrong_path", loops: false, volume_multiplier: .5f);
 	}
 
 

@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
-using dbox;
 using Newtonsoft.Json;
 using UnityEngine;
 using System.Linq;
 using System.Text;
 using Debug = UnityEngine.Debug;
-using static dbox.delaySystem;
+using static delaySystem;
 
 public class dinnerMode : Mode
 {

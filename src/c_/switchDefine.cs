@@ -1,0 +1,18 @@
+using System;
+
+// how a switch is set up on the board
+public class switchDefine
+{
+    public int number;
+    public int ramp;
+    public int debounce;
+    public bool reversed;
+
+    public switchDefine(byte num, int ramp, int debounce, bool reversed)
+    {
+        this.number = num;
+        this.ramp = ramp;
+        this.debounce = debounce;
+        this.reversed = reversed;
+    }
+}
