@@ -191,7 +191,7 @@ class Machine:
         self.num = {name.lower(): n for n, name in SW.items()}
         self.trough = [self.num.get(f"trough{i}") for i in range(1, 8)]  # trough1 (eject end) .. trough7
         self.balls = max(0, min(args.balls, 7))
-        self.closed = {self.trough[i] for i in range(self.balls)}
+        self.closed = {self.trough[i] for i in range(self.balls)} | {self.num["diverter_down"]}  # diverter rests down
         self.in_transit = self.serving = 0
         self.autoactions, self.coil_config = [], {}
         self.warden = self.kit = None
@@ -245,9 +245,13 @@ class Machine:
         return f"trough {self.trough_count()}, shooter {int(self.is_closed('shooter'))}, playfield {self.playfield()}"
 
     # -- coils move balls
-    def fire(self, c):
+    def fire(self, c, hold=0.5):
         name = COIL.get(c, "")
-        if name == "trough":
+        if name == "diverter":  # the gate lifts while the coil holds, then drops back on its switch
+            d = self.num["diverter_down"]
+            self.after(0.05, lambda: self.set_switch(d, False))
+            self.after(0.05 + hold, lambda: self.set_switch(d, True))
+        elif name == "trough":
             self.serve()
         elif name == "autofire" and self.is_closed("shooter"):
             self.after(0.1, lambda: (self.set_switch(self.num["shooter"], False),
@@ -339,7 +343,7 @@ class Machine:
         if not ((a.quiet_leds and lamp) or (a.quiet_polls and op in POLL_OPS)):
             out(fmt(op, p))
         if op in FIRE_OPS:
-            self.fire(p[0])
+            self.fire(p[0], (p[1] << 8 | p[2]) / 1000.0 if op == 0xBF else 0.5)
 
     def on_kit(self, data):
         self.kbuf += data

@@ -1,0 +1,189 @@
+// Test helper: the whole game in this process, as the player builds it (stubs/player Scene), on the stand-in
+// engine's virtual clock, with a board on the Warden's own serial queues: the game's frames are read from the
+// send queue and the board's frames go into the receive queue, so Warden.cs parses them as on the cabinet.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Machine
+{
+    public static pinballController Game;
+    public static string BootScreen;                                    // what boot printed
+    public static readonly List<byte[]> Sent = new List<byte[]>();     // every frame the game sent
+    public static readonly int[] Switches = new int[96];                // the board's logical switch states
+    static Queue<byte[]> sendQueue;
+    static Queue<byte> receiveQueue;
+
+    static Machine()
+    {
+        string root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../.."));
+        string copy = Path.Combine(Path.GetTempPath(), "tcm-tests-game");
+        if (Directory.Exists(copy))
+        {
+            Directory.Delete(copy, true);
+        }
+        copyTree(Path.Combine(root, "game"), copy);
+        if (File.Exists("/game") || Directory.Exists("/game"))
+        {
+            File.Delete("/game");
+        }
+        File.CreateSymbolicLink("/game", copy);
+
+        EngineLoop.Output = TextWriter.Null;
+        TCMPlayer.Scene.Build();
+        EngineLoop.Step(0.02);                                           // vplayer.Start builds the controller
+        Game = GameObject.Find("vplayer").GetComponent<vplayer>().pinball;
+
+        object manager = typeof(Warden).GetField("serialManager", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        sendQueue = (Queue<byte[]>)manager.GetType().GetField("sendQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+        receiveQueue = (Queue<byte>)manager.GetType().GetField("receivedDataQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+        Rest();
+        Run(12);                                                         // boot scans, audio, boot ball search
+        BootScreen = EngineLoop.Captured;
+    }
+
+    static void copyTree(string from, string to)
+    {
+        Directory.CreateDirectory(to);
+        foreach (string f in Directory.GetFiles(from))
+        {
+            File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
+        }
+        foreach (string d in Directory.GetDirectories(from))
+        {
+            copyTree(d, Path.Combine(to, Path.GetFileName(d)));
+        }
+    }
+
+    // the cabinet at rest: the balls in the trough, the diverter down, everything else open
+    public static void Rest()
+    {
+        Array.Clear(Switches, 0, Switches.Length);
+        foreach (string s in new[] { "trough1", "trough2", "trough3", "trough4", "trough5", "trough6", "trough7", "diverter_down" })
+        {
+            Switches[SwitchConfig.getSwitchNumber(s)] = 1;
+            Warden.keystates[SwitchConfig.getSwitchNumber(s)] = 1;
+        }
+    }
+
+    // runs the game for that long on the virtual clock, the board answering every 20 ms tick
+    public static void Run(double seconds)
+    {
+        for (int i = 0; i < (int)Math.Round(seconds / 0.02); i++)
+        {
+            EngineLoop.Step(0.02);
+            answer();
+        }
+    }
+
+    static void answer()
+    {
+        lock (sendQueue)
+        {
+            while (sendQueue.Count > 0)
+            {
+                byte[] frame = sendQueue.Dequeue();
+                Sent.Add(frame);
+                if (frame.Length == 3 && frame[1] == 0x98)
+                {
+                    send(0x98, frame[2], (byte)Switches[frame[2]]);
+                }
+            }
+        }
+    }
+
+    static void send(params byte[] payload)
+    {
+        lock (receiveQueue)
+        {
+            receiveQueue.Enqueue(0x3C);
+            foreach (byte b in payload)
+            {
+                receiveQueue.Enqueue(b);
+            }
+        }
+    }
+
+    // a switch closes or opens on the board
+    public static void Set(string name, int state, double settle = 0.04)
+    {
+        byte n = SwitchConfig.getSwitchNumber(name);
+        Switches[n] = state;
+        send((byte)(state == 1 ? 0x01 : 0x00), n);
+        Run(settle);
+    }
+
+    public static void Tap(string name, double hold = 0.1)
+    {
+        Set(name, 1, hold);
+        Set(name, 0);
+    }
+
+    // the frames the game sent since the mark, e.g. Sent.Skip(mark) with opcode 0x85 for coil pulses
+    public static bool SentSince(int mark, params byte[] prefix)
+    {
+        return Sent.Skip(mark).Any(f => f.Length >= prefix.Length + 1 && prefix.Select((b, i) => f[i + 1] == b).All(x => x));
+    }
+
+    public static string Screen()
+    {
+        return EngineLoop.Captured;
+    }
+
+    // the ball the trough coil kicks: through troughjam into the shooter lane, the stack shifting down
+    public static void ServeBall()
+    {
+        Set("troughjam", 1);
+        Set("troughjam", 0);
+        for (int t = 7; t >= 1; t--)
+        {
+            if (Switches[SwitchConfig.getSwitchNumber("trough" + t)] == 1)
+            {
+                Set("trough" + t, 0);
+                break;
+            }
+        }
+        Set("shooter", 1, 0.8);
+    }
+
+    // a ball from the playfield rolls into the lowest free trough slot
+    public static void Drain()
+    {
+        for (int t = 1; t <= 7; t++)
+        {
+            if (Switches[SwitchConfig.getSwitchNumber("trough" + t)] == 0)
+            {
+                Set("trough" + t, 1, 1.5);
+                return;
+            }
+        }
+    }
+
+    // back to attract with the balls home, whatever the last test left
+    public static void Attract()
+    {
+        if (Game.menuActive)
+        {
+            Game.callEvent("menusystem_ended");
+            foreach (Mode m in Game._modes.Where(m => m.Name.StartsWith("menu")).ToList())
+            {
+                Game.addToTerminateList(m.Name);
+            }
+        }
+        if (Game.gameStarted)
+        {
+            Game.callEvent("game_ended");
+        }
+        Run(0.1);
+        Rest();
+        Run(2);
+        EngineLoop.ClearCaptured();
+        Sent.Clear();
+    }
+}
