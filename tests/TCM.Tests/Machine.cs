@@ -22,18 +22,18 @@ public static class Machine
 
     static Machine()
     {
-        string root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../.."));
-        string copy = Path.Combine(Path.GetTempPath(), "tcm-tests-game");
-        if (Directory.Exists(copy))
+        // a fresh copy of the repo's game/ at /game, unless the caller has set up a private /game already
+        if (Environment.GetEnvironmentVariable("TCM_TEST_GAME_READY") != "1")
         {
-            Directory.Delete(copy, true);
+            string root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../.."));
+            string copy = Path.Combine(Path.GetTempPath(), "tcm-tests-game-" + Environment.ProcessId);
+            copyTree(Path.Combine(root, "game"), copy);
+            if (File.Exists("/game") || Directory.Exists("/game"))
+            {
+                File.Delete("/game");
+            }
+            File.CreateSymbolicLink("/game", copy);
         }
-        copyTree(Path.Combine(root, "game"), copy);
-        if (File.Exists("/game") || Directory.Exists("/game"))
-        {
-            File.Delete("/game");
-        }
-        File.CreateSymbolicLink("/game", copy);
 
         EngineLoop.Output = TextWriter.Null;
         TCMPlayer.Scene.Build();

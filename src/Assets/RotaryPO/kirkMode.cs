@@ -68,7 +68,93 @@ public class kirkMode : Mode
 
     public kirkMode(pinballController game) : base(game, 100, "kirkMode", "game")
     {
+        game.modesStartedThisGame++;
+        player_name = "PLAYER " + game.getCurrentPlayer();
+
+        // setup the scorekeeper
+        modeScoreObject = highscoreHandler.getModeScoreObject("KIRK");
+        (string X, long Y) = highscoreHandler.getRecordsFromMode(modeScoreObject);
+        modeTopName = X;
+        modeTopScore = Y;
+        winStatusString = "TOTAL WINS: " + game.logicMode.kirkWins;
+
+        // normal mode class variables
         this.game = game;
+        modestarted = true;
+        game.logicMode.kirkActive = 1;
+        game.logicMode.killAllCombos();
+        game.showTotalsMode.resetNextLit();
+        game.combomode.endSlice(false);
+        audioHelper.fadeStop();
+        game.logicMode.combo_settings(false, false);
+        modeTotalScore = 0;
+        game.hookLockMode.hookLockPause(true);
+        game.logicMode.progressDisable();
+        game.logicMode.pauseSelection();
+        for (int i = 0; i < 14; ++i)
+        {
+            game.arrows[i].modeOff();
+        }
+        game.doorMode.changeDoor("closed", true);
+        game.basegamemode.LCDstate = basegameMode.gameStates.modeActive;
+
+        // phase 1: white shots find the generator (paths left to right, as the generator sound pans)
+        kirkPhase = 1;
+        searchLoc = new int[] { 0, 1, 2, 3 };
+        searchSpot = new int[4];
+        searchArrowXpos = new int[] { 190, 490, 790, 1090 };
+        correctPaths = new List<int>() { 0, 1, 2, 3 };
+        correctPaths.Shuffle();
+        correctPathIndex = 0;
+        totalPathShots = Math.Max(1, 3 + game.logicMode.kirkWins - game.logicMode.modSpeedBooster);
+        pathShots = totalPathShots;
+        pathSecondsStart = game.calculateSeconds(45, game.logicMode.kirkWins, 5, 25);
+        pathTimerSeconds = pathSecondsStart;
+        findSpeedDecPerSecond = 20000 * (game.logicMode.kirkWins + 1);
+        findSpeedBonus = findSpeedDecPerSecond * pathSecondsStart;
+        generatorVolume = 0.2f;
+        generatorIncreasePer = 0.8f / totalPathShots;
+        playerText = new List<string>() { " ", "ONE", "TWO", "THREE", "FOUR" };    // by player number
+
+        // phase 2: the door, phase 3: the meat multiball (7 meat columns, one shot each)
+        jackpotPhase2Seconds = game.calculateSeconds(30, game.logicMode.kirkWins, 5, 15);
+        meatSliceValue = 500000 * (game.logicMode.kirkWins + 1);
+        kirk_JackpotValue = 1000000 * (game.logicMode.kirkWins + 1);
+        meatColumnArrowIndex = new int[] { 0, 5, 9, 11, 12, 2, 3 };
+        jackpotLoc = new int[] { 0, 5, 9, 11, 12, 2, 3 };
+        meatColumn = new List<List<byte>>();
+        fillMeat();
+        meatColumnTop = new int[7];
+        meatColumnState = new int[7];
+        failReason = "FIND THE GENERATOR";
+
+        // Leatherface character bonus
+        leatherMux = 1f;
+        if (game.logicMode.getCharacter() == "leatherface")
+        {
+            float PCT = 0.1f * (game.logicMode.leatherfaceWins + 1);
+            leatherMux = 1f + PCT;
+            int charMultiplier = (int)(PCT * 100f);
+            game.display.splashTextChunky("LFBonusA", game.TCMyellow, game.TCMblack, 0, 8, "LEATHERFACE", 640, 540, 0, 3, 1999, "center", -5);
+            game.display.splashTextChunky("LFBonusB", game.TCMyellow, game.TCMblack, 0, 8, "CHARACTER BONUS: +" + charMultiplier + "%", 640, 630, 4, 3, 1999, "center", -5);
+            game.basegamemode.changeScoreModifier("LEATHERFACE BONUS " + charMultiplier + "%");
+        }
+
+        // kickoff
+        game.display.videoSplash("kirkModeStart", 100, 0.25, false, true);
+        audioHelper.playMusicChannel("kirk_env_m", 1f, 1f, true);
+        game.doorMode.rearScoopTimer(5, true, true);
+        game.logicMode.update_lamps();
+        update_lamps();
+
+        delaySystem.delay("first_video", this.Name, 5.0, delegate
+        {
+            game.combomode.showTopModeScoreSlice(modeScoreObject.modeName, modeTopName, modeTopScore);
+            changePath(true);
+            timerActive = true;
+            update_display();
+            updateKirkInfoPhase1();
+        });
     }
 
     public void updateKirkInfoPhase1()

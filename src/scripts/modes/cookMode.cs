@@ -80,7 +80,73 @@ public class cookMode : Mode {
     int currentTempIndex;
 
     public cookMode(pinballController game) : base(game, 100, "cookMode", "game") {
+
+        game.modesStartedThisGame++;
+        player_name = "PLAYER " + game.getCurrentPlayer();
+
+        // setup the scorekeeper
+        modeScoreObject = highscoreHandler.getModeScoreObject("COOK");
+        (string X, long Y) = highscoreHandler.getRecordsFromMode(modeScoreObject);
+        modeTopName = X;
+        modeTopScore = Y;
+        winStatusString = "TOTAL WINS: " + game.logicMode.theCookWins;
+
+        // normal mode class variables
         this.game = game;
+        modestarted = true;
+        game.logicMode.killAllCombos();
+        game.showTotalsMode.resetNextLit();
+        game.combomode.endSlice(false);
+        audioHelper.fadeStop();
+        game.logicMode.combo_settings(false, false);
+        modeTotalScore = 0;
+        game.logicMode.progressDisable();
+        game.logicMode.pauseSelection();
+        game.basegamemode.LCDstate = basegameMode.gameStates.modeActive;
+        game.logicMode.update_lamps();
+        game.doorMode.changeDoor("closed", true);
+
+        // cook class variables
+        cookPhrases = new List<string>() { "ORDER UP!", "DELICIOUS!", "FRESH MEAT!", "FINGER LICKIN'!", "TASTES LIKE CHICKEN!" };
+        cookShotLoc = new int[] { 0, 2, 3, 5, 9, 11, 12 };         // [0] the red left orbit, [1..6] the yellow build shots
+        cookBuildShot = new List<int>() { 1, 1, 0, 0, 0, 0 };      // two build shots lit at a time (buildShotCount)
+        cookJackpotShotLocRamp = new int[] { 0, 1, 2, 3, 9, 11 };
+        loopLights = new List<string>() { "hitchhiker", "the_cook", "grandpa", "gas_station", "right_woods_chase", "right_orbit_grave",
+                                          "right_ramp_2_leatherface", "jerry_wizard", "kirk_wizard", "pam_wizard", "franklin_wizard", "sally_wizard" };
+        // by currentTempIndex: RAW, RARE, MEDIUM RARE, MEDIUM, MEDIUM WELL, WELL DONE, BURNT
+        tempColors = new Color32[] { new Color32(255, 120, 160, 255), game.TCMred, new Color32(255, 90, 90, 255), game.arrowOrange,
+                                     game.TCMyellow, new Color32(170, 110, 60, 255), game.TCMoffwhite };
+        // by orderIndex 0..5; 7 = order served (evt_mode_door_scoop), until the next order
+        tempImages = new string[] { "temp_raw", "temp_rare", "temp_medium_rare", "temp_medium", "temp_medium_well", "temp_well_done",
+                                    "temp_well_done", "temp_well_done" };
+        maxJackpotShots = 3;
+        jackpotValue = 500000 * (game.logicMode.theCookWins + 1);
+        secondsCounter = game.calculateSeconds(60, game.logicMode.theCookWins, 5, 30);
+        tourneyCook = 1;
+        checkXpos = 1450;
+        fireMax = 10;
+
+        // cook character bonus
+        cookMux = 1f;
+        if (game.logicMode.getCharacter() == "cook") {
+            float PCT = 0.10f * (game.logicMode.theCookWins + 1);
+            cookMux = 1f + PCT;
+            var charMultiplier = (int)(PCT * 100);
+
+            game.display.splashTextChunky("cookBonusA", game.TCMyellow, game.TCMblack, 0f, 8, "THE COOK", 640, 540, 0, 3, 1999, "center", -5);
+            game.display.splashTextChunky("cookBonusB", game.TCMyellow, game.TCMblack, 0f, 8, "CHARACTER BONUS: +" + charMultiplier + "%", 640, 630, 4, 3, 1999, "center", -5);
+            game.basegamemode.changeScoreModifier("COOK BONUS " + charMultiplier + "%");
+        }
+
+        // kickoff
+        game.display.videoSplash("cookModeStart", 100, 0.25, false, true);
+        audioHelper.playMusicChannel("cook_env_m", 1f, 1f, true);
+        game.doorMode.rearScoopTimer(4.0, true, true);
+
+        delaySystem.delay("first_video", Name, 4.0, () => {
+            game.combomode.showTopModeScoreSlice(modeScoreObject.modeName, modeTopName, modeTopScore);
+            startHurryUp();
+        });
     }
 
     public override void mode_tick() {
