@@ -22,19 +22,7 @@ public static class Machine
 
     static Machine()
     {
-        // a fresh copy of the repo's game/ at /game, unless the caller has set up a private /game already
-        if (Environment.GetEnvironmentVariable("TCM_TEST_GAME_READY") != "1")
-        {
-            string root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../.."));
-            string copy = Path.Combine(Path.GetTempPath(), "tcm-tests-game-" + Environment.ProcessId);
-            copyTree(Path.Combine(root, "game"), copy);
-            if (File.Exists("/game") || Directory.Exists("/game"))
-            {
-                File.Delete("/game");
-            }
-            File.CreateSymbolicLink("/game", copy);
-        }
-
+        LinkGame();
         EngineLoop.Output = TextWriter.Null;
         TCMPlayer.Scene.Build();
         EngineLoop.Step(0.02);                                           // vplayer.Start builds the controller
@@ -46,6 +34,26 @@ public static class Machine
         Rest();
         Run(12);                                                         // boot scans, audio, boot ball search
         BootScreen = EngineLoop.Captured;
+    }
+
+    public static readonly string Repo = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../.."));
+    static bool linked;
+
+    // a fresh copy of the repo's game/ at /game, unless the caller has set up a private /game already
+    public static void LinkGame()
+    {
+        if (linked || Environment.GetEnvironmentVariable("TCM_TEST_GAME_READY") == "1")
+        {
+            return;
+        }
+        linked = true;
+        string copy = Path.Combine(Path.GetTempPath(), "tcm-tests-game-" + Environment.ProcessId);
+        copyTree(Path.Combine(Repo, "game"), copy);
+        if (File.Exists("/game") || Directory.Exists("/game"))
+        {
+            File.Delete("/game");
+        }
+        File.CreateSymbolicLink("/game", copy);
     }
 
     static void copyTree(string from, string to)

@@ -144,7 +144,6 @@ public class kirkMode : Mode
         game.display.videoSplash("kirkModeStart", 100, 0.25, false, true);
         audioHelper.playMusicChannel("kirk_env_m", 1f, 1f, true);
         game.doorMode.rearScoopTimer(5, true, true);
-        game.logicMode.update_lamps();
         update_lamps();
 
         delaySystem.delay("first_video", this.Name, 5.0, delegate
