@@ -83,3 +83,31 @@ public class SettingOptionsTests
         Assert.Equal("NEVER", s.value);
     }
 }
+
+public class SwitchReportTests
+{
+    [Fact]
+    public void GameSwitchEdgesGoIntoTheReportsAndTimingsAverage()
+    {
+        Machine.Attract();
+        pinballController game = Machine.Game;
+        switch_log_structure sling = SwitchConfig.switchData.Find(s => s.switchName == "sling_left_switch");
+        int games = sling.totalGames, rising = sling.risingEdges;
+        pinAPI.setCountStatus(true);
+        Machine.Tap("sling_left_switch");
+        Machine.Tap("sling_left_switch");
+        pinAPI.setCountStatus(false);
+        SwitchConfig.updateCounts();
+        Assert.Equal(games + 1, sling.totalGames);
+        Assert.Equal(2, sling.lastGame);
+        Assert.Equal(rising + 2, sling.risingEdges);
+        Assert.Equal(sling.risingEdges - sling.fallingEdges, sling.edgeDelta);
+        Assert.Equal(sling.risingEdges / sling.totalGames, sling.gameAverage);
+
+        Assert.Equal(22, new timing_log_structure("loop_left-right", 22).getAverage());   // the default until timed
+        timing_log_structure loop = SwitchConfig.getReference("loop_left-right");
+        long total = loop.totalTicks + 40;
+        int reps = loop.repetitions + 1;
+        Assert.Equal((int)(total / reps), game.logicMode.timerAccess("loop_left-right", 40));
+    }
+}
