@@ -18,7 +18,7 @@ public class skillShot_BBQ : Mode{
 	private int secondsRollover;
 	public int skillShotState = 99;
 	private int secondsTick2;
-	public string dropTargetState;
+	public string dropTargetState = "up";
 	private int dropTries;
 	private int liftTries;
 

@@ -179,7 +179,7 @@ public class matchMode : Mode
         stringBuilder.Append(playerNumber.ToString());
         game.display.baseTextChunky(stringBuilder.ToString(), game.TCMyellow, game.TCMblack, -5, 0f, 7, stringBuilder.ToString(), x, y, 0, "TCM_1", "center");
         stringBuilder.Append("_score");
-        StringBuilder stringBuilder2 = new StringBuilder(game.convertScore(game.getPlayerScore(playerNumber)));
+        StringBuilder stringBuilder2 = new StringBuilder((game.getPlayerScore(playerNumber) != 0) ? game.convertScore(game.getPlayerScore(playerNumber)) : "00");
         int length = stringBuilder2.Length;
         stringBuilder2.Remove(length - 1, 1);
         StringBuilder stringBuilder3 = new StringBuilder("");

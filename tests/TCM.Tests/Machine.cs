@@ -43,6 +43,10 @@ public static class Machine
         object manager = typeof(Warden).GetField("serialManager", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         sendQueue = (Queue<byte[]>)manager.GetType().GetField("sendQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
         receiveQueue = (Queue<byte>)manager.GetType().GetField("receivedDataQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+        if (((System.IO.Ports.SerialPort)manager.GetType().GetField("serialPort").GetValue(manager)).IsOpen)
+        {
+            throw new InvalidOperationException("a board stand-in at /dev/WARDEN took the game's serial queues; run the tests without one");
+        }
         Rest();
         Run(12);                                                         // boot scans, audio, boot ball search
         BootScreen = EngineLoop.Captured;
@@ -68,7 +72,10 @@ public static class Machine
         foreach (string s in new[] { "trough1", "trough2", "trough3", "trough4", "trough5", "trough6", "trough7", "diverter_down" })
         {
             Switches[SwitchConfig.getSwitchNumber(s)] = 1;
-            Warden.keystates[SwitchConfig.getSwitchNumber(s)] = 1;
+        }
+        for (int n = 0; n < Switches.Length; n++)
+        {
+            Warden.keystates[n] = Switches[n];
         }
     }
 

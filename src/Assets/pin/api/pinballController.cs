@@ -633,7 +633,7 @@ public class pinballController : modeConfig
             delaySystem.delay("addScore" + eventId++, "pinballController", delay, new AnonDelayedHandler(() => addScore(points, 0, useMultiplier)));
             return;
         }
-        if (!scoring_enabled || current_player_index < 1)
+        if (current_player_index < 1)
         {
             return;
         }
