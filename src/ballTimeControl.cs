@@ -18,7 +18,7 @@ public class skillShot_BBQ : Mode{
 	private int secondsRollover;
 	public int skillShotState = 99;
 	private int secondsTick2;
-	public string dropTargetState = "up";
+	public string dropTargetState;
 	private int dropTries;
 	private int liftTries;
 
@@ -511,6 +511,7 @@ public class skillShot_BBQ : Mode{
 			targetPulseUp();
 			return true;
 		}
+		dropTargetState = "up";
 		return false;
 	}
 

@@ -65,10 +65,12 @@ public static class Machine
         }
     }
 
-    // the cabinet at rest: the balls in the trough, the diverter down, everything else open
+    // the cabinet at rest: the balls in the trough, the diverter down, the drop target as it is, everything else open
     public static void Rest()
     {
+        int drop = Switches[SwitchConfig.getSwitchNumber("drop_target")];
         Array.Clear(Switches, 0, Switches.Length);
+        Switches[SwitchConfig.getSwitchNumber("drop_target")] = drop;
         foreach (string s in new[] { "trough1", "trough2", "trough3", "trough4", "trough5", "trough6", "trough7", "diverter_down" })
         {
             Switches[SwitchConfig.getSwitchNumber(s)] = 1;
@@ -100,6 +102,13 @@ public static class Machine
                 if (frame.Length == 3 && frame[1] == 0x98)
                 {
                     send(0x98, frame[2], (byte)Switches[frame[2]]);
+                }
+                // the drop target follows its coils (knock down 3, reset up 6), as with warden.py
+                if (frame.Length >= 3 && (frame[1] == 0x84 || frame[1] == 0x85) && (frame[2] == 3 || frame[2] == 6))
+                {
+                    byte target = SwitchConfig.getSwitchNumber("drop_target");
+                    Switches[target] = frame[2] == 3 ? 1 : 0;
+                    send((byte)Switches[target], target);
                 }
             }
         }
@@ -159,6 +168,23 @@ public static class Machine
         Set("shooter", 1, 0.8);
     }
 
+    // runs until the condition holds, at most that long; returns whether it held
+    public static bool Until(Func<bool> condition, double seconds = 10)
+    {
+        for (int i = 0; i < (int)Math.Round(seconds / 0.02) && !condition(); i++)
+        {
+            Run(0.02);
+        }
+        return condition();
+    }
+
+    // the ball the game asks for: once the trough coil has fired, it rolls into the shooter lane
+    public static void Serve()
+    {
+        Assert.True(Until(() => Game.trough.launch_lifecycle == 2), "the trough coil never fired");
+        ServeBall();
+    }
+
     // a ball from the playfield rolls into the lowest free trough slot
     public static void Drain()
     {
@@ -185,9 +211,14 @@ public static class Machine
         }
         if (Game.gameStarted)
         {
+            Game.ballsearch.cancelAllSearches();
+            Game.ballsearch.disableSearch();
+            Run(2.5);                                                   // short timers of the last shots run out
+            Game.bbqMode.endSkillShotManual();                          // as holding Start with the left flipper ends it
             Game.callEvent("game_ended");
         }
         Run(0.1);
+        Game.trough.launch_lifecycle = 0;
         Rest();
         Run(2);
         EngineLoop.ClearCaptured();

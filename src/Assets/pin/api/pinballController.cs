@@ -311,7 +311,8 @@ public class pinballController : modeConfig
     }
 
     // highest priority first; a handler that returns false has used the switch and stops the rest.
-    // sw_any goes to the modes that have no handler of their own for this edge.
+    // sw_any goes to every mode the switch reaches, after its own handler let it pass
+    // (troughMode's sw_any settles on the shooter and troughjam it also handles by name).
     // While the service menu is up the buttons belong to it.
     void dispatchSwitch(string name, int number, string edge)
     {
@@ -334,6 +335,7 @@ public class pinballController : modeConfig
             {
                 break;
             }
+            mode.sw_any(number, name, state);
         }
         processTerminateList();
     }
