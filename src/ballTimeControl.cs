@@ -511,6 +511,7 @@ public class skillShot_BBQ : Mode{
 			targetPulseUp();
 			return true;
 		}
+		dropTargetState = "up";
 		return false;
 	}
 
