@@ -495,11 +495,11 @@ public class machineMode : Mode {
         game.game_audits.average_modes_completed.value = avgModes;
 
         int totalMB = (int)game.game_audits.total_hook_multiballs_started.value / avgGameL;
-        game.game_audits.average_modes_started.value = totalMB;
+        game.game_audits.average_hook_multiballs_started.value = totalMB;
         
 
         int totalMBC = (int)game.game_audits.total_hook_multiballs_completed.value / avgGameL;
-        game.game_audits.average_modes_completed.value = totalMBC;
+        game.game_audits.average_hook_multiballs_completed.value = totalMBC;
 
         game.highscoremode.start_highscore_mode();
         return true;

@@ -162,6 +162,7 @@ public class menuGameSettings : Mode {
 				game.contextControls("SAVING", " ", " ");
 				//save settings
 				game.gameplay_settings.Save("", "game_settings");
+				game.coil_settings.Save("", "game_settings"); //items 10 and 12 are coil settings
 				game.updateSettings();
 			}
 			if (game.gameStarted == false) {
