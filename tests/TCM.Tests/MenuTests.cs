@@ -387,8 +387,12 @@ public class MenuTests : IDisposable
         mark = Machine.Sent.Count;
         Machine.Run(2);
         Assert.False(Machine.SentSince(mark, 0x85));
+        MenuDriver.Press("rightFlipper");
+        MenuDriver.Press("startButton", "rightFlipper", "backButton");
+        Assert.Equal("CYCLE TEST COUNT = 4", MenuDriver.Row);
         MenuDriver.Leave();
         Assert.False(game.menuActive);
+        Assert.Equal(4, Reloaded(game.coil_settings).cycleTestCount.value);
     }
 
     [Fact]

@@ -415,6 +415,11 @@ public class menuCoilTest : Mode
 			return false;
 		}
 
+		// save the cycle test count and gap if changed
+		if (this.values_changed)
+		{
+			game.coil_settings.Save("", "game_settings");
+		}
 		// apply any coil changes from the settings
 		coilControl.apply_settings(game);
 
