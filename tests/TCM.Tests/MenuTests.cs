@@ -616,6 +616,9 @@ public class MenuTests : IDisposable
         Assert.Equal(0, (int)Reloaded(game.game_audits, "audits").games_played.value);
         Utility(1);                                                      // CLEAR SWITCH REPORTS
         Assert.Equal(0, SwitchConfig.switchData[0].risingEdges);
+        SwitchConfig.switchData[0].risingEdges = 6;                      // counted again, cleared again
+        MenuDriver.Press("startButton", "startButton");
+        Assert.Equal(0, SwitchConfig.switchData[0].risingEdges);
         Assert.Contains("\"risingEdges\": 0", File.ReadAllText("/game/audits/_switch_reports.json"));
         Utility(1);                                                      // RESET INTERNAL TIMING DATA
         Assert.Equal("DONE", MenuDriver.Shown("iAmError"));

@@ -203,7 +203,7 @@ public class menuUtilities : Mode
                 break;
             case 10:
                 SwitchConfig.switchData.Clear();
-                SwitchConfig.switchData.AddRange(SwitchConfig.switch_base_copy);
+                SwitchConfig.switchData.AddRange(SwitchConfig.switch_base_copy.Select(s => new switch_log_structure(s.switchName, (byte)s.switchIndex)));
                 SwitchConfig.SaveSwitchData();
                 isEditing = false;
                 messenger("DONE", true);
@@ -231,7 +231,7 @@ public class menuUtilities : Mode
                 game.game_audits = new Game_Audits("_game_audits.json");
                 game.game_audits.Save("", "audits");
                 SwitchConfig.switchData.Clear();
-                SwitchConfig.switchData.AddRange(SwitchConfig.switch_base_copy);
+                SwitchConfig.switchData.AddRange(SwitchConfig.switch_base_copy.Select(s => new switch_log_structure(s.switchName, (byte)s.switchIndex)));
                 SwitchConfig.SaveSwitchData();
                 SwitchConfig.clearTimingData();
                 game.resetGameSettings();
