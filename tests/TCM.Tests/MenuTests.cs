@@ -77,13 +77,17 @@ public static class MenuDriver
         return output;
     }
 
-    // a USB stick at /game/media (and /media, where the Unity logs go). /game is a symlink here, so the mount
-    // point is named after its target; in this private mount namespace the target is put at a path ending in
-    // /game, as the cabinet names it, for the game's "DriveInfo name contains /game/media" check.
+    // a USB stick at /game/media (and /media, where the Unity logs go), only in a private mount namespace (as
+    // run-tests.sh gives). /game is a symlink here, so the mount point is named after its target; the target is
+    // put at a path ending in /game, as the cabinet names it, for the game's "DriveInfo name contains /game/media".
     public static void UsbIn()
     {
+        if (Sh("readlink /proc/self/ns/mnt") == Sh("readlink /proc/1/ns/mnt"))
+        {
+            throw new InvalidOperationException("mounting a USB stick needs a private mount namespace: run the tests with run-tests.sh");
+        }
         string target = Sh("readlink -f /game").Trim();
-        if (!target.EndsWith("/game"))
+        if (!target.EndsWith("/game") && Path.GetDirectoryName(target) != "/")
         {
             string parent = Path.GetDirectoryName(target);
             string hold = "/tmp/tcm-usb-hold-" + Environment.ProcessId;
