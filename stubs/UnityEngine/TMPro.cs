@@ -7,7 +7,7 @@ namespace TMPro
 
     public class TMP_FontAsset : Object { }
 
-    /// <summary>Prints "TEXT  &lt;object&gt;: "&lt;text&gt;"" whenever the text changes.</summary>
+    /// <summary>Prints "TEXT  &lt;object&gt;: "&lt;text&gt;"" for each text set.</summary>
     public class TMP_Text : Behaviour
     {
         string content = "";
@@ -18,7 +18,6 @@ namespace TMPro
             set
             {
                 value ??= "";
-                if (value == content) return;
                 content = value;
                 EngineLoop.Print($"TEXT  {name}: \"{value.Replace("\r", "").Replace("\n", "\\n")}\"");
             }

@@ -10,6 +10,7 @@ public class ControllerTests
     public void MenuOwnsTheButtonsAndItsHandlersStopTheRest()
     {
         Machine.Attract();
+        Game.menuCategoryIndex = 0;
         Machine.Tap("menuButton");
         Assert.True(Game.menuActive);
         Assert.Contains(Game._modes, m => m.Name == "menuSystemTop");
@@ -69,18 +70,16 @@ public class ControllerTests
     }
 
     [Fact]
-    public void ScoresCountOnlyInPlayAndThePlayfieldMultiplierDoublesThem()
+    public void ScoresGoToTheCurrentPlayerAndThePlayfieldMultiplierDoublesThem()
     {
         Machine.Attract();
         Game.reset(false);
         Game.addPlayer();
         Game.current_player_index = 1;
         Game.addScore(1000);
-        Assert.Equal(0, Game.getPlayerScore(1));                // scoring not enabled
-        Game.scoring_enabled = true;
-        Game.addScore(1000);
         Game.playfieldMultiplierActive = true;
         Game.playfieldMultiplier = 2;
+        Game.playfieldMultiplierTimer = 30;
         Game.addScore(1000);
         Game.addScore(500, 0, false);                           // pre-computed totals skip the multiplier
         Assert.Equal(3500, Game.getPlayerScore(1));

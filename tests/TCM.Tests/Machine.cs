@@ -227,6 +227,10 @@ public static class Machine
         }
         Run(0.1);
         Game.trough.launch_lifecycle = 0;
+        Game.coindropmode.credits = 0;                                  // no credits, coins or logged errors left from the last test
+        Game.creditDotFlag = false;
+        Game.statusmode.clearInfoScreens();                             // a mode stopped mid-game leaves its screens
+        Game.coindropmode.coinCount = 0;
         Rest();
         Run(2);
         EngineLoop.ClearCaptured();

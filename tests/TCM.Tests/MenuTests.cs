@@ -77,22 +77,13 @@ public static class MenuDriver
         return output;
     }
 
-    // a USB stick at /game/media (and /media, where the Unity logs go), only in a private mount namespace (as
-    // run-tests.sh gives). /game is a symlink here, so the mount point is named after its target; the target is
-    // put at a path ending in /game, as the cabinet names it, for the game's "DriveInfo name contains /game/media".
+    // a USB stick at /game/media (and /media, where the Unity logs go), only in the private mount namespace that
+    // tests/run gives (there /game names a folder called game, as the cabinet's mount point is named)
     public static void UsbIn()
     {
         if (Sh("readlink /proc/self/ns/mnt") == Sh("readlink /proc/1/ns/mnt"))
         {
-            throw new InvalidOperationException("mounting a USB stick needs a private mount namespace: run the tests with run-tests.sh");
-        }
-        string target = Sh("readlink -f /game").Trim();
-        if (!target.EndsWith("/game") && Path.GetDirectoryName(target) != "/")
-        {
-            string parent = Path.GetDirectoryName(target);
-            string hold = "/tmp/tcm-usb-hold-" + Environment.ProcessId;
-            Sh($"mkdir -p {hold} && mount --bind {target} {hold} && mount -t tmpfs usb-srv {parent} && mkdir {parent}/game"
-                + $" && mount --bind {hold} {parent}/game && umount {hold} && rmdir {hold} && ln -s game {target}");
+            throw new InvalidOperationException("mounting a USB stick needs a private mount namespace: run the tests with tests/run");
         }
         Sh("mount -t tmpfs usb /game/media && mkdir -p /media && mount -t tmpfs usb /media");
         Assert.True(game.checkForUSBMediaMounted(), Sh("cat /proc/self/mounts"));

@@ -49,7 +49,11 @@ public class PlayerTests
         try
         {
             Assert.True(board.WaitFor("READY", 20), board.Text);
-            game = new Console("dotnet", Path.Combine(AppContext.BaseDirectory, "tcm-player.dll"));
+            // the game on a fresh copy of game/ (what the other tests saved stays theirs), as on a new cabinet
+            string fresh = Path.Combine(Path.GetTempPath(), "tcm-player-game-" + Environment.ProcessId);
+            Process.Start("cp", "-r " + Path.Combine(Machine.Repo, "game") + " " + fresh).WaitForExit();
+            game = new Console("unshare", "-m --propagation private sh -c \"mount --bind " + fresh + " $(readlink -f /game) && exec dotnet "
+                + Path.Combine(AppContext.BaseDirectory, "tcm-player.dll") + "\"");
             Assert.True(game.WaitFor("\"LOADING AUDIO\"", 60), game.Text);
             Assert.True(game.WaitFor("\"INSERT COINS\"", 60), game.Text);       // attract, after the boot ball search
             Assert.True(game.WaitFor("VIDEO base_layer_A: attract_top5.webm", 10));

@@ -795,6 +795,8 @@ public class pinballController : modeConfig
             (int)servo_settings.indexRelease.value, (int)servo_settings.indexBall1Load.value,
             (int)servo_settings.indexBall2Load.value, (int)servo_settings.indexBall3Load.value,
             (int)servo_settings.indexBallPassThrough.value };
+        doorMode.getDoorServoSettings();
+        hookLockMode.getLockPositions();
 
         freeplay = machine_pricing.free_play.value;
 
