@@ -1,0 +1,169 @@
+using System;
+using System.Linq;
+using Xunit;
+
+// The grinder modes (gas station, night chase, grandpa), jerry, franklin, sally, the hook lock and its multiball,
+// and the front scoop features (character select, store, mystery): each lit, started, played and ended in a
+// running game, through the real logicMode and doorMode.
+public class StoryModeTests2 : IDisposable
+{
+    public void Dispose() { if (System.IO.Directory.Exists("/tmp/m2")) System.IO.File.WriteAllText("/tmp/m2/last.log", Machine.Screen()); } // DEBUG
+
+    static pinballController Game => Machine.Game;
+    static logicMode LM => Game.logicMode;
+
+    //------------------------------------------------------------ the player and the playfield
+    static int seen;        // Machine.Sent frames the playfield has reacted to
+
+    // a 1-player game, the ball launched with the launch button (skill shot missed), scoring on
+    public static void Begin()
+    {
+        Machine.Attract();
+        Game.machine_pricing.free_play.which = 1;
+        Game.updateSettings();
+        Game.coindropmode.reset();
+        Machine.Tap("startButton");
+        Machine.Run(1.5);
+        Machine.ServeBall();
+        seen = Machine.Sent.Count;
+        Machine.Tap("launchbutton", 0.3);
+        Play(3);
+    }
+
+    // the playfield answers the coils: a kicked scoop lets its ball go, the trough feeds the shooter lane,
+    // the autofire empties it
+    static void react()
+    {
+        while (seen < Machine.Sent.Count)
+        {
+            byte[] f = Machine.Sent[seen++];
+            if (f.Length < 3 || !new byte[] { 132, 133, 149, 166, 186, 187, 191 }.Contains(f[1]))
+            {
+                continue;
+            }
+            string hole = null;
+            foreach (var (coil, sw) in new[] { ("rear_door_scoop", "rear_door_scoop"), ("left_front_scoop", "left_front_scoop"),
+                ("left_middle_scoop", "left_middle_scoop"), ("upper_PF_VUK", "back_right_VUK"), ("autofire", "shooter") })
+            {
+                if (coilControl.coils[coil].index == f[2] && Machine.Switches[SwitchConfig.getSwitchNumber(sw)] == 1)
+                {
+                    hole = sw;
+                }
+            }
+            if (hole != null)
+            {
+                Machine.Set(hole, 0);
+            }
+            else if (coilControl.coils["trough"].index == f[2] && Machine.Switches[SwitchConfig.getSwitchNumber("shooter")] == 0)
+            {
+                Machine.ServeBall();
+            }
+        }
+    }
+
+    // the ball rolls on: every 5 s it crosses a switch (an unused number), which keeps the ball search quiet
+    public static void Play(double seconds)
+    {
+        for (int i = 1; i <= (int)Math.Round(seconds / 0.02); i++)
+        {
+            Machine.Run(0.02);
+            react();
+            if (i % 250 == 0)
+            {
+                Machine.Set("_no_switch_37", 1, 0.02);
+                Machine.Set("_no_switch_37", 0, 0.02);
+            }
+        }
+    }
+
+    static void Shot(params string[] names)
+    {
+        foreach (string n in names)
+        {
+            Machine.Set(n, 1, 0.1);
+            Machine.Set(n, 0, 0.02);
+            Play(0.6);
+        }
+    }
+
+    // a ball falls into a scoop/VUK and stays until its coil kicks it out
+    static void Hole(string name, double seconds = 2)
+    {
+        Machine.Set(name, 1, 0.02);
+        Play(seconds);
+    }
+
+    // the switch that makes each arrow's shot
+    static readonly string[] arrowShot = { "left_orbit", "left_ramp_2", "right_ramp_2", "right_orbit", null, "left_middle_scoop_entry", null,
+        "left_sneakback", "left_loop", "left_ramp_1", "rear_door_scoop", "right_ramp_1", "right_loop", null, null, null, null,
+        "back_left_standup", "back_right_standup", null, "back_right_VUK", null, "right_loop" };
+
+    // the shots a mode has lit with a handler, as the player sees them blink
+    static string[] LitShots()
+    {
+        return Enumerable.Range(0, arrowShot.Length)
+            .Where(i => arrowShot[i] != null && (Game.arrows[i].callback != null || Game.arrows[i].localCallback != null))
+            .Select(i => arrowShot[i]).ToArray();
+    }
+
+    // left ramp x3: the third diverts into the grinder, which starts the mode lit on it
+    static void GrinderStart()
+    {
+        Shot("left_ramp_2", "left_ramp_2");
+        Play(1);
+        Shot("left_ramp_2");
+        Machine.Set("grinder_loaded", 1, 0.1);
+        Play(2);
+    }
+
+    // the grinder spits the ball out into the front scoop, which kicks it back
+    static void GrinderExit()
+    {
+        Machine.Set("grinder_loaded", 0);
+        Shot("grind_exit");
+        Hole("left_front_scoop", 2);
+    }
+
+    static string Screen => Machine.Screen();
+
+    static void NoExceptions()
+    {
+        Assert.DoesNotContain("Exception", Screen);
+    }
+
+    static bool Running<T>() => Game._modes.Any(m => m is T);
+
+    //------------------------------------------------------------ gas station
+    [Fact]
+    public void GasStationLitByTheLeftRampStartsInTheGrinderSellsAndWinsTheStore()
+    {
+        Begin();
+        LM.gasStationEnable = true;                             // the ball-1 toggler lights gas station or grandpa
+        LM.grandpaEnable = false;
+        GrinderStart();
+        Assert.True(Running<gasStationMode>());
+        Assert.Contains("gasStartLure.webm", Screen);
+        Assert.Contains("LURE IN CUSTOMERS", Screen);
+        Assert.False(LM.modeProgress);
+        GrinderExit();                                          // the lure starts: white shots rove
+        Play(1.5);
+        Assert.Contains("MODE START BONUS", Screen);
+        Shot(LitShots()[0]);                                    // a customer
+        Play(2.5);
+        Assert.Contains("ROVING SHOTS SELL ITEMS", Screen);
+        long before = Game.getPlayerScore(1);
+        Shot(LitShots()[0]);                                    // a sale
+        Assert.Contains("ITEM SOLD!", Screen);
+        Assert.True(Game.getPlayerScore(1) > before);
+        Play(45);                                               // the sale timer runs out
+        Assert.False(Running<gasStationMode>());
+        Assert.Contains("\"GAS STATION\"", Screen);
+        Assert.Contains("SALES TOTAL", Screen);
+        Assert.Contains("MODE COMPLETE", Screen);
+        Assert.Equal(1, LM.gasStationWins);
+        Assert.Equal(1, LM.storeIsLit);
+        Assert.True(LM.grandpaEnable);
+        Assert.True(LM.modeProgress);
+        NoExceptions();
+    }
+}
