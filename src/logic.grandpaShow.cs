@@ -986,7 +986,7 @@ public class grandpaMode : Mode
 
 
         game.display.splashTextChunky("bloodtest", game.TCMoffwhite, game.TCMred, 0, 16, "BLOOD DRAINED", 640, 125, 0);
-        game.display.splashTextChunky("grandpaBloodSuckedValue", game.TCMoffwhite, game.TCMred, 0, 16, game.convertScore(addModeScore(points,0,true)), 640, 580, 2);
+        game.display.splashTextChunky("grandpaBloodSuckedValue", game.TCMoffwhite, game.TCMred, 0, 16, game.convertScore(points), 640, 580, 2);
 
         game.display.addAnimatedText(new textAnimate(game, "grandpaBloodSuckedValue", "chunky", 640, 580, 6, 6, "shake", "single"), "splash");
 
@@ -1120,7 +1120,7 @@ public class grandpaMode : Mode
         game.display.splashTextChunky("superBonus!", game.TCMmagenta, game.TCMblack, 0, 15, "SUPER BONUS", 640, 125, 0);
         game.display.addAnimatedText(new textAnimate(game, "superBonus!", "chunky", 640, 125, 10, 100, "zoom", "single"), "splash").setScaleTime(0.3, true);
 
-        game.display.splashTextChunky("superBonusValue!", game.TCMmagenta, game.TCMblack, 0, 15, game.convertScore(addModeScore(superBonus, 0, true)), 640, 595, 2);
+        game.display.splashTextChunky("superBonusValue!", game.TCMmagenta, game.TCMblack, 0, 15, game.convertScore(superBonus), 640, 595, 2);
         game.display.addAnimatedText(new textAnimate(game, "superBonusValue!", "chunky", 640, 595, 4, 4, "shake", "single"), "splash");
 
         addModeScore(superBonus, 0.3, true);

@@ -126,6 +126,13 @@ public class StoryModeTests2 : IDisposable
 
     static string Screen => Machine.Screen();
 
+    // the number last shown in a chunky text
+    static long Shown(string name)
+    {
+        var m = System.Text.RegularExpressions.Regex.Matches(Screen, "text_" + System.Text.RegularExpressions.Regex.Escape(name) + "_top_[a-z_AB]*: \"([0-9,]+)\"");
+        return long.Parse(m[m.Count - 1].Groups[1].Value.Replace(",", ""));
+    }
+
     static void NoExceptions()
     {
         Assert.DoesNotContain("Exception", Screen);
@@ -164,6 +171,49 @@ public class StoryModeTests2 : IDisposable
         Assert.Equal(1, LM.storeIsLit);
         Assert.True(LM.grandpaEnable);
         Assert.True(LM.modeProgress);
+        NoExceptions();
+    }
+
+    //------------------------------------------------------------ grandpa
+    [Fact]
+    public void GrandpaChasesCatchesFeedsAndWinsWhichLightsJerryAfterTheGasStation()
+    {
+        Begin();
+        LM.gasStationEnable = false;
+        LM.grandpaEnable = true;
+        LM.gasStationWins = 1;                                  // the gas station was won earlier (its own test)
+        GrinderStart();
+        Assert.True(Running<grandpaMode>());
+        Assert.Contains("grandpaModeStart.webm", Screen);
+        GrinderExit();
+        Play(3);
+        for (int i = 0; i < 3; i++)                             // white shots chase the victim, the third catches it
+        {
+            Shot(LitShots()[0]);
+            Play(1.5);
+        }
+        Assert.Contains("VICTIM CAUGHT!", Screen);
+        Play(2);
+        Hole("rear_door_scoop", 0.5);                           // the door starts the feed
+        Play(12);
+        Assert.Contains("RED SHOTS DRAIN BLOOD", Screen);
+        for (int i = 0; i < 40 && !Screen.Contains("BLOOD DRAINED"); i++)
+        {
+            Shot(i % 2 == 0 ? "left_inlane" : "right_inlane");
+        }
+        Assert.Contains("BLOOD DRAINED", Screen);
+        Play(2);
+        long before = Game.getPlayerScore(1);
+        Hole("rear_door_scoop", 1);                             // the door: the super bonus shown is scored once
+        long bonus = Shown("superBonusValue!");
+        Assert.InRange(Game.getPlayerScore(1) - before, bonus, bonus + 100000);
+        Play(8);
+        Assert.False(Running<grandpaMode>());
+        Assert.Contains("BLOOD SUCKED", Screen);
+        Assert.Contains("MODE COMPLETE", Screen);
+        Assert.Equal(1, LM.grandpaWins);
+        Assert.True(Game.doorMode.doorModeCheckFor("subU_jerry"));
+        Assert.True(LM.gasStationEnable);
         NoExceptions();
     }
 }
