@@ -15,7 +15,7 @@ public class StoryModeTests2 : IDisposable
     //------------------------------------------------------------ the player and the playfield
     static int seen;        // Machine.Sent frames the playfield has reacted to
 
-    // a 1-player game, the ball launched with the launch button (skill shot missed), scoring on
+    // a 1-player game (its replay already had), the ball launched with the launch button (skill shot missed), scoring on
     public static void Begin()
     {
         Machine.Attract();
@@ -25,6 +25,7 @@ public class StoryModeTests2 : IDisposable
         Machine.Tap("startButton");
         Machine.Run(1.5);
         Machine.ServeBall();
+        Game.replaycontrolmode.playerReplayThisGame[0] = true;  // the replay award's video would cover the modes' own
         seen = Machine.Sent.Count;
         Machine.Tap("launchbutton", 0.3);
         Play(3);
@@ -214,6 +215,51 @@ public class StoryModeTests2 : IDisposable
         Assert.Equal(1, LM.grandpaWins);
         Assert.True(Game.doorMode.doorModeCheckFor("subU_jerry"));
         Assert.True(LM.gasStationEnable);
+        NoExceptions();
+    }
+
+    //------------------------------------------------------------ night chase
+    [Fact]
+    public void NightChaseRunsPathsTieUpsAndItsMultiballAndWinsWithAJackpot()
+    {
+        Begin();
+        LM.gasStationEnable = false;
+        LM.grandpaEnable = false;
+        LM.gasChaseEnable = true;                               // lit by a franklin win (its own test)
+        GrinderStart();
+        Assert.True(Running<gasChaseMode>());
+        Assert.Contains("gasChaseModeStart.webm", Screen);
+        GrinderExit();
+        Play(4);
+        for (int i = 0; i < 3; i++)                             // the victim's path: three white shots
+        {
+            Shot(LitShots().First(s => s != "left_loop" && s != "right_loop"));
+            Play(1.5);
+        }
+        Assert.Contains("VICTIM CHASED", Screen);
+        Hole("rear_door_scoop", 8);                             // into the gas station
+        Assert.Contains("gasChasePhase2Start.webm", Screen);
+        for (int i = 0; i < 6; i++)                             // six blue tie-ups
+        {
+            Shot(LitShots().First(s => s != "left_loop" && s != "right_loop"));
+        }
+        Assert.Contains("TIE-UP", Screen);
+        Play(2);
+        Hole("rear_door_scoop", 16);                            // the door: shutdown, then 3-ball multiball
+        Assert.Contains("chaseMBstart.webm", Screen);
+        Assert.Equal(3, Game.trough.activeBalls);
+        Play(4);
+        Shot(LitShots()[0]);
+        Assert.Contains("X JACKPOT", Screen);
+        Play(60);                                               // the eternal multiball runs out
+        Assert.Contains("ETERNAL MULTIBALL", Screen);
+        Machine.Drain();
+        Machine.Drain();
+        Play(4);
+        Assert.False(Running<gasChaseMode>());
+        Assert.Contains("\"NIGHT CHASE\"", Screen);
+        Assert.Contains("MODE COMPLETE", Screen);
+        Assert.Equal(1, LM.gasChaseWins);
         NoExceptions();
     }
 }
