@@ -44,7 +44,7 @@ public class StoryModeTests2 : IDisposable
             }
             string hole = null;
             foreach (var (coil, sw) in new[] { ("rear_door_scoop", "rear_door_scoop"), ("left_front_scoop", "left_front_scoop"),
-                ("left_middle_scoop", "left_middle_scoop"), ("upper_PF_VUK", "back_right_VUK"), ("autofire", "shooter") })
+                ("left_middle_scoop", "left_middle_scoop"), ("upper_PF_VUK", "back_right_VUK"), ("autofire", "shooter"), ("right_stop_post", "right_trap_ball") })
             {
                 if (coilControl.coils[coil].index == f[2] && Machine.Switches[SwitchConfig.getSwitchNumber(sw)] == 1)
                 {
@@ -260,6 +260,39 @@ public class StoryModeTests2 : IDisposable
         Assert.Contains("\"NIGHT CHASE\"", Screen);
         Assert.Contains("MODE COMPLETE", Screen);
         Assert.Equal(1, LM.gasChaseWins);
+        NoExceptions();
+    }
+
+    //------------------------------------------------------------ jerry
+    [Fact]
+    public void JerryFromTheDoorChainsCombosToTheHouseAndFreezerJackpotsWin()
+    {
+        Begin();
+        Game.doorMode.addModeStart("subU_jerry");              // lit by gas station + grandpa (the grandpa test)
+        Hole("rear_door_scoop", 8);
+        Assert.True(Running<jerryMode>());
+        Assert.Contains("jerryStart.webm", Screen);
+        for (int i = 0; i < 10 && !Screen.Contains("HOUSE FOUND"); i++)
+        {
+            Shot("left_ramp_2", "right_ramp_2");                // combos find the house
+        }
+        Assert.Contains("COMBO ADVANCE", Screen);
+        Assert.Contains("HOUSE FOUND", Screen);
+        Play(4);
+        for (int round = 0; round < 2; round++)                 // build the freezer value, lock the ball in it
+        {
+            Shot(LitShots()[0]);
+            Assert.Contains("NEW FREEZER VALUE", Screen);
+            Hole("right_trap_ball", 5);
+            Assert.Contains("FREEZER JACKPOT!", Screen);
+        }
+        Play(6);                                                // the second jackpot kills jerry
+        Assert.Contains("JERRY KILLED!", Screen);
+        Assert.False(Running<jerryMode>());
+        Assert.Contains("FREEZER JACKPOTS", Screen);
+        Assert.Contains("MODE COMPLETE", Screen);
+        Assert.Equal(1, LM.jerryWins);
+        Assert.False(Game.doorMode.doorModeCheckFor("subU_jerry"));
         NoExceptions();
     }
 }
