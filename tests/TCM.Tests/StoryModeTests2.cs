@@ -295,4 +295,45 @@ public class StoryModeTests2 : IDisposable
         Assert.False(Game.doorMode.doorModeCheckFor("subU_jerry"));
         NoExceptions();
     }
+
+    //------------------------------------------------------------ franklin
+    [Fact]
+    public void FranklinStalksThreeBlueShotsGrindsIntoMultiballAndWinsWhichLightsTheNightChase()
+    {
+        Begin();
+        LM.grandpaEnable = true;
+        LM.gasStationEnable = false;
+        Game.doorMode.addModeStart("subV_franklin");           // lit by leatherface + woods (the other half's modes)
+        Hole("rear_door_scoop", 7);
+        Assert.True(Running<franklinMode>());
+        Assert.Contains("franklinModeStart.webm", Screen);
+        for (int i = 0; i < 3; i++)                             // the flashlight sweep shows the blue shot
+        {
+            for (int t = 0; t < 40 && LitShots().Length == 0; t++)
+            {
+                Play(0.25);
+            }
+            Shot(LitShots()[0]);
+        }
+        Assert.Contains("CHASING THEM!", Screen);
+        Machine.Set("grinder_loaded", 1, 0.1);                  // the last stalk was the left ramp: into the grinder
+        Play(10);
+        Assert.Contains("franklinMBstart.webm", Screen);
+        GrinderExit();                                          // the ball out of the grinder adds the second
+        Play(3);
+        Assert.Equal(2, Game.trough.activeBalls);
+        Shot(LitShots()[0]);
+        Assert.Contains("JACKPOT", Screen);
+        Play(20);
+        Machine.Drain();
+        Play(3);
+        Assert.False(Running<franklinMode>());
+        Assert.Contains("\"FRANKLIN\"", Screen);
+        Assert.Contains("MODE COMPLETE", Screen);
+        Assert.Equal(1, LM.franklinWins);
+        Assert.False(Game.doorMode.doorModeCheckFor("subV_franklin"));
+        Assert.True(LM.gasChaseEnable);                         // the left ramp now leads to the night chase
+        Assert.False(LM.grandpaEnable);
+        NoExceptions();
+    }
 }

@@ -613,11 +613,11 @@ public class franklinMode : Mode
 
 
         totalSliceCount = 2;
+        newSliceSort(false);
         update_display();
 
         
 
-        newSliceSort(false);
 
         failReason = "CLEAR ALL JACKPOTS";
         updateFranklinInfoPhase2();
