@@ -32,12 +32,22 @@ public class StoryModeTests2 : IDisposable
     }
 
     // the playfield answers the coils: a kicked scoop lets its ball go, the trough feeds the shooter lane,
-    // the autofire empties it
+    // the autofire empties it, the ball indexer at its dump position lets the hooked balls go
     static void react()
     {
         while (seen < Machine.Sent.Count)
         {
             byte[] f = Machine.Sent[seen++];
+            if (f.Length >= 4 && f[1] == 0x99 && f[2] == 44 && f[3] == Game.hookLockMode.indexDegrees[0])
+            {
+                foreach (string hook in new[] { "hook_1", "hook_2", "hook_3" })      // the indexer drops the hooked balls
+                {
+                    if (Machine.Switches[SwitchConfig.getSwitchNumber(hook)] == 1)
+                    {
+                        Machine.Set(hook, 0);
+                    }
+                }
+            }
             if (f.Length < 3 || !new byte[] { 132, 133, 149, 166, 186, 187, 191 }.Contains(f[1]))
             {
                 continue;
@@ -334,6 +344,58 @@ public class StoryModeTests2 : IDisposable
         Assert.False(Game.doorMode.doorModeCheckFor("subV_franklin"));
         Assert.True(LM.gasChaseEnable);                         // the left ramp now leads to the night chase
         Assert.False(LM.grandpaEnable);
+        NoExceptions();
+    }
+
+    //------------------------------------------------------------ hook lock and hook multiball
+    // the captive ball lights the lock; the ball in the right VUK is kicked up into the lit hook
+    static void HookLock(int hook)
+    {
+        for (int i = 0; i < 5 && !Game.hookLockMode.hookLockEnable; i++)
+        {
+            Shot("captive_ball_rollover");
+        }
+        Play(3);
+        Hole("back_right_VUK", 3);
+        Shot("VUK_good");
+        Machine.Set("hook_" + hook, 1, 0.1);
+        Play(2);
+    }
+
+    [Fact]
+    public void CaptiveBallLightsEachHookLockAndTheThirdLockStartsTheHookMultiball()
+    {
+        Begin();
+        for (int i = 1; i <= 2; i++)
+        {
+            HookLock(i);
+            Assert.Contains("BALL " + i + " HOOK LOCKED", Screen);
+            Assert.Equal(i, Game.hookLockMode.lockedHookBalls);
+            Assert.Equal(1, Game.trough.activeBalls);           // a new ball was served for the locked one
+        }
+        Assert.Contains("HOOK LOCK 2 LIT", Screen);
+        HookLock(3);
+        Play(8);
+        Assert.True(Running<hookLockMB>());
+        Assert.Contains("hook_MB_start.webm", Screen);
+        Assert.Equal(3, Game.trough.activeBalls);
+        Assert.False(LM.modeProgress);
+        Play(3);
+        long before = Game.getPlayerScore(1);
+        Shot(LitShots()[0]);                                    // a bucket shot: a jackpot of the multiball base value
+        Assert.Contains("JACKPOT", Screen);
+        Assert.Equal(Game.hookLockMode.baseMBvalue, Shown("jpValue"));
+        Assert.True(Game.getPlayerScore(1) - before >= Game.hookLockMode.baseMBvalue);
+        Play(25);                                               // past the multiball ball save
+        Machine.Drain();
+        Machine.Drain();
+        Play(8);
+        Assert.False(Running<hookLockMB>());
+        Assert.Contains("\"HOOK MULTIBALL\"", Screen);
+        Assert.Contains("BUCKET TOTAL", Screen);
+        Assert.Equal(1, Game.players[0].hookMBwins);
+        Assert.True(LM.modeProgress);
+        Assert.Equal(0, Game.hookLockMode.lockedHookBalls);
         NoExceptions();
     }
 }
