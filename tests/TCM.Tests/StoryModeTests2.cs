@@ -398,4 +398,62 @@ public class StoryModeTests2 : IDisposable
         Assert.Equal(0, Game.hookLockMode.lockedHookBalls);
         NoExceptions();
     }
+
+    //------------------------------------------------------------ sally
+    // every story mode won once; no PAM mode class exists, so pamWins can only be set here
+    static void AllOthersWon()
+    {
+        LM.theCookWins = LM.hitchhikerWins = LM.gasStationWins = LM.grandpaWins = LM.leatherfaceWins = 1;
+        LM.graveWins = LM.woodsChaseWins = LM.kirkWins = LM.jerryWins = LM.franklinWins = 1;
+        LM.pamWins = 1;
+    }
+
+    [Fact]
+    public void SallyLocksFiveBallsEscapesTheMultiballAndWinsThroughTheDoor()
+    {
+        Begin();
+        AllOthersWon();
+        LM.checkForModes();                                     // what every mode's win calls
+        Assert.True(Game.doorMode.doorModeCheckFor("subY_sally"));
+        Hole("rear_door_scoop", 7);
+        Assert.True(Running<sallyMode>());
+        Assert.Contains("sallyStart5balls.webm", Screen);
+        for (int hook = 1; hook <= 3; hook++)                   // phase 1: the right VUK loads the three hooks
+        {
+            Hole("back_right_VUK", 3);
+            Shot("VUK_good");
+            Machine.Set("hook_" + hook, 1, 0.1);
+            Play(3);
+            Assert.Contains("SALLY HOOK " + hook, Screen);
+        }
+        Hole("back_right_VUK", 2);                              // the fourth stays in the VUK
+        Assert.Contains("SALLY LOCK 4", Screen);
+        Hole("rear_door_scoop", 16);                            // the fifth in the door: shutdown, 5-ball multiball
+        Assert.Contains("SALLY LOCK 5", Screen);
+        Assert.Contains("sallyEscapeBigShow.webm", Screen);
+        Shot("VUK_good");
+        Play(6);
+        Assert.Equal(5, Game.trough.activeBalls);
+        Play(62);                                               // phase 2 survived: the final battle
+        Assert.Contains("sallyFinaleBattleStart.webm", Screen);
+        Play(10);
+        Shot(LitShots()[0]);
+        Assert.Contains("JACKPOT", Screen);
+        Play(12);
+        for (int i = 0; i < 4; i++)
+        {
+            Machine.Drain();
+        }
+        Play(3);
+        Assert.Contains("ESCAPE VALUE:", Screen);               // the last ball: the door ends it
+        Hole("rear_door_scoop", 13);
+        Assert.Contains("SALLY ESCAPED!", Screen);
+        Play(4);
+        Assert.False(Running<sallyMode>());
+        Assert.Contains("\"SALLY\"", Screen);
+        Assert.Contains("MODE COMPLETE", Screen);
+        Assert.Equal(1, LM.sallyWins);
+        Assert.False(Game.doorMode.doorModeCheckFor("subY_sally"));
+        NoExceptions();
+    }
 }
