@@ -456,4 +456,27 @@ public class StoryModeTests2 : IDisposable
         Assert.False(Game.doorMode.doorModeCheckFor("subY_sally"));
         NoExceptions();
     }
+
+    //------------------------------------------------------------ front scoop: character select, store, mystery
+    [Fact]
+    public void FrontScoopStartsCharacterSelectTheFlipperBrowsesAndActionChooses()
+    {
+        Begin();
+        Assert.Equal("CHARACTER", LM.featureAtScoop[0]);        // lit every ball
+        Hole("left_front_scoop", 1.5);
+        var select = Game._modes.OfType<characterSelectMode>().Single();
+        Assert.Contains("character_select_start.webm", Screen);
+        Assert.Contains("CHOOSE CHARACTER", Screen);
+        int first = select.currentCard;
+        Shot("rightFlipper");
+        Assert.Equal(first % 4 + 1, select.currentCard);
+        Shot("actionButton");
+        Play(6);
+        Assert.False(Running<characterSelectMode>());
+        Assert.Contains(new[] { "lf_select", "hitch_select", "cook_select", "grandpa_select" }[select.currentCard - 1] + ".webm", Screen);
+        Assert.Equal(select.names[select.currentCard], LM.getCharacter());
+        Assert.False(LM.characterSelectLit);
+        Assert.Equal(0, Machine.Switches[SwitchConfig.getSwitchNumber("left_front_scoop")]);   // kicked out
+        NoExceptions();
+    }
 }
