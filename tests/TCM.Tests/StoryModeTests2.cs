@@ -479,4 +479,39 @@ public class StoryModeTests2 : IDisposable
         Assert.Equal(0, Machine.Switches[SwitchConfig.getSwitchNumber("left_front_scoop")]);   // kicked out
         NoExceptions();
     }
+
+    [Fact]
+    public void StoreLitByTheGasStationIsPickedWithRightSelectAndSellsWithTheGasMoney()
+    {
+        Begin();
+        LM.storeIsLit = 1;                                      // what a gas station win leaves (its own test)
+        LM.addScoopFeature("STORE");
+        LM.cashMoney = 5.0;
+        Shot("right_select");                                   // the scoop's feature turns to the character select
+        Assert.Equal("CHARACTER", LM.featureAtScoop[0]);
+        Shot("right_select");
+        Assert.Equal("STORE", LM.featureAtScoop[0]);
+        Hole("left_front_scoop", 3);
+        Assert.True(Running<storeMode>());
+        Assert.Contains("storeModeStart.webm", Screen);
+        Assert.Contains("YOUR CASH: $", Screen);
+        Shot("rightFlipper");                                   // CLOCK TIMER, $4
+        Assert.Contains("CLOCK TIMER", Screen);
+        Shot("actionButton");
+        Assert.Equal(1, LM.modClockTimer);
+        Assert.Equal(1.0, LM.cashMoney, 3);
+        Assert.Contains("SOLD OUT", Screen);
+        Shot("rightFlipper");                                   // SUPER CHAINSAW, $5: not enough money
+        Shot("actionButton");
+        Assert.Equal(0, LM.modSuperChainsaw);
+        Shot("leftFlipper", "leftFlipper", "leftFlipper");      // round to EXIT STORE
+        Shot("actionButton");
+        Play(3);
+        Assert.False(Running<storeMode>());
+        Assert.Contains("storeModeEnd.webm", Screen);
+        Assert.Equal(0, LM.storeIsLit);
+        Assert.Equal(1, Game.players[0].modClockTimer);         // kept for the player
+        Assert.Equal(0, Machine.Switches[SwitchConfig.getSwitchNumber("left_front_scoop")]);
+        NoExceptions();
+    }
 }
