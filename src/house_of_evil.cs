@@ -456,7 +456,7 @@ public class mystery : Mode {
         switch (slotAward[whichAward]) {
 
             case 0: {
-                game.logicMode.cashMoney = slotMoney[whichAward];
+                game.logicMode.cashMoney += slotMoney[whichAward];
                 break;
             }
 

@@ -514,4 +514,70 @@ public class StoryModeTests2 : IDisposable
         Assert.Equal(0, Machine.Switches[SwitchConfig.getSwitchNumber("left_front_scoop")]);
         NoExceptions();
     }
+
+    // the four MEAT lanes, the flippers turning the lit lanes under the left inlane; the white lane lights mystery
+    static void LightMystery()
+    {
+        for (int i = 0; i < 4; i++)
+        {
+            Shot("left_inlane");
+            if (i < 3)
+            {
+                Shot("rightFlipper");
+            }
+        }
+        Assert.Contains("LITES MYSTERY", Screen);
+        Shot("left_inlane");
+    }
+
+    [Fact]
+    public void MysteryLitByTheLanesSpinsTheSawActionStopsItAndTheSlotUnderItIsAwarded()
+    {
+        Begin();
+        LightMystery();
+        Assert.True(Game.rolloverMode.mysteryLit);
+        Assert.Contains("IS LIT", Screen);
+        Assert.Equal("MYSTERY", LM.featureAtScoop[0]);
+        Hole("left_front_scoop", 4);
+        Assert.True(Running<mystery>());
+        Assert.Contains("mystery_meat_start.webm", Screen);
+        Assert.Contains("ACTION STOPS SAW", Screen);
+        long score = Game.getPlayerScore(1);
+        Shot("actionButton");
+        Play(8);
+        string slot = System.Text.RegularExpressions.Regex.Match(Screen, "Giving random award : ([0-9]+)").Groups[1].Value;
+        string award = System.Text.RegularExpressions.Regex.Match(Screen, "text_AWARDNAME_" + slot + "_base_layer_.: \"(.*)\"").Groups[1].Value;
+        var doorAward = new System.Collections.Generic.Dictionary<string, string> { { "DINNER", "subI_dinner" }, { "PAM", "subT_pam" },
+            { "KIRK", "subS_kirk" }, { "JERRY", "subU_jerry" }, { "FRANKLIN", "subV_franklin" } };
+        if (award.StartsWith("$"))
+            Assert.Equal(double.Parse(award.Substring(1)), LM.cashMoney, 3);
+        else if (char.IsDigit(award[0]))
+            Assert.True(Game.getPlayerScore(1) - score >= long.Parse(award.Replace(",", "")));
+        else if (award == "LITE\\nEXTRA BALL")
+            Assert.Equal(1, Game.players[0].extra_ball_lit);
+        else if (award == "LITE\\nHOOK LOCK")
+            Assert.True(Game.hookLockMode.hookLockEnable);
+        else if (award.StartsWith("LITE\\n"))
+            Assert.True(Game.doorMode.doorModeCheckFor(doorAward[award.Substring(6)]));
+        Assert.False(Running<mystery>());
+        Assert.False(Game.rolloverMode.mysteryLit);
+        Assert.Equal(0, Machine.Switches[SwitchConfig.getSwitchNumber("left_front_scoop")]);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void MysteryMoneyIsAddedToTheCashForTheStore()
+    {
+        Begin();
+        LM.cashMoney = 5.0;
+        LightMystery();
+        Hole("left_front_scoop", 4);
+        mystery meat = Game._modes.OfType<mystery>().Single();
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        Array.Clear((int[])typeof(mystery).GetField("slotAward", flags).GetValue(meat));      // every slot: $2
+        Array.Fill((double[])typeof(mystery).GetField("slotMoney", flags).GetValue(meat), 2.0);
+        Shot("actionButton");
+        Play(8);
+        Assert.Equal(7.0, LM.cashMoney, 3);
+    }
 }
