@@ -5,9 +5,8 @@ using Xunit;
 // The grinder modes (gas station, night chase, grandpa), jerry, franklin, sally, the hook lock and its multiball,
 // and the front scoop features (character select, store, mystery): each lit, started, played and ended in a
 // running game, through the real logicMode and doorMode.
-public class StoryModeTests2 : IDisposable
+public class StoryModeTests2
 {
-    public void Dispose() { if (System.IO.Directory.Exists("/tmp/m2")) System.IO.File.WriteAllText("/tmp/m2/last.log", Machine.Screen()); } // DEBUG
 
     static pinballController Game => Machine.Game;
     static logicMode LM => Game.logicMode;
@@ -18,6 +17,10 @@ public class StoryModeTests2 : IDisposable
     // a 1-player game (its replay already had), the ball launched with the launch button (skill shot missed), scoring on
     public static void Begin()
     {
+        if (Game.gameStarted)
+        {
+            Machine.Run(6);                                     // the last game's prompts run out (see the report)
+        }
         Machine.Attract();
         Game.machine_pricing.free_play.which = 1;
         Game.updateSettings();
@@ -87,7 +90,7 @@ public class StoryModeTests2 : IDisposable
         }
     }
 
-    static void Shot(params string[] names)
+    internal static void Shot(params string[] names)
     {
         foreach (string n in names)
         {
@@ -98,7 +101,7 @@ public class StoryModeTests2 : IDisposable
     }
 
     // a ball falls into a scoop/VUK and stays until its coil kicks it out
-    static void Hole(string name, double seconds = 2)
+    internal static void Hole(string name, double seconds = 2)
     {
         Machine.Set(name, 1, 0.02);
         Play(seconds);
@@ -110,7 +113,7 @@ public class StoryModeTests2 : IDisposable
         "back_left_standup", "back_right_standup", null, "back_right_VUK", null, "right_loop" };
 
     // the shots a mode has lit with a handler, as the player sees them blink
-    static string[] LitShots()
+    internal static string[] LitShots()
     {
         return Enumerable.Range(0, arrowShot.Length)
             .Where(i => arrowShot[i] != null && (Game.arrows[i].callback != null || Game.arrows[i].localCallback != null))
@@ -118,7 +121,7 @@ public class StoryModeTests2 : IDisposable
     }
 
     // left ramp x3: the third diverts into the grinder, which starts the mode lit on it
-    static void GrinderStart()
+    internal static void GrinderStart()
     {
         Shot("left_ramp_2", "left_ramp_2");
         Play(1);
@@ -128,7 +131,7 @@ public class StoryModeTests2 : IDisposable
     }
 
     // the grinder spits the ball out into the front scoop, which kicks it back
-    static void GrinderExit()
+    internal static void GrinderExit()
     {
         Machine.Set("grinder_loaded", 0);
         Shot("grind_exit");
@@ -185,6 +188,27 @@ public class StoryModeTests2 : IDisposable
         NoExceptions();
     }
 
+    [Fact]
+    public void GasStationTimedOutWithoutASaleStaysLitWithTheGrinderOpen()
+    {
+        Begin();
+        LM.gasStationEnable = true;
+        LM.grandpaEnable = false;
+        GrinderStart();
+        GrinderExit();
+        Play(34);                                               // no customer lured in the 30 s
+        Assert.False(Running<gasStationMode>());
+        Assert.Contains("LURE IN CUSTOMERS", Screen);
+        Assert.Equal(0, LM.gasStationWins);
+        Assert.Equal(0, LM.storeIsLit);
+        Assert.True(LM.gasStationEnable);
+        Assert.True(LM.grinderDiverterEnable);                  // the next left ramp restarts it
+        Shot("left_ramp_2");
+        Machine.Set("grinder_loaded", 1, 0.5);
+        Assert.True(Running<gasStationMode>());
+        NoExceptions();
+    }
+
     //------------------------------------------------------------ grandpa
     [Fact]
     public void GrandpaChasesCatchesFeedsAndWinsWhichLightsJerryAfterTheGasStation()
@@ -198,6 +222,7 @@ public class StoryModeTests2 : IDisposable
         Assert.Contains("grandpaModeStart.webm", Screen);
         GrinderExit();
         Play(3);
+        Assert.Contains("WHITE SHOTS TO CHASE", Screen);
         for (int i = 0; i < 3; i++)                             // white shots chase the victim, the third catches it
         {
             Shot(LitShots()[0]);
@@ -241,6 +266,7 @@ public class StoryModeTests2 : IDisposable
         Assert.Contains("gasChaseModeStart.webm", Screen);
         GrinderExit();
         Play(4);
+        Assert.Contains("CHASE VICTIM 0/3", Screen);
         for (int i = 0; i < 3; i++)                             // the victim's path: three white shots
         {
             Shot(LitShots().First(s => s != "left_loop" && s != "right_loop"));
@@ -282,6 +308,7 @@ public class StoryModeTests2 : IDisposable
         Hole("rear_door_scoop", 8);
         Assert.True(Running<jerryMode>());
         Assert.Contains("jerryStart.webm", Screen);
+        Assert.Contains("START COMBOS TO FIND HOUSE", Screen);
         for (int i = 0; i < 10 && !Screen.Contains("HOUSE FOUND"); i++)
         {
             Shot("left_ramp_2", "right_ramp_2");                // combos find the house
@@ -306,6 +333,23 @@ public class StoryModeTests2 : IDisposable
         NoExceptions();
     }
 
+    [Fact]
+    public void JerryTimedOutStaysQueuedAndTheDoorStartsItAgain()
+    {
+        Begin();
+        Game.doorMode.addModeStart("subU_jerry");
+        Hole("rear_door_scoop", 8);
+        Play(50);                                               // no combo in the 45 s
+        Assert.False(Running<jerryMode>());
+        Assert.Contains("CHAIN MORE COMBOS", Screen);
+        Assert.Equal(0, LM.jerryWins);
+        Assert.True(Game.doorMode.doorModeCheckFor("subU_jerry"));
+        Assert.True(Game.doorMode.doorModeStartEnable);
+        Hole("rear_door_scoop", 1);
+        Assert.True(Running<jerryMode>());
+        NoExceptions();
+    }
+
     //------------------------------------------------------------ franklin
     [Fact]
     public void FranklinStalksThreeBlueShotsGrindsIntoMultiballAndWinsWhichLightsTheNightChase()
@@ -317,6 +361,7 @@ public class StoryModeTests2 : IDisposable
         Hole("rear_door_scoop", 7);
         Assert.True(Running<franklinMode>());
         Assert.Contains("franklinModeStart.webm", Screen);
+        Assert.Contains("3 STALKINGS TO GO", Screen);
         for (int i = 0; i < 3; i++)                             // the flashlight sweep shows the blue shot
         {
             for (int t = 0; t < 40 && LitShots().Length == 0; t++)
@@ -349,7 +394,7 @@ public class StoryModeTests2 : IDisposable
 
     //------------------------------------------------------------ hook lock and hook multiball
     // the captive ball lights the lock; the ball in the right VUK is kicked up into the lit hook
-    static void HookLock(int hook)
+    internal static void HookLock(int hook)
     {
         for (int i = 0; i < 5 && !Game.hookLockMode.hookLockEnable; i++)
         {
@@ -401,7 +446,7 @@ public class StoryModeTests2 : IDisposable
 
     //------------------------------------------------------------ sally
     // every story mode won once; no PAM mode class exists, so pamWins can only be set here
-    static void AllOthersWon()
+    internal static void AllOthersWon()
     {
         LM.theCookWins = LM.hitchhikerWins = LM.gasStationWins = LM.grandpaWins = LM.leatherfaceWins = 1;
         LM.graveWins = LM.woodsChaseWins = LM.kirkWins = LM.jerryWins = LM.franklinWins = 1;
@@ -413,7 +458,11 @@ public class StoryModeTests2 : IDisposable
     {
         Begin();
         AllOthersWon();
+        LM.pamWins = 0;
         LM.checkForModes();                                     // what every mode's win calls
+        Assert.False(Game.doorMode.doorModeCheckFor("subY_sally"));
+        LM.pamWins = 1;
+        LM.checkForModes();
         Assert.True(Game.doorMode.doorModeCheckFor("subY_sally"));
         Hole("rear_door_scoop", 7);
         Assert.True(Running<sallyMode>());
@@ -516,7 +565,7 @@ public class StoryModeTests2 : IDisposable
     }
 
     // the four MEAT lanes, the flippers turning the lit lanes under the left inlane; the white lane lights mystery
-    static void LightMystery()
+    internal static void LightMystery()
     {
         for (int i = 0; i < 4; i++)
         {
