@@ -184,6 +184,7 @@ public class StoryModeTests2
         Assert.Equal(1, LM.gasStationWins);
         Assert.Equal(1, LM.storeIsLit);
         Assert.True(LM.grandpaEnable);
+        Assert.Contains("FEED GRANDPA", Screen);                // next-lit prompts after the totals
         Assert.True(LM.modeProgress);
         NoExceptions();
     }
@@ -260,7 +261,8 @@ public class StoryModeTests2
         Begin();
         LM.gasStationEnable = false;
         LM.grandpaEnable = false;
-        LM.gasChaseEnable = true;                               // lit by a franklin win (its own test)
+        LM.gasChaseEnable = true;                               // lit by a franklin win (its own test),
+        Game.players[0].leftRampLitWas = "grandpaEnable";      // which keeps what the left ramp had lit
         GrinderStart();
         Assert.True(Running<gasChaseMode>());
         Assert.Contains("gasChaseModeStart.webm", Screen);
@@ -296,6 +298,7 @@ public class StoryModeTests2
         Assert.Contains("\"NIGHT CHASE\"", Screen);
         Assert.Contains("MODE COMPLETE", Screen);
         Assert.Equal(1, LM.gasChaseWins);
+        Assert.True(LM.grandpaEnable);                          // the left ramp goes back to grandpa
         NoExceptions();
     }
 
@@ -381,8 +384,9 @@ public class StoryModeTests2
         Assert.Contains("JACKPOT", Screen);
         Play(20);
         Machine.Drain();
-        Play(3);
+        Play(8);
         Assert.False(Running<franklinMode>());
+        Assert.Contains("chase_thumb", Screen);
         Assert.Contains("\"FRANKLIN\"", Screen);
         Assert.Contains("MODE COMPLETE", Screen);
         Assert.Equal(1, LM.franklinWins);
