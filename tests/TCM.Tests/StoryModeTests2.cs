@@ -7,19 +7,18 @@ using Xunit;
 // running game, through the real logicMode and doorMode.
 public class StoryModeTests2
 {
-
     static pinballController Game => Machine.Game;
     static logicMode LM => Game.logicMode;
 
     //------------------------------------------------------------ the player and the playfield
     static int seen;        // Machine.Sent frames the playfield has reacted to
 
-    // a 1-player game (its replay already had), the ball launched with the launch button (skill shot missed), scoring on
+    // a 1-player game (the replay counted as had), the ball launched with the launch button (skill shot missed)
     public static void Begin()
     {
         if (Game.gameStarted)
         {
-            Machine.Run(6);                                     // the last game's prompts run out (see the report)
+            Machine.Run(6);                                     // a next-lit prompt still running throws once the players are gone
         }
         Machine.Attract();
         Game.machine_pricing.free_play.which = 1;
@@ -90,7 +89,7 @@ public class StoryModeTests2
         }
     }
 
-    internal static void Shot(params string[] names)
+    static void Shot(params string[] names)
     {
         foreach (string n in names)
         {
@@ -101,7 +100,7 @@ public class StoryModeTests2
     }
 
     // a ball falls into a scoop/VUK and stays until its coil kicks it out
-    internal static void Hole(string name, double seconds = 2)
+    static void Hole(string name, double seconds = 2)
     {
         Machine.Set(name, 1, 0.02);
         Play(seconds);
@@ -113,7 +112,7 @@ public class StoryModeTests2
         "back_left_standup", "back_right_standup", null, "back_right_VUK", null, "right_loop" };
 
     // the shots a mode has lit with a handler, as the player sees them blink
-    internal static string[] LitShots()
+    static string[] LitShots()
     {
         return Enumerable.Range(0, arrowShot.Length)
             .Where(i => arrowShot[i] != null && (Game.arrows[i].callback != null || Game.arrows[i].localCallback != null))
@@ -121,7 +120,7 @@ public class StoryModeTests2
     }
 
     // left ramp x3: the third diverts into the grinder, which starts the mode lit on it
-    internal static void GrinderStart()
+    static void GrinderStart()
     {
         Shot("left_ramp_2", "left_ramp_2");
         Play(1);
@@ -131,7 +130,7 @@ public class StoryModeTests2
     }
 
     // the grinder spits the ball out into the front scoop, which kicks it back
-    internal static void GrinderExit()
+    static void GrinderExit()
     {
         Machine.Set("grinder_loaded", 0);
         Shot("grind_exit");
@@ -398,7 +397,7 @@ public class StoryModeTests2
 
     //------------------------------------------------------------ hook lock and hook multiball
     // the captive ball lights the lock; the ball in the right VUK is kicked up into the lit hook
-    internal static void HookLock(int hook)
+    static void HookLock(int hook)
     {
         for (int i = 0; i < 5 && !Game.hookLockMode.hookLockEnable; i++)
         {
@@ -450,7 +449,7 @@ public class StoryModeTests2
 
     //------------------------------------------------------------ sally
     // every story mode won once; no PAM mode class exists, so pamWins can only be set here
-    internal static void AllOthersWon()
+    static void AllOthersWon()
     {
         LM.theCookWins = LM.hitchhikerWins = LM.gasStationWins = LM.grandpaWins = LM.leatherfaceWins = 1;
         LM.graveWins = LM.woodsChaseWins = LM.kirkWins = LM.jerryWins = LM.franklinWins = 1;
@@ -569,7 +568,7 @@ public class StoryModeTests2
     }
 
     // the four MEAT lanes, the flippers turning the lit lanes under the left inlane; the white lane lights mystery
-    internal static void LightMystery()
+    static void LightMystery()
     {
         for (int i = 0; i < 4; i++)
         {
