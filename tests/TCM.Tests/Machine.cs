@@ -230,6 +230,7 @@ public static class Machine
         Game.coindropmode.credits = 0;                                  // no credits, coins or logged errors left from the last test
         Game.creditDotFlag = false;
         Game.statusmode.clearInfoScreens();                             // a mode stopped mid-game leaves its screens
+        highscoreHandler.mode_scores.ForEach(m => m.newTopScoreSet = false);   // and its record waiting for initials
         Game.coindropmode.coinCount = 0;
         Rest();
         Run(2);
