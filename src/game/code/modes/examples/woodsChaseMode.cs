@@ -765,6 +765,7 @@ public class woodsChaseMode : Mode
                 game.logicMode.leatherfaceEnable = true;
                 game.showTotalsMode.addNextLit("LEATHERFACE", "leatherface_thumb", "leatherfaceModeReady");
             }
+            game.logicMode.graveEnable = true;
             if (game.logicMode.leatherfaceWins > 0)
             {
                 if (game.doorMode.addModeStart("subV_franklin"))
