@@ -81,6 +81,7 @@ public class ControllerTests
         Game.addScore(1000);
         Game.playfieldMultiplierActive = true;
         Game.playfieldMultiplier = 2;
+        Game.playfieldMultiplierTimer = 30;                     // else a game's seconds clock left running ends it at once
         Game.addScore(1000);
         Game.addScore(500, 0, false);                           // pre-computed totals skip the multiplier
         Assert.Equal(3500, Game.getPlayerScore(1));

@@ -23,20 +23,20 @@ public class StoryModeTests1
     static string Screen => Machine.Screen();
 
     // a shot, then time enough for the orbit pass-through window (2 s) to close
-    static void Shot(string sw)
+    internal static void Shot(string sw)
     {
         Machine.Tap(sw);
         Machine.Run(2.2);
     }
 
-    static void Shoot(int arrow)
+    internal static void Shoot(int arrow)
     {
         if (arrow == 10) Scoop();
         else Shot(ShotSwitch[arrow]);
     }
 
     // the ball lands in the rear door scoop and sits there until the game kicks it out
-    static void Scoop(double max = 15)
+    internal static void Scoop(double max = 15)
     {
         int mark = Machine.Sent.Count;
         Machine.Set("rear_door_scoop", 1, 0.1);
@@ -49,7 +49,7 @@ public class StoryModeTests1
     }
 
     // time passes with the ball bouncing around (slings keep the ball search quiet)
-    static void Play(double seconds)
+    internal static void Play(double seconds)
     {
         for (double t = 0; t < seconds; t += 5)
         {
@@ -59,7 +59,7 @@ public class StoryModeTests1
     }
 
     // the shots a mode has lit with a handler in that colour
-    static List<int> Lit(Color32 c, bool shootable = true)
+    internal static List<int> Lit(Color32 c, bool shootable = true)
     {
         return Enumerable.Range(0, 23).Where(i =>
         {
@@ -69,13 +69,13 @@ public class StoryModeTests1
         }).ToList();
     }
 
-    static T Field<T>(object o, string name)
+    internal static T Field<T>(object o, string name)
     {
         return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
     }
 
     // the extra balls of a multiball come out of the trough and are launched
-    static void ServeMultiball(int balls)
+    internal static void ServeMultiball(int balls)
     {
         for (int i = 0; i < balls; i++)
         {
@@ -85,7 +85,7 @@ public class StoryModeTests1
     }
 
     // the multiball save runs out and balls drain until one is left
-    static void DrainToOneBall()
+    internal static void DrainToOneBall()
     {
         Play(25);
         while (Game.trough.activeBalls > 1)
@@ -95,7 +95,7 @@ public class StoryModeTests1
         Machine.Run(3);
     }
 
-    static bool Shows(string textObject, string text, int from = 0)
+    internal static bool Shows(string textObject, string text, int from = 0)
     {
         return Regex.IsMatch(Screen.Substring(from), "TEXT  text_" + Regex.Escape(textObject) + "\\S*: \"" + Regex.Escape(text) + "\"");
     }
@@ -119,7 +119,7 @@ public class StoryModeTests1
     }
 
     // a one-player game with the ball launched by the launch button, the skill shot missed
-    static void Start()
+    internal static void Start()
     {
         Machine.Attract();
         Game.machine_pricing.free_play.which = 1;
