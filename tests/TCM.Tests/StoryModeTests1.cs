@@ -113,7 +113,8 @@ public class StoryModeTests1
         Assert.True(Shows("mode_total_name", totalsName), "no totals for " + totalsName);
         Assert.True(Shows("mode_status", status));
         Assert.True(Shows("mode_total_item", firstItem));
-        Assert.True(Shows("mode_total_item", "MODE TOTAL"));
+        Match total = Regex.Match(Screen, "mode_total_item\\S*: \"MODE TOTAL\"(?:.*\n)*?TEXT  text_mode_total_value\\S*: \"([^\"]*)\"");
+        Assert.True(total.Success && (total.Groups[1].Value != "0" || status != "MODE COMPLETE"), "no mode total scored");
         Assert.True(LM.modeProgress);
         Assert.DoesNotContain("Exception", Screen);
     }
@@ -131,6 +132,7 @@ public class StoryModeTests1
         Machine.Tap("launchbutton", 0.5);
         Machine.Set("shooter", 0, 4.0);
         Assert.Equal(basegameMode.gameStates.standard, Game.basegamemode.LCDstate);
+        Game.replaycontrolmode.replayScore = long.MaxValue;         // no replay video cutting a mode's totals short
     }
 
     // three shots queue the mode at the door: the door opens and the screen names it
@@ -244,6 +246,7 @@ public class StoryModeTests1
     {
         Start();
         LM.woodsChaseEnable = false;
+        LM.theCookWins = 1;                                         // with the cook won, a leatherface win lights dinner
         LightAtTheDoor("right_ramp_2", "subD_leatherface", "LEATHERFACE");
 
         Scoop();
@@ -278,7 +281,8 @@ public class StoryModeTests1
         AssertEnded<leatherfaceMode>("LEATHERFACE", "MODE COMPLETE", "KILL TOTAL");
         Assert.Equal(1, LM.leatherfaceWins);
         Assert.False(Door.doorModeCheckFor("subD_leatherface"));
-        Assert.True(LM.woodsChaseEnable);
+        Assert.True(LM.woodsChaseEnable);                           // follow-ups: woods chase, and dinner at the door
+        Assert.True(Door.doorModeCheckFor("subI_dinner"));
     }
 
     [Fact]
