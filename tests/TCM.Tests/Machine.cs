@@ -73,6 +73,10 @@ public static class Machine
     public static void Rest()
     {
         Array.Clear(Switches, 0, Switches.Length);
+        for (int i = 0; i < Warden.keystates.Count; i++)
+        {
+            Warden.keystates[i] = 0;                                     // the game sees them open too (a ball left in the shooter)
+        }
         foreach (string s in new[] { "trough1", "trough2", "trough3", "trough4", "trough5", "trough6", "trough7", "diverter_down" })
         {
             Switches[SwitchConfig.getSwitchNumber(s)] = 1;

@@ -53,7 +53,7 @@ public class StoryModeTests1
     {
         for (double t = 0; t < seconds; t += 5)
         {
-            Machine.Tap("sling_left_switch");
+            Machine.Tap("sling_right_switch");
             Machine.Run(System.Math.Min(5, seconds - t));
         }
     }
@@ -77,11 +77,13 @@ public class StoryModeTests1
     // the extra balls of a multiball come out of the trough and are launched
     internal static void ServeMultiball(int balls)
     {
+        int before = Game.trough.activeBalls;
         for (int i = 0; i < balls; i++)
         {
             Machine.ServeBall();
             Machine.Set("shooter", 0, 1.0);
         }
+        Assert.Equal(before + balls, Game.trough.activeBalls);
     }
 
     // the multiball save runs out and balls drain until one is left
@@ -132,7 +134,7 @@ public class StoryModeTests1
         Machine.Tap("launchbutton", 0.5);
         Machine.Set("shooter", 0, 4.0);
         Assert.Equal(basegameMode.gameStates.standard, Game.basegamemode.LCDstate);
-        Game.replaycontrolmode.replayScore = long.MaxValue;         // no replay video cutting a mode's totals short
+        Game.replaycontrolmode.playerReplayThisGame[0] = true;      // no replay video cutting a mode's totals short
     }
 
     // three shots queue the mode at the door: the door opens and the screen names it
@@ -187,7 +189,6 @@ public class StoryModeTests1
         AssertVideo("hitchMBstartNew", mark);
         Assert.Equal(20, hitch.hitchPhase);
         ServeMultiball(1);
-        Assert.Equal(2, Game.trough.activeBalls);
         Shoot(Lit(Game.arrowColorJackpot)[0]);
         Assert.True(Shows("jackpotText", "JACKPOT", mark));
 
@@ -404,7 +405,6 @@ public class StoryModeTests1
         AssertVideo("kirkMBstart");
         Assert.Equal(3, Field<int>(kirk, "kirkPhase"));
         ServeMultiball(2);
-        Assert.Equal(3, Game.trough.activeBalls);
         foreach (int a in new[] { 0, 9, 11, 12, 2, 3 })             // every meat column sliced: a slab done
         {
             Shoot(a);
@@ -505,6 +505,25 @@ public class StoryModeTests1
         int mark = Screen.Length;
         Shoot(Lit(Game.arrowColorBuild)[0]);                        // a yellow shot adds 150,000 x (wins + 1)
         Assert.True(Shows("NewJackpotBX", "950,000", mark));
+    }
+
+    [Fact]
+    public void TheDoorQueueOutlastsTheBall()
+    {
+        Start();
+        Door.addModeStart("subD_leatherface");
+        Game.ballsavemode.disable_save();
+        Machine.Drain();                                            // ball 1 drains with leatherface waiting at the door
+        Machine.Run(12);
+        Assert.Equal(2, Game.ball);
+        Machine.ServeBall();
+        Machine.Set("shooter", 0, 1.0);
+        Assert.True(Door.doorModeCheckFor("subD_leatherface"));     // ball 2: the door opens for it again
+        Assert.True(Door.doorModeStartEnable);
+        Assert.Equal(0, Door.doorPosition);
+        Assert.Contains("BALL START: DOOR FRENZY DISABLED", Screen);
+        Scoop();
+        Assert.Contains(Game._modes, m => m is leatherfaceMode);
     }
 
     [Fact(Skip = "pinballController.handleEvents runs machineMode.evt_ball_ended (advancePlayer) before logicMode.evt_ball_ended saves the player's doorState: see the issue 9 report")]
