@@ -23,20 +23,20 @@ public class StoryModeTests1
     static string Screen => Machine.Screen();
 
     // a shot, then time enough for the orbit pass-through window (2 s) to close
-    internal static void Shot(string sw)
+    static void Shot(string sw)
     {
         Machine.Tap(sw);
         Machine.Run(2.2);
     }
 
-    internal static void Shoot(int arrow)
+    static void Shoot(int arrow)
     {
         if (arrow == 10) Scoop();
         else Shot(ShotSwitch[arrow]);
     }
 
     // the ball lands in the rear door scoop and sits there until the game kicks it out
-    internal static void Scoop(double max = 15)
+    static void Scoop(double max = 15)
     {
         int mark = Machine.Sent.Count;
         Machine.Set("rear_door_scoop", 1, 0.1);
@@ -49,7 +49,7 @@ public class StoryModeTests1
     }
 
     // time passes with the ball bouncing around (slings keep the ball search quiet)
-    internal static void Play(double seconds)
+    static void Play(double seconds)
     {
         for (double t = 0; t < seconds; t += 5)
         {
@@ -59,23 +59,23 @@ public class StoryModeTests1
     }
 
     // the shots a mode has lit with a handler in that colour
-    internal static List<int> Lit(Color32 c, bool shootable = true)
+    static List<int> Lit(Color32 c)
     {
         return Enumerable.Range(0, 23).Where(i =>
         {
             arrow a = Game.arrows[i];
             return (a.localCallback != null || a.callback != null) && a.rColor == c.r && a.gColor == c.g && a.bColor == c.b
-                   && (!shootable || ShotSwitch.ContainsKey(i) || i == 10);
+                   && (ShotSwitch.ContainsKey(i) || i == 10);
         }).ToList();
     }
 
-    internal static T Field<T>(object o, string name)
+    static T Field<T>(object o, string name)
     {
         return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
     }
 
     // the extra balls of a multiball come out of the trough and are launched
-    internal static void ServeMultiball(int balls)
+    static void ServeMultiball(int balls)
     {
         int before = Game.trough.activeBalls;
         for (int i = 0; i < balls; i++)
@@ -87,7 +87,7 @@ public class StoryModeTests1
     }
 
     // the multiball save runs out and balls drain until one is left
-    internal static void DrainToOneBall()
+    static void DrainToOneBall()
     {
         Play(25);
         while (Game.trough.activeBalls > 1)
@@ -97,7 +97,7 @@ public class StoryModeTests1
         Machine.Run(3);
     }
 
-    internal static bool Shows(string textObject, string text, int from = 0)
+    static bool Shows(string textObject, string text, int from = 0)
     {
         return Regex.IsMatch(Screen.Substring(from), "TEXT  text_" + Regex.Escape(textObject) + "\\S*: \"" + Regex.Escape(text) + "\"");
     }
@@ -122,7 +122,7 @@ public class StoryModeTests1
     }
 
     // a one-player game with the ball launched by the launch button, the skill shot missed
-    internal static void Start()
+    static void Start()
     {
         Machine.Attract();
         Game.machine_pricing.free_play.which = 1;
