@@ -84,16 +84,21 @@ namespace UnityEngine
 
     public static class Random
     {
+        static System.Random random = new System.Random();
+
+        /// <summary>Starts the sequence again from a seed (tests use it for repeatable games).</summary>
+        public static void InitState(int seed) => random = new System.Random(seed);
+
         /// <summary>Integer in [min, max) ; min when max == min.</summary>
         public static int Range(int minInclusive, int maxExclusive)
         {
-            if (maxExclusive > minInclusive) return System.Random.Shared.Next(minInclusive, maxExclusive);
-            if (maxExclusive < minInclusive) return System.Random.Shared.Next(maxExclusive + 1, minInclusive + 1);
+            if (maxExclusive > minInclusive) return random.Next(minInclusive, maxExclusive);
+            if (maxExclusive < minInclusive) return random.Next(maxExclusive + 1, minInclusive + 1);
             return minInclusive;
         }
 
         /// <summary>Float in [min, max], both ends included.</summary>
         public static float Range(float minInclusive, float maxInclusive)
-            => minInclusive + (float)(System.Random.Shared.Next(0, (1 << 24) + 1) / (double)(1 << 24)) * (maxInclusive - minInclusive);
+            => minInclusive + (float)(random.Next(0, (1 << 24) + 1) / (double)(1 << 24)) * (maxInclusive - minInclusive);
     }
 }

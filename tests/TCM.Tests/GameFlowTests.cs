@@ -24,10 +24,17 @@ public class GameFlowTests : IDisposable
         G.coindropmode.pulseCount = 0;
     }
 
-    // every job runs without an exception in the game's log
+    // every job runs without an exception in the game's log; the settings it changed go back to the defaults
     public void Dispose()
     {
-        Assert.DoesNotContain("Exception", Machine.Screen());
+        try
+        {
+            Assert.DoesNotContain("Exception", Machine.Screen());
+        }
+        finally
+        {
+            G.resetGameSettings();
+        }
     }
 
     // what the screen showed since Mark()

@@ -224,6 +224,12 @@ public static class Machine
             Run(2.5);                                                   // short timers of the last shots run out
             Game.bbqMode.endSkillShotManual();                          // as holding Start with the left flipper ends it
             Game.callEvent("game_ended");
+            Run(1);                                                     // the end-of-game saves
+            delaySystem.cancel_all_delays();                            // timers of the game cut short
+            Game.logicMode.ballInGrinder = false;                       // and the balls it left in the grinder
+            Game.logicMode.isGrinding = false;
+            Game.trough.multiballActive = false;                        // or in a multiball
+            Game.callEvent("start_attract");
         }
         Run(0.1);
         Game.trough.launch_lifecycle = 0;
@@ -233,6 +239,7 @@ public static class Machine
         highscoreHandler.mode_scores.ForEach(m => m.newTopScoreSet = false);   // and its record waiting for initials
         Game.coindropmode.coinCount = 0;
         Rest();
+        UnityEngine.Random.InitState(7);                               // the same random choices every run
         Run(2);
         EngineLoop.ClearCaptured();
         Sent.Clear();

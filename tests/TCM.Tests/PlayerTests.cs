@@ -44,7 +44,6 @@ public class PlayerTests
     public void PlayerBootsToAttractAndStartServesABall()
     {
         Machine.LinkGame();
-        File.Delete("/game/settings/_pricing_settings.json");      // factory pricing: in-process games may have saved free play
         Console board = new Console("python3", "stubs/warden/warden.py --quiet-leds --quiet-polls");
         Console game = null;
         try

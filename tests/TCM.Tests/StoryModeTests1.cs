@@ -526,7 +526,7 @@ public class StoryModeTests1
         Assert.Contains(Game._modes, m => m is leatherfaceMode);
     }
 
-    [Fact(Skip = "pinballController.handleEvents runs machineMode.evt_ball_ended (advancePlayer) before logicMode.evt_ball_ended saves the player's doorState: see the issue 9 report")]
+    [Fact]
     public void TheDoorQueueIsKeptPerPlayer()
     {
         Start();

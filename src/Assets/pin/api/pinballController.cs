@@ -390,7 +390,8 @@ public class pinballController : modeConfig
                 }
                 eventQueue.Remove(next);
             }
-            foreach (Mode mode in _modes.ToArray())
+            // lowest priority first: the system modes (machineMode last of all) clean up after the game modes
+            foreach (Mode mode in _modes.OrderBy(m => m.Priority).ToArray())
             {
                 MethodInfo handler = findHandler(mode, "evt_" + next.evt, 1);
                 if (handler != null)
@@ -502,10 +503,9 @@ public class pinballController : modeConfig
         }
     }
 
-    // back to no game: players, scores, runtime modes, delays, lamps; attract starts again when asked
+    // back to no game: players, scores, the modes added during it, lamps; attract starts again when asked
     public void reset(bool toAttract)
     {
-        delaySystem.cancel_all_delays();
         lightShowManager.stop_all();
         displaylist.clearDisplayList();
         foreach (Mode mode in _modes.ToArray())
@@ -513,6 +513,7 @@ public class pinballController : modeConfig
             if (!coreModes.Contains(mode))
             {
                 _modes.Remove(mode);
+                delaySystem.cancel_delayed_mode(mode.Name);
                 mode.mode_stopped();
             }
         }
