@@ -98,8 +98,11 @@ public class ControllerTests
     {
         DoorModeTests.StartGame();
         Game.add_mode(new mystery(Game));
+        bool stale = false;
+        delaySystem.delay("staleTimer", "logicMode", 0.2, () => { stale = true; });
         Game.reset(true);
         Machine.Run(0.5);
+        Assert.False(stale);                                    // the game's timers end with it
         Assert.False(Game.gameStarted);
         Assert.Empty(Game.players);
         Assert.DoesNotContain(Game._modes, m => m is mystery);

@@ -64,6 +64,7 @@ public class pinballController : modeConfig
     List<Mode> coreModes = new List<Mode>();
     List<Mode> terminateList = new List<Mode>();
     List<Event_> eventQueue = new List<Event_>();
+    List<Delayed> delaysBeforeEvent;                    // the timers already set when the event being handled came
     int eventId;
     Dictionary<string, MethodInfo> handlerCache = new Dictionary<string, MethodInfo>();
 
@@ -391,13 +392,21 @@ public class pinballController : modeConfig
                 eventQueue.Remove(next);
             }
             // lowest priority first: the system modes (machineMode last of all) clean up after the game modes
-            foreach (Mode mode in _modes.OrderBy(m => m.Priority).ToArray())
+            delaysBeforeEvent = delaySystem.delays.ToList();
+            try
             {
-                MethodInfo handler = findHandler(mode, "evt_" + next.evt, 1);
-                if (handler != null)
+                foreach (Mode mode in _modes.OrderBy(m => m.Priority).ToArray())
                 {
-                    invoke(handler, mode, handler.GetParameters().Length == 1 ? new object[] { next.msg } : null);
+                    MethodInfo handler = findHandler(mode, "evt_" + next.evt, 1);
+                    if (handler != null)
+                    {
+                        invoke(handler, mode, handler.GetParameters().Length == 1 ? new object[] { next.msg } : null);
+                    }
                 }
+            }
+            finally
+            {
+                delaysBeforeEvent = null;
             }
         }
     }
@@ -503,9 +512,12 @@ public class pinballController : modeConfig
         }
     }
 
-    // back to no game: players, scores, the modes added during it, lamps; attract starts again when asked
+    // back to no game: players, scores, the modes added during it, its timers, lamps; attract starts again when asked.
+    // The timers that the handlers of the event calling reset have just set (the end-of-game saves) still run.
     public void reset(bool toAttract)
     {
+        List<Delayed> gameDelays = delaysBeforeEvent ?? delaySystem.delays.ToList();
+        delaySystem.delays.RemoveAll(d => gameDelays.Contains(d));
         lightShowManager.stop_all();
         displaylist.clearDisplayList();
         foreach (Mode mode in _modes.ToArray())
@@ -513,7 +525,6 @@ public class pinballController : modeConfig
             if (!coreModes.Contains(mode))
             {
                 _modes.Remove(mode);
-                delaySystem.cancel_delayed_mode(mode.Name);
                 mode.mode_stopped();
             }
         }
