@@ -894,7 +894,9 @@ public class pinballController : modeConfig
 
     public string Bash(string cmd)
     {
-        ProcessStartInfo info = new ProcessStartInfo("/bin/bash", "-c \"" + cmd.Replace("\"", "\\\"") + "\"");
+        ProcessStartInfo info = new ProcessStartInfo("/bin/bash");
+        info.ArgumentList.Add("-c");
+        info.ArgumentList.Add(cmd);
         info.RedirectStandardOutput = true;
         info.UseShellExecute = false;
         using (Process process = Process.Start(info))
