@@ -22,19 +22,20 @@ public class Servo_Settings : settings_base
 
     public Servo_Settings() : base("_servo_settings.json")
     {
-        indexRelease = new setting_options(byteOptions(0, 180), 47, 0, "INDEX RELEASE", "DEG");
-        indexBall1Load = new setting_options(byteOptions(0, 180), 60, 0, "INDEX BALL 1 LOAD", "DEG");
-        indexBall2Load = new setting_options(byteOptions(0, 180), 80, 0, "INDEX BALL 2 LOAD", "DEG");
-        indexBall3Load = new setting_options(byteOptions(0, 180), 100, 0, "INDEX BALL 3 LOAD", "DEG");
-        indexBallPassThrough = new setting_options(byteOptions(0, 180), 120, 0, "INDEX PASS THROUGH", "DEG");
-        doorOpen = new setting_options(byteOptions(0, 180), 20, 0, "DOOR OPEN", "DEG");
-        doorClosed = new setting_options(byteOptions(0, 180), 110, 0, "DOOR CLOSED", "DEG");
-        grinderStopped = new setting_options(byteOptions(0, 180), 90, 0, "GRINDER STOPPED", "DEG");
-        grinderMoveMin = new setting_options(byteOptions(0, 180), 100, 0, "GRINDER MOVE MIN", "DEG");
-        leatherfaceMoveMinCW = new setting_options(byteOptions(0, 180), 80, 0, "LEATHERFACE MOVE CW", "DEG");
-        leatherfaceStopped = new setting_options(byteOptions(0, 180), 90, 0, "LEATHERFACE STOPPED", "DEG");
-        leatherfaceMoveMinCCW = new setting_options(byteOptions(0, 180), 100, 0, "LEATHERFACE MOVE CCW", "DEG");
-        freezerClosed = new setting_options(byteOptions(0, 180), 30, 0, "FREEZER CLOSED", "DEG");
-        freezerOpen = new setting_options(byteOptions(0, 180), 120, 0, "FREEZER OPEN", "DEG");
+        object[] angles = byteOptions(0, 180);
+        indexRelease = new setting_options(angles, 47, 0, "INDEX RELEASE", "DEG");
+        indexBall1Load = new setting_options(angles, 60, 0, "INDEX BALL 1 LOAD", "DEG");
+        indexBall2Load = new setting_options(angles, 80, 0, "INDEX BALL 2 LOAD", "DEG");
+        indexBall3Load = new setting_options(angles, 100, 0, "INDEX BALL 3 LOAD", "DEG");
+        indexBallPassThrough = new setting_options(angles, 120, 0, "INDEX PASS THROUGH", "DEG");
+        doorOpen = new setting_options(angles, 20, 0, "DOOR OPEN", "DEG");
+        doorClosed = new setting_options(angles, 110, 0, "DOOR CLOSED", "DEG");
+        grinderStopped = new setting_options(angles, 90, 0, "GRINDER STOPPED", "DEG");
+        grinderMoveMin = new setting_options(angles, 100, 0, "GRINDER MOVE MIN", "DEG");
+        leatherfaceMoveMinCW = new setting_options(angles, 80, 0, "LEATHERFACE MOVE CW", "DEG");
+        leatherfaceStopped = new setting_options(angles, 90, 0, "LEATHERFACE STOPPED", "DEG");
+        leatherfaceMoveMinCCW = new setting_options(angles, 100, 0, "LEATHERFACE MOVE CCW", "DEG");
+        freezerClosed = new setting_options(angles, 30, 0, "FREEZER CLOSED", "DEG");
+        freezerOpen = new setting_options(angles, 120, 0, "FREEZER OPEN", "DEG");
     }
 }

@@ -9,9 +9,7 @@ public class DoorModeTests
     public static void StartGame()
     {
         Machine.Attract();
-        Game.machine_pricing.free_play.which = 1;
-        Game.updateSettings();
-        Game.coindropmode.reset();
+        Machine.FreePlay();
         Machine.Tap("startButton");
         Machine.Run(1.5);
         Machine.ServeBall();

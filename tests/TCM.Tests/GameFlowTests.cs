@@ -44,16 +44,9 @@ public class GameFlowTests : IDisposable
     static bool Shown(string screen, string obj, string text) => Regex.IsMatch(screen, "text_" + Regex.Escape(obj) + @"\S*: """ + Regex.Escape(text) + @"""");
     static long Score => G.players[G.getCurrentPlayerIndex()].score;
 
-    static void FreePlay()
-    {
-        G.machine_pricing.free_play.which = 1;
-        G.updateSettings();
-        G.coindropmode.reset();
-    }
-
     static void StartGame()
     {
-        FreePlay();
+        Machine.FreePlay();
         Machine.Tap("startButton");
         Machine.Serve();
     }
@@ -163,7 +156,7 @@ public class GameFlowTests : IDisposable
     [Fact]
     public void TroughServesTheShooterLaneAndFiresHarderWhenNoBallArrives()
     {
-        FreePlay();
+        Machine.FreePlay();
         Machine.Tap("startButton");
         Assert.True(Machine.Until(() => G.trough.launch_lifecycle == 2));
         Assert.True(Machine.SentSince(0, 0x85, 12));
@@ -310,7 +303,7 @@ public class GameFlowTests : IDisposable
     {
         Assert.Contains("Boot search starting...", Machine.BootScreen);
         Assert.Contains("Boot search complete", Machine.BootScreen);
-        FreePlay();
+        Machine.FreePlay();
         Machine.Set("trough1", 0);
         Machine.Set("trough2", 0, 1.2);
         Machine.Tap("startButton");
@@ -622,7 +615,7 @@ public class GameFlowTests : IDisposable
     [Fact]
     public void MatchOfAPlayerWithoutPointsShowsDoubleZeroAndTheGameEnds()
     {
-        FreePlay();
+        Machine.FreePlay();
         G.gameplay_settings.balls_per_game.which = 1;
         G.updateSettings();
         Machine.Tap("startButton");

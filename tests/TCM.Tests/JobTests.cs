@@ -19,9 +19,7 @@ public class BootAndGameTests
     public void StartServesABall()
     {
         Machine.Attract();
-        Machine.Game.machine_pricing.free_play.which = 1;
-        Machine.Game.updateSettings();
-        Machine.Game.coindropmode.reset();
+        Machine.FreePlay();
         Machine.Tap("startButton");
         Machine.Run(1.5);
         Assert.True(Machine.Game.gameStarted);

@@ -206,6 +206,14 @@ public static class Machine
         }
     }
 
+    // pricing on free play, as the operator sets it in the menu
+    public static void FreePlay()
+    {
+        Game.machine_pricing.free_play.which = 1;
+        Game.updateSettings();
+        Game.coindropmode.reset();
+    }
+
     // back to attract with the balls home, whatever the last test left
     public static void Attract()
     {

@@ -161,9 +161,7 @@ public class MenuTests : IDisposable
     [Fact]
     public void MenuPausesTheGameAndResumesIt()
     {
-        game.machine_pricing.free_play.which = 1;
-        game.updateSettings();
-        game.coindropmode.reset();
+        Machine.FreePlay();
         Machine.Tap("startButton");
         Machine.Run(1.5);
         Assert.True(game.gameStarted);

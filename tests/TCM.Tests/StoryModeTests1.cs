@@ -125,9 +125,7 @@ public class StoryModeTests1
     static void Start()
     {
         Machine.Attract();
-        Game.machine_pricing.free_play.which = 1;
-        Game.updateSettings();
-        Game.coindropmode.reset();
+        Machine.FreePlay();
         Machine.Tap("startButton");
         Machine.Run(1.5);
         Machine.ServeBall();

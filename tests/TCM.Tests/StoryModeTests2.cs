@@ -21,9 +21,7 @@ public class StoryModeTests2
             Machine.Run(6);                                     // a next-lit prompt still running throws once the players are gone
         }
         Machine.Attract();
-        Game.machine_pricing.free_play.which = 1;
-        Game.updateSettings();
-        Game.coindropmode.reset();
+        Machine.FreePlay();
         Machine.Tap("startButton");
         Machine.Run(1.5);
         Machine.ServeBall();

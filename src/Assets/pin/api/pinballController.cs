@@ -239,7 +239,6 @@ public class pinballController : modeConfig
         coreModes.AddRange(_modes);
 
         updateSettings();
-        setVolume(volume);
     }
 
     //------------------------------------------------------------
@@ -325,14 +324,8 @@ public class pinballController : modeConfig
             {
                 continue;
             }
-            MethodInfo handler = findHandler(mode, handlerName, 0);
-            if (handler == null)
-            {
-                mode.sw_any(number, name, state);
-                continue;
-            }
-            object result = invoke(handler, mode, null);
-            if (result is bool && (bool)result == false)
+            MethodInfo handler = findHandler(mode, handlerName);
+            if (handler != null && invoke(handler, mode, null) is bool passOn && !passOn)
             {
                 break;
             }
@@ -351,7 +344,7 @@ public class pinballController : modeConfig
         return SwitchConfig.getSwitchNumber(name);
     }
 
-    MethodInfo findHandler(Mode mode, string handlerName, int parameters)
+    MethodInfo findHandler(Mode mode, string handlerName)
     {
         string key = mode.GetType().FullName + "." + handlerName;
         MethodInfo method;
@@ -397,7 +390,7 @@ public class pinballController : modeConfig
             {
                 foreach (Mode mode in _modes.OrderBy(m => m.Priority).ToArray())
                 {
-                    MethodInfo handler = findHandler(mode, "evt_" + next.evt, 1);
+                    MethodInfo handler = findHandler(mode, "evt_" + next.evt);
                     if (handler != null)
                     {
                         invoke(handler, mode, handler.GetParameters().Length == 1 ? new object[] { next.msg } : null);
@@ -423,7 +416,7 @@ public class pinballController : modeConfig
     {
         foreach (Mode mode in _modes.ToArray())
         {
-            MethodInfo handler = findHandler(mode, "dis_" + name, 0);
+            MethodInfo handler = findHandler(mode, "dis_" + name);
             if (handler != null)
             {
                 invoke(handler, mode, null);
@@ -791,7 +784,7 @@ public class pinballController : modeConfig
         countdownVoiceStartsAt = gameplay_settings.countdownVoiceFrom.value == "NEVER" ? 0 : int.Parse(gameplay_settings.countdownVoiceFrom.value.ToString());
         countdownSpeakerClockEnable = gameplay_settings.speakerClock.value != "NEVER";
         comboChainTimerStart = (int)gameplay_settings.combo_chain_time.value;
-        modesToLightExtraBall = lightExtraBallModes();
+        modesToLightExtraBall = (int)gameplay_settings.lightExtraBallModes.value;
         howManyLoopCombosToHoldMultiplier = (int)gameplay_settings.combosToHoldMultiplier.value;
         adult_mode = gameplay_settings.adult_mode.value == "YES";
         tournamentMode = gameplay_settings.tournamentModeSetting.value == "YES";
@@ -825,12 +818,6 @@ public class pinballController : modeConfig
         manager.duckLevel = (int)AV_settings.music_voice_duck_level.value / 10f;
         setVolume(volume);
         updateCamera();
-    }
-
-    int lightExtraBallModes()
-    {
-        int.TryParse(gameplay_settings.lightExtraBallModes.value.ToString(), out int modes);
-        return modes;
     }
 
     // after a USB import: keep the imported settings and use them
