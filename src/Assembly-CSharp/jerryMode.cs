@@ -288,6 +288,7 @@ public class jerryMode : Mode
 		}
 		comboJustMade = true;
 		int timeBonus = (secondsCounter * (5200 * (game.logicMode.pamWins + 1)));
+		int comboAward = comboValue;
 		searchBonus += timeBonus;
 		secondsCounter = secondsStart;
 		rgbMode.setFlash("speakers", 2, 30, game.kitWhite);
@@ -316,7 +317,7 @@ public class jerryMode : Mode
 				update_display(3);
 			}, null);
 		}
-		addModeScore(comboValue + timeBonus, 0.3);
+		addModeScore(comboAward + timeBonus, 0.3);
 		doWhat = "CHAIN";
 		return true;
 	}
