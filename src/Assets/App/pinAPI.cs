@@ -356,7 +356,7 @@ public static class pinAPI
                 Prinodex.set_coil_hold_pwm(num, 0, 0);
                 Prinodex.set_coil_hold_time(num, 0);
 				break;
-			case wardenCode: Warden.configure_coil(num, coilStartPulse, coilStartPWM, 0, 0); break;
+			case wardenCode: Warden.configure_coil(num, coilStartPulse, (byte)(coilStartPWM * 255 / 100), 0, 0); break;
 		
         }
     }
