@@ -533,6 +533,7 @@ public class kirkMode : Mode
         game.arrows[10].modeSet(this, game.arrowColorModeActive, "blinking", 2);
         
         secondsTimer = jackpotPhase2Seconds;
+        phase2jackpotBuildEnable = true;
         audioHelper.speechRange("kirk_phase2_", 4);
         failReason = "DOOR STARTS MULTIBALL";
     }
