@@ -501,6 +501,10 @@ public class arrow
                 this.lowRightCombo = false;
                 break;
         }
+        if (!this.upLeftCombo && !this.upRightCombo && !this.lowLeftCombo && !this.lowRightCombo)
+        {
+            this.whichComboIndex = 99;
+        }
         this.arrowUpdate(false);
     }
 
