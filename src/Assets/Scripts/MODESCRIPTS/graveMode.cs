@@ -282,7 +282,7 @@ public class graveMode : Mode
                         copLocation++;
                         copDir = 1;
                     }
-                    if (copLocation == currentGrave && graveModePhase == 2)
+                    if (copLocation == currentGrave && graveModePhase == 2 && digProgress < digTarget)
                     {
                         busted = true;
                         youreBusted();
