@@ -640,7 +640,7 @@ public class MenuTests : IDisposable
             MenuDriver.Press("rightFlipper", 14);
             MenuDriver.Press("startButton", "startButton");              // EXPORT UNITY LOGS TO USB
             Assert.Equal("DONE", MenuDriver.Shown("iAmError"));
-            Assert.NotEmpty(Directory.GetFiles(Directory.GetDirectories("/media", "TCM_UNITY_LOGS_*").Single()));
+            Assert.NotEmpty(Directory.GetFiles(Directory.GetDirectories("/game/media", "TCM_UNITY_LOGS_*").Single()));
             MenuDriver.Press("leftFlipper", 14);
             MenuDriver.Press("startButton");
             Assert.Equal("tcm-1_01.pkg file", MenuDriver.Shown("item_value_145"));

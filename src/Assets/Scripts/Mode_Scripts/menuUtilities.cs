@@ -1140,7 +1140,7 @@ public class menuUtilities : Mode
         if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
         {
             logSourceFolder = @"/game/logs/";
-            logDestinationFolder = @"/media/";
+            logDestinationFolder = @"/game/media/";
         }
         else
         {
