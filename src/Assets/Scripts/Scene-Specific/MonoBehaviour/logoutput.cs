@@ -10,6 +10,7 @@ public class logoutput : MonoBehaviour
 
     GUIStyle header = new GUIStyle();
     GUIStyle logwindow = new GUIStyle();
+    Texture2D blackTexture;
     Vector2 scrollPosition = Vector2.zero;
 
     void OnEnable()
@@ -105,9 +106,12 @@ public class logoutput : MonoBehaviour
     public void logOnScreen(int startX, int startY, int endX, int endY, bool isError)
     {
         //Set background to black
-        Texture2D blackTexture = new Texture2D(1, 1);
-        blackTexture.SetPixel(0, 0, Color.black);
-        blackTexture.Apply();
+        if (blackTexture == null)
+        {
+            blackTexture = new Texture2D(1, 1);
+            blackTexture.SetPixel(0, 0, Color.black);
+            blackTexture.Apply();
+        }
 
         //Set style for window header
         header.normal.textColor = Color.white;
