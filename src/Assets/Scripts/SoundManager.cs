@@ -857,7 +857,7 @@ public class SoundManager : MonoBehaviour
 
     public void fadeMusicChannelOut(float secondsFade = 0.5f, int whichChannel = 255)
     {
-        int musicChannel = this.activeMusicChannel;
+        int musicChannel = (whichChannel == 255) ? this.activeMusicChannel : whichChannel;
         //update at 50 frames per second (1sec/50 = 20ms)
         fadeStep[musicChannel] = music_channel[musicChannel].volume/(50.0f*(secondsFade));
         targetVolume[musicChannel] = 0.0f;
@@ -872,7 +872,7 @@ public class SoundManager : MonoBehaviour
                 // fading IN - jump to target volume
                 game.display.Text("Jumping music channel " + f + " to target volume " + targetVolume[f]);
                 music_channel[f].volume = targetVolume[f];
-                musicChannelState[f] = audioState.off;
+                musicChannelState[f] = audioState.playing;
             }
             //fading OUT - jump to "off"
             if(musicChannelState[f] == audioState.fadeOut) {
