@@ -15,7 +15,7 @@ public class Switch {
 	}
 
 	public bool is_closed() {
-		if(this.game.getSwitchState(this.name) == 1 && this.no == true) 
+		if((this.game.getSwitchState(this.name) == 1 && this.no == true) || (this.game.getSwitchState(this.name) == 0 && this.no == false)) 
 		{
 			return true;
 		}
@@ -23,7 +23,7 @@ public class Switch {
 	}
 
 	public bool is_open() {
-		if(this.game.getSwitchState(this.name) == 0 && this.no == true) 
+		if((this.game.getSwitchState(this.name) == 0 && this.no == true) || (this.game.getSwitchState(this.name) == 1 && this.no == false)) 
 		{
 			return true;
 		}
