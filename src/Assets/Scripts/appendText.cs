@@ -215,17 +215,15 @@ public class appendText : MonoBehaviour
 
     public void textOn()
     {
-        invisibleColor       = theText.color;
-        invisibleColor.a     = 1.0f;
         theText.color        = currentColor;
         blink_state          = 1;
     }
 
     public void textOff()
     {
-        invisibleColor       = theText.color;
-        invisibleColor.a     = 0.2f;
-        theText.color        = invisibleColor;
+        Color dimColor       = theText.color;
+        dimColor.a           = 0.2f;
+        theText.color        = dimColor;
         blink_state          = 0;
     }
 }
