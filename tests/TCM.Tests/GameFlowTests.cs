@@ -570,6 +570,27 @@ public class GameFlowTests : IDisposable
     }
 
     [Fact]
+    public void ABannedNameTypedWithTheButtonsIsClearedAndTypedAgain()
+    {
+        long top = highscoreHandler.top_scores[0].theScore + 1000000;
+        EndGameWithScores(top);
+        foreach ((string button, int times) in new[] { ("rightFlipper", 1), ("startButton", 1), ("rightFlipper", 13), ("startButton", 2), ("leftFlipper", 13), ("startButton", 3) })
+        {
+            for (int i = 0; i < times; i++)
+            {
+                Machine.Tap(button);                                             // B O O B B B
+            }
+        }
+        Assert.Single(G.highscoremode.high_score_entries);                       // refused, entering again from A
+        for (int i = 0; i < 6; i++)
+        {
+            Machine.Tap("startButton");
+        }
+        Assert.True(Machine.Until(() => G.matchmode.modeStarted, 5));
+        Assert.Equal(("AAAAAA", top), highscoreHandler.getScore(0));
+    }
+
+    [Fact]
     public void HighScoresGoInPlaceOrderAndBannedWordsAreRefused()
     {
         long top = highscoreHandler.top_scores[0].theScore;

@@ -699,6 +699,9 @@ public class highscoreMode : Mode {
 		}
 		whichInitialChanging = 0;
 		readyToEnd = false;
+		current_position = 0;
+		canTypeName = true;
+		this.update_char();
 		audioHelper.playSFX("wrong_path", loops: false, volume_multiplier: .5f);
 	}
 
