@@ -49,7 +49,8 @@ public class fadeObject
 			if ( source.volume <= targetVolume )
 			{
 				ret = true;
-				soundManager.stopSFX( channel );
+				if ( targetVolume <= 0 )
+					soundManager.stopSFX( channel );
 			}
 		}
 		if ( ret == true )
