@@ -130,7 +130,9 @@ public abstract class Mode
 			return;
 		}
 
-		foreach (Delayed delay in _delayed)
+		List<Delayed> expired = _delayed.Where(x => x.timeInSeconds <= t).ToList();
+		this._delayed = _delayed.Where(x => x.timeInSeconds > t).ToList();
+		foreach (Delayed delay in expired)
 		{
 			if (delay.timeInSeconds <= t)
 			{
