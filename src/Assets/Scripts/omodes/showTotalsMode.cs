@@ -216,6 +216,7 @@ public class showTotalsMode : Mode
     }
 
     game.players[playerIndex].nextModeName.Clear();
+    game.players[playerIndex].nextModeText.Clear();
     game.players[playerIndex].nextModeImage.Clear();
     game.players[playerIndex].nextModeTextSize.Clear();
     game.players[playerIndex].nextLitVideo.Clear();
