@@ -468,7 +468,7 @@ public class vplayer : MonoBehaviour {
             //attempt to assign maxframes automatically
             if(maxFrames == 0) {
                 //should work if it's set to 12 fps in unity
-                maxFrames = ((int)animationClipInfo[0].clip.length * 12); //changed from 30 to 12
+                maxFrames = (int)(animationClipInfo[0].clip.length * 12); //changed from 30 to 12
             }
             anim.speed = 0f;
             float newTime = (float)frame / (float)maxFrames;
@@ -656,6 +656,7 @@ public class vplayer : MonoBehaviour {
             //---- V1.1 change -------------
             splash_layer_B_vid.url = getURL(video);
             splash_B_loading = true;
+            splash_layer_B_vid.loopPointReached -= EndReached_Splash_B;
             if(loop == true) {
                 splash_layer_B_vid.isLooping = true;
             } else {
@@ -680,6 +681,7 @@ public class vplayer : MonoBehaviour {
             //---- V1.1 change -------------
             splash_layer_A_vid.url = getURL(video);
             splash_A_loading = true;
+            splash_layer_A_vid.loopPointReached -= EndReached_Splash_A;
             if(loop == true) {
                 splash_layer_A_vid.isLooping = true;
             } else {
