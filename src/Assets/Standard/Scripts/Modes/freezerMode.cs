@@ -556,7 +556,6 @@ public class freezerMode : Mode
 				pinAPI.blinkLight("right_target_"+(i+1), game.arrowColorBuild, 1);
 
 			}
-			game.players[p].pamSwitchIncrease += 1100;
 			
 			delaySystem.delay("saveLightsOut", Name, 2, () => {
 				freezerLightsClear();
