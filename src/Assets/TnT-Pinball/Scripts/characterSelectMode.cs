@@ -264,6 +264,7 @@ public class characterSelectMode : Mode
 	{
 		if (game.gameStarted == false) return true;
 		if (selectionMade == true) return true;
+		if (timerActive == false) return true;
 
 		preSelect();
 		return true;
@@ -272,6 +273,7 @@ public class characterSelectMode : Mode
 	public bool sw_actionButton_active()
 	{
 		if (selectionMade == true) return true;
+		if (timerActive == false) return true;
 
 		preSelect();
 		return true;
