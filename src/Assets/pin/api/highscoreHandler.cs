@@ -228,6 +228,7 @@ public static class highscoreHandler
         }
         catch
         {
+            make_default_highscores();
             return false;
         }
 
