@@ -93,6 +93,8 @@ public static class Prinodex
             // Open the port
             prinodexDevice.Open();
             prinodexDevice.DtrEnable = true;
+            prinodexDevice.Close();
+            serialManager = new SerialCommunicationManager("/dev/pinheck", 115200);
 
         }
         catch (System.IO.IOException)
@@ -102,7 +104,7 @@ public static class Prinodex
                 serialManager = new SerialCommunicationManager(winCOMport, 115200);
                 Debug.Log("Connected PINOTAUR on Windows");                
             }
-            catch (System.IO.IOException)
+            catch (Exception)
             {
                 Debug.Log("No PINOTAUR found on Windows");
                 return false;
@@ -383,7 +385,7 @@ public static class Prinodex
     //
     public static void recycle_coil(byte which, byte ms) // send timed delay specific to any coil
     {
-        byte[] cmd = { (byte)'<', (byte)'\u0019', (byte)'\u0083', (byte)which, (byte)ms };
+        byte[] cmd = { (byte)'<', (byte)'\u0019', (byte)'\u0085', (byte)which, (byte)ms };
         prinodex_send(cmd);
     }
 
@@ -1239,6 +1241,7 @@ public static class Prinodex
             catch (Exception e)
             {
                 Debug.Log("ERROR: Failed to open serial port: " + thisPortName + " | " + e);
+                throw;
             }
         }
 
@@ -1247,6 +1250,10 @@ public static class Prinodex
             Debug.Log("Killing COM port " + thisPortName + " and associated threads");
 
             isRunning = false;
+            if (sendThread.IsAlive)
+            {
+                sendThread.Join();
+            }
             if (serialPort.IsOpen)
             {
                 serialPort.Close();
@@ -1264,7 +1271,7 @@ public static class Prinodex
         private void SendThread()
         {
 
-            while (isRunning)
+            while (isRunning || sendQueue.Count > 0)
             {
                 byte[] _cmd = null;
                 lock (sendQueue)
@@ -1319,14 +1326,21 @@ public static class Prinodex
 
         public byte ReceiveByte()
         {
-            if (IsDataAvailable())
+            while (true)
             {
                 lock (receivedDataQueue)
                 {
-                    return receivedDataQueue.Dequeue();
+                    if (receivedDataQueue.Count > 0)
+                    {
+                        return receivedDataQueue.Dequeue();
+                    }
                 }
+                if (!isRunning || !receiveThread.IsAlive)
+                {
+                    return 0; // Return 0 if the port is no longer being read
+                }
+                Thread.Sleep(1);
             }
-            return 0; // Return 0 if no data is available
         }
 
         public int ReceiveBytes(byte[] buffer, int offset, int count)
@@ -1335,13 +1349,10 @@ public static class Prinodex
             {
 
                 int totalBytesRead = 0;
-                lock (receivedDataQueue)
+                while (totalBytesRead < count)
                 {
-                    while (totalBytesRead < count && receivedDataQueue.Count > 0)
-                    {
-                        buffer[offset + totalBytesRead] = receivedDataQueue.Dequeue();
-                        totalBytesRead++;
-                    }
+                    buffer[offset + totalBytesRead] = ReceiveByte();
+                    totalBytesRead++;
                 }
 
                 return totalBytesRead;
