@@ -167,8 +167,10 @@ public static class SwitchConfig
         try
         {
             string jsonString = File.ReadAllText(loc);
+            List<switch_log_structure> loadedSwitchData = JsonConvert.DeserializeObject<List<switch_log_structure>>(jsonString);
+            loadedSwitchData.AddRange(switchData.Skip(loadedSwitchData.Count));
             switchData.Clear();
-            switchData = JsonConvert.DeserializeObject<List<switch_log_structure>>(jsonString);
+            switchData = loadedSwitchData;
             Debug.Log("Switch reports json loaded");
         }
         catch (Exception ex)
