@@ -183,7 +183,7 @@ public static class staticVars
                                                                    && (!Path.GetFileName(files[z]).Contains(".xmp")))
                 {
 					video_file_count++;
-					videoClips.Add(Path.GetFileNameWithoutExtension(files[z]), files[z]);
+					videoClips[Path.GetFileNameWithoutExtension(files[z])] = files[z];
                 }
             }
 
