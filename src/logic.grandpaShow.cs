@@ -695,6 +695,7 @@ public class grandpaMode : Mode
         if (whichShot == 4)
         {
             instantValue = points * 4;
+            addModeScore(points + instantValue, 0.3, true);
             grandpaPhase = 4;
             shutdown();
         }
