@@ -206,6 +206,8 @@ public class menuCoilTest : Mode
 		cycleTestRunning = false;
 		cycleTestIndex = 0;
 		delaySystem.cancel_delayed("oneThousandMillis", this.Name);
+		delaySystem.cancel_delayed("oneThousandMillisA", this.Name);
+		delaySystem.cancel_delayed("oneThousandMillisB", this.Name);
 		update_display();
 	}
 
@@ -288,7 +290,7 @@ public class menuCoilTest : Mode
 		switch (coilKey)
 		{
 			case "magnet": // catch magnet (pulse with hold)
-				coilControl.coils["magnet"].configureCoilHold(1000, (byte)currentValue);
+				coilControl.coils["magnet"].configureCoilHold(1000, (byte)game.coil_settings.magnetCatchDuty.value);
 				coilControl.coils["magnet"].pulse(-1);
 				break;
 			case "shaker": // shaker
