@@ -556,7 +556,7 @@ public void drawProgressBar (int whichBar, int xPos, int yPos, string theText, i
     if (whichBar < 0 || whichBar > 3) {
         return;
     }
-    game.display.baseImage(imageFile, "bar_image_" + whichBar, 198, yPos - 160, -2);
+    game.display.baseImage(imageFile, "bar_image_" + whichBar, xPos, yPos - 160, -2);
 
     StringBuilder sb = new StringBuilder("progress_bar_");
     int num = theProgress;
