@@ -810,6 +810,8 @@ public class sallyMode : Mode
 			secondsCounter = 60;
         }
 
+		timerActive = true;
+
 	}
 
 	public bool evt_draw_captive_lights()
@@ -1015,6 +1017,8 @@ public class sallyMode : Mode
         {
 			speedBonusPhase1 = secondsCounter;
         }
+
+		timerActive = false;
 
 
 		rgbMode.setFlash("topper", 0, 60, game.kitWhite);
@@ -1544,6 +1548,8 @@ public class sallyMode : Mode
     public bool evt_sallyPhase2HookLocked()
 	{
 
+		buildJackpotMux();
+
 		switch (game.trough.activeBalls)
 		{
 			case 0:
@@ -1566,8 +1572,6 @@ public class sallyMode : Mode
 				game.display.Text("......SALLY P2 HOOKED: > 1 active ball left, hook locks enabled");
 				break;
 		}
-
-		buildJackpotMux();
 
 		audioHelper.playVoice("sally_relocked_" + game.hookLockMode.lockedHookBalls);
 
