@@ -1,6 +1,7 @@
 // Test helper: the whole game in this process, as the player builds it (stubs/player Scene), on the stand-in
-// engine's virtual clock, with a board on the Warden's own serial queues: the game's frames are read from the
-// send queue and the board's frames go into the receive queue, so Warden.cs parses them as on the cabinet.
+// engine's virtual clock. The game opens a pseudo-terminal as its board; once it is built, the board works on
+// the Warden's own serial queues: the game's frames are read from the send queue and the board's frames go
+// into the receive queue, so Warden.cs parses them as on the cabinet.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,21 +24,55 @@ public static class Machine
     static Machine()
     {
         LinkGame();
+        int board = openPort("/dev/WARDEN");
         EngineLoop.Output = TextWriter.Null;
         TCMPlayer.Scene.Build();
         EngineLoop.Step(0.02);                                           // vplayer.Start builds the controller
         Game = GameObject.Find("vplayer").GetComponent<vplayer>().pinball;
 
+        // the port's threads stop, sending what is queued; from here the queues are the harness's
         object manager = typeof(Warden).GetField("serialManager", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        sendQueue = (Queue<byte[]>)manager.GetType().GetField("sendQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
-        receiveQueue = (Queue<byte>)manager.GetType().GetField("receivedDataQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
-        if (((System.IO.Ports.SerialPort)manager.GetType().GetField("serialPort").GetValue(manager)).IsOpen)
-        {
-            throw new InvalidOperationException("a board stand-in at /dev/WARDEN took the game's serial queues; run the tests without one");
-        }
+        Func<string, object> field = name => manager.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+        manager.GetType().GetField("isRunning", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, false);
+        ((System.Threading.Thread)field("sendThread")).Join();
+        ((System.Threading.Thread)field("receiveThread")).Join();
+        sendQueue = (Queue<byte[]>)field("sendQueue");
+        receiveQueue = (Queue<byte>)field("receivedDataQueue");
         Rest();
+        List<byte> early = new List<byte>();
+        byte[] chunk = new byte[4096];
+        for (int n; (n = read(board, chunk, chunk.Length)) > 0;)
+        {
+            early.AddRange(chunk.Take(n));
+        }
+        for (int i = 0; i + 2 < early.Count; i++)
+        {
+            if (early[i] == 0x3E && early[i + 1] == 0x98)              // the boot scans' switch queries
+            {
+                send(0x98, early[i + 2], (byte)Switches[early[i + 2]]);
+            }
+        }
         Run(12);                                                         // boot scans, audio, boot ball search
         BootScreen = EngineLoop.Captured;
+    }
+
+    [System.Runtime.InteropServices.DllImport("libc")] static extern int posix_openpt(int flags);
+    [System.Runtime.InteropServices.DllImport("libc")] static extern int grantpt(int fd);
+    [System.Runtime.InteropServices.DllImport("libc")] static extern int unlockpt(int fd);
+    [System.Runtime.InteropServices.DllImport("libc")] static extern IntPtr ptsname(int fd);
+    [System.Runtime.InteropServices.DllImport("libc")] static extern int fcntl(int fd, int cmd, int arg);
+    [System.Runtime.InteropServices.DllImport("libc")] static extern int read(int fd, byte[] buffer, int count);
+
+    // a pseudo-terminal linked at that path for the game to open as its board; returns the board's end, not blocking
+    static int openPort(string path)
+    {
+        int board = posix_openpt(0x102);                                 // O_RDWR | O_NOCTTY
+        grantpt(board);
+        unlockpt(board);
+        fcntl(board, 4, 0x802);                                          // F_SETFL: O_RDWR | O_NONBLOCK
+        File.Delete(path);
+        File.CreateSymbolicLink(path, System.Runtime.InteropServices.Marshal.PtrToStringAnsi(ptsname(board)));
+        return board;
     }
 
     public static readonly string Repo = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../.."));

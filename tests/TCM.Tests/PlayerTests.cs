@@ -29,11 +29,11 @@ public class PlayerTests
             process.StandardInput.Flush();
         }
 
-        public bool WaitFor(string text, int seconds)
+        public bool WaitFor(string text, int seconds, int from = 0)
         {
             for (int i = 0; i < seconds * 10; i++)
             {
-                if (Text.Contains(text)) return true;
+                if (Text.Substring(from).Contains(text)) return true;
                 Thread.Sleep(100);
             }
             return false;
@@ -65,8 +65,10 @@ public class PlayerTests
             Assert.True(board.WaitFor("COIL 12 (trough) pulse", 10), board.Text);
             Assert.True(board.WaitFor("BALL in the shooter lane", 10), board.Text);
             Assert.True(game.WaitFor("\"SKILL SHOT\"", 10), game.Text);
+            int quit = board.Text.Length;
             game.Type("q");
             Assert.True(game.process.WaitForExit(20000));
+            Assert.True(board.WaitFor("48V off", 5, quit), board.Text);   // the coils' power is cut before the port closes
         }
         finally
         {
@@ -75,6 +77,31 @@ public class PlayerTests
             board.process.WaitForExit();
             File.Delete("/dev/WARDEN");
             File.Delete("/dev/jalteren");
+        }
+    }
+
+    // without the board the game says so and goes no further
+    [Fact]
+    public void PlayerWithoutTheBoardShowsTheConnectionIssue()
+    {
+        Machine.LinkGame();
+        File.Delete("/dev/WARDEN");
+        File.Delete("/dev/jalteren");
+        string fresh = Path.Combine(Path.GetTempPath(), "tcm-player-noboard-game-" + Environment.ProcessId);
+        Process.Start("cp", "-r " + Path.Combine(Machine.Repo, "game") + " " + fresh).WaitForExit();
+        Console game = new Console("unshare", "-m --propagation private sh -c \"mount --bind " + fresh + " $(readlink -f /game) && exec dotnet "
+            + Path.Combine(AppContext.BaseDirectory, "tcm-player.dll") + "\"");
+        try
+        {
+            Assert.True(game.WaitFor("\"HARDWARE CONNECTION ISSUE\"", 60), game.Text);
+            Assert.True(game.WaitFor("\"CHECK WARDEN POWER\"", 10), game.Text);
+            game.Type("q");
+            Assert.True(game.process.WaitForExit(20000));
+            Assert.DoesNotContain("\"INSERT COINS\"", game.Text);
+        }
+        finally
+        {
+            if (!game.process.HasExited) game.process.Kill();
         }
     }
 }

@@ -153,6 +153,7 @@ public static class Warden
             catch (Exception e)
             {
                 UnityEngine.Debug.Log("ERROR: Failed to open serial port: " + thisPortName + " | " + e);
+                throw;
             }
         }
         // utility functions
@@ -160,6 +161,10 @@ public static class Warden
         {
             UnityEngine.Debug.Log("Killing COM port " + thisPortName + " and associated threads");
             isRunning = false;
+            if (sendThread.IsAlive)
+            {
+                sendThread.Join();
+            }
 
             if (serialPort.IsOpen)
             {
@@ -178,7 +183,7 @@ public static class Warden
         {
             try
             {
-                while (isRunning)
+                while (isRunning || sendQueue.Count > 0)
                 {
                     if (sendQueue.Count == 0)
                     {
@@ -327,7 +332,7 @@ public static class Warden
                 return true;
             }
         }
-        catch (System.IO.IOException)
+        catch (Exception)
         {
             serial.Close();
             UnityEngine.Debug.Log("Warden failed to connect");
@@ -601,7 +606,7 @@ public static class Warden
         disable_pwm();
         disable_48V();
         emergency_shutdown = true;
-        serialManager.Stop();
+        serialManager?.Stop();
         UnityEngine.Debug.LogError("WARDEN: shutting down");
     }
     public static void get_hardware_info()
@@ -920,7 +925,7 @@ public static class Warden
     // used to prevent messages from being missed due to still waiting for serial input
     public static IDictionary<string, int> getThreadMessage()
     {
-        if(serialManager.serialPort == null || !serialManager.IsDataAvailable())
+        if(serialManager?.serialPort == null || !serialManager.IsDataAvailable())
         {
             return null;
         }
