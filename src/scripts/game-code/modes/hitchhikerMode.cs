@@ -752,7 +752,7 @@ public void startHitchMultiball()
     this.game.display.addAnimatedText(new textAnimate(this.game, "MULTIBALLGO", "chunky", 640, 130, 10, 10, "shake", "single"), "splash");
     
 	 
-	this.hitch_JackpotValue = this.secondsCounter * 10000;
+	this.hitch_JackpotValue += this.secondsCounter * 10000;
 	
     StringBuilder sb3 = new StringBuilder("SPEED BONUS NOW: ");
     sb3.Append(this.speedSecondsBonus);
@@ -1015,6 +1015,7 @@ public bool modeWasWon()
     game.logicMode.dropLock = false;
     this.game.bbqMode.targetUpSuppress = false;
     this.game.doorMode.doorScoopAutoKick = true;
+    this.game.logicMode.grinderDiverterEnable = false;
     this.game.logicMode.back_right_VUK_disable = false;
     this.game.hookLockMode.lockRightVUKlocked = false;
   
