@@ -809,7 +809,7 @@ public class cookMode : Mode {
         game.display.update_chunky_color("tempatureCook", tempColors[currentTempIndex]);
 
         // check to see if they went past
-        if (currentTempIndex > orderIndex) {
+        if ((currentTempIndex > orderIndex) && (orderState != 30) && (orderState != 35)) {
             orderState = 35;
             orderTimer = 40;
         }
