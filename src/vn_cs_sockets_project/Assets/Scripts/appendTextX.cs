@@ -217,9 +217,9 @@ public class appendTextX : MonoBehaviour
 
     public void textOff()
     {
-        invisibleColor       = currentColor;
-        invisibleColor.a     = 0.2f;
-        theText.color        = invisibleColor;
+        Color dimColor       = currentColor;
+        dimColor.a           = 0.2f;
+        theText.color        = dimColor;
         blink_state          = 0;
     }
 }
