@@ -147,16 +147,12 @@ public class graveMode : Mode
         }
         if (timerActive==true && game.countSeconds && game.flipperAllowCounter == true)
         {
-            var a = secondsTick;
-            var b = 1;
-            secondsTick = (a+b);
+            secondsTick++;
             if (this.secondsTick == 50)
             {
                 this.secondsTick = 0;
 
-                var c = secondsCounter;
-                var d = 1;
-                secondsCounter = (c-d);
+                secondsCounter--;
                 
                 if (this.secondsCounter < 0)
                 {
@@ -168,9 +164,7 @@ public class graveMode : Mode
                 }
             }	
         }
-        var e = shotTickTimer;
-        var f = 1;
-        shotTickTimer = (e+f);
+        shotTickTimer++;
 		if (this.shotTickTimer == 50)
 		{
 			this.shotTickTimer = 0;
@@ -202,9 +196,7 @@ public class graveMode : Mode
         }
         public void copLogic()
         {
-            var a = copColorTimer;
-            var b = 1;
-            copColorTimer = (a-b);
+            copColorTimer--;
             if (copColorTimer == 0)
             {
                 copColorTimer = 20;
@@ -219,9 +211,7 @@ public class graveMode : Mode
                     copColor = 1;
                 }
             }
-            var c = copMoveTimer;
-            var d = 1;
-            copMoveTimer = (c-d);
+            copMoveTimer--;
             if (copMoveTimer < 1)
             {
                 copMoveTimer = copTimerMax;
@@ -238,9 +228,7 @@ public class graveMode : Mode
                     }
                     if (copDir == 0)
                     {
-                        var e = copLocation;
-                        var f = 1;
-                        copLocation = (e-f);
+                        copLocation--;
                         if (copLocation < 1)
                         {
                             copLocation = 0;
@@ -254,9 +242,7 @@ public class graveMode : Mode
                     }
                     else
                     {
-                        var g = copLocation;
-                        var h = 1;
-                        copLocation = (g+h);
+                        copLocation++;
                         if (copLocation > 10)
                         {
                             copLocation = 11;
@@ -386,9 +372,7 @@ public class graveMode : Mode
             if (copDir == 0)
             {
                 copLocation++;
-                var a = copLocation;
-                var b = 1;
-                copLocation = (a+b);
+                copLocation++;
                 if (this.copLocation > 10)
                 {
                     copLocation = 11;
@@ -399,9 +383,7 @@ public class graveMode : Mode
             }
             else
             {
-                var c = copLocation;
-                var d = 1;
-                copLocation = (c-d);
+                copLocation--;
                 if (copLocation < 1)
                 {
                     copLocation = 0;
@@ -460,22 +442,17 @@ public class graveMode : Mode
             {
                 return;
             }
-            var c = digProgress;
-            var d = 1;
-            digProgress = (c+d);
+            digProgress++;
             this.updateGraveProgress();
             baseValue = dangerPlier[whichLoc]*(game.logicMode.graveWins+1);
-            var a = copLocation;
-            var b = currentGrave;
-            var e = currentGrave;
             int copDist;
-            if (a < b)
+            if (copLocation < currentGrave)
             {
-                copDist = e-a;
+                copDist = currentGrave-copLocation;
             }
             else
             {
-                copDist = a-e;
+                copDist = copLocation-currentGrave;
             }
             copDistance = 11-copDist;
             audioHelper.playSFX("flashWhine", -1, false, 1f, 0.5f);
@@ -529,10 +506,9 @@ public class graveMode : Mode
         public void digComplete(int whichGraveShot)
         {
             graveMode myself = this;
-            var a = whichCorpse+1;
-            whichCorpse = a;
+            whichCorpse++;
             digCount++;
-            if (a > 5)
+            if (whichCorpse > 5)
             {
                 whichCorpse = 0;
                 corpseVideo.Shuffle<string>();
@@ -609,8 +585,7 @@ public class graveMode : Mode
         }
         public void updateGraveProgress()
         {
-            var a = digProgress.ToString();
-            var builder = new StringBuilder(a);
+            var builder = new StringBuilder(digProgress.ToString());
             builder.Append("/");
             builder.Append(this.digTarget.ToString());
             game.display.update_chunky_text("graveSelectC", builder.ToString());
@@ -847,9 +822,7 @@ public class graveMode : Mode
 		}
         public bool evt_addTimeToModes()
         {
-            var a = this.secondsCounter;
-            var b = 23;
-            this.secondsCounter = (a+b);
+            this.secondsCounter += 23;
             this.game.display.splashTextChunky("timerBonus", this.game.TCMyellow, this.game.TCMblack, 0.0f, 8, "20 SECONDS ADDED", 640, 80, 4, 0.0, 1999.0, "center", -5);
             return true;
         }
