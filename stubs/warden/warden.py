@@ -33,7 +33,7 @@ def read(path):
 
 def switch_names(src):
     """{number: name} from SwitchConfig.initializeSwitches2024production."""
-    text = read(os.path.join(src, "c_", "SwitchConfig.cs"))
+    text = read(os.path.join(src, "SwitchConfig.cs"))
     return {int(n): k for k, n in re.findall(r'createSwitch\("(\w+)",\s*\(byte\)\s*(\d+)', text)}
 
 
