@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-// A whole game as a player plays it, job by job (jobs.md §1 A-C): switch edges in, screen lines and board frames out.
+// A whole game as a player plays it, job by job: switch edges in, screen lines and board frames out.
 public class GameFlowTests : IDisposable
 {
     static pinballController G => Machine.Game;
