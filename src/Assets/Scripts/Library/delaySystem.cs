@@ -10,21 +10,19 @@ public static class delaySystem
 
     static delaySystem()
     {
-        delaySystem.delays = new List<Delayed>();
+        delays = new List<Delayed>();
     }
 
     public static void reset()
     {
-        delaySystem.delays.Clear();
+        delays.Clear();
     }
 
     public static void force_delay(string name, string modeName)
     {
         StringBuilder stringBuilder = new StringBuilder(name);
         stringBuilder.Append(modeName);
-        Delayed[] array = new Delayed[delaySystem.delays.Count<Delayed>()];
-        delaySystem.delays.CopyTo(array);
-        foreach (Delayed d in array)
+        foreach (Delayed d in delays.ToArray())
         {
             if (d.Name == stringBuilder.ToString())
             {
@@ -42,30 +40,30 @@ public static class delaySystem
                 }
             }
         }
-        delaySystem.delays = Enumerable.ToList<Delayed>(Enumerable.Where<Delayed>(delaySystem.delays, (Delayed x) => x.Name != stringBuilder.ToString()));
+        delays = delays.Where(x => x.Name != stringBuilder.ToString()).ToList();
     }
 
     public static double getRemainingTime(string name, string modeName)
     {
         StringBuilder stringBuilder = new StringBuilder(name);
         stringBuilder.Append(modeName);
-        double num = 0.0;
-        foreach (Delayed delayed in delaySystem.delays)
+        double remaining = 0.0;
+        foreach (Delayed delayed in delays)
         {
             if (delayed.Name == stringBuilder.ToString())
             {
-                num = (double)delayed.timeInTicks / 50.0;
+                remaining = delayed.timeInTicks / 50.0;
                 break;
             }
         }
-        return num;
+        return remaining;
     }
 
     public static void delay(string Name, string modeName, double Delay, Delegate Handler, object Param = null)
     {
         StringBuilder stringBuilder = new StringBuilder(Name);
         stringBuilder.Append(modeName);
-        foreach (Delayed delayed in delaySystem.delays)
+        foreach (Delayed delayed in delays)
         {
             if (delayed.Name == stringBuilder.ToString())
             {
@@ -77,28 +75,24 @@ public static class delaySystem
                 return;
             }
         }
-        delaySystem.delays.Add(new Delayed(stringBuilder.ToString(), Delay, Handler, Param, modeName));
+        delays.Add(new Delayed(stringBuilder.ToString(), Delay, Handler, Param, modeName));
     }
 
     public static void delay(string Name, string modeName, double Delay, Action Handler, object Param = null)
     {
-        delaySystem.delay(Name, modeName, Delay, (Delegate)Handler, Param);
+        delay(Name, modeName, Delay, (Delegate)Handler, Param);
     }
 
     public static void dispatch_delays()
     {
-        if (delaySystem.delays == null || delaySystem.delays.Count == 0)
+        if (delays == null || delays.Count == 0)
         {
             return;
         }
-        Delayed[] array = new Delayed[delaySystem.delays.Count<Delayed>()];
-        delaySystem.delays.CopyTo(array);
-        foreach (Delayed delayed in array)
+        foreach (Delayed delayed in delays.ToArray())
         {
-            Delayed current = delayed;
-            int num = current.timeInTicks - 1;
-            current.timeInTicks = num;
-            if (num < 0)
+            delayed.timeInTicks--;
+            if (delayed.timeInTicks < 0)
             {
                 if (delayed.Param != null)
                 {
@@ -113,30 +107,28 @@ public static class delaySystem
                 }
             }
         }
-        delaySystem.delays = Enumerable.ToList<Delayed>(Enumerable.Where<Delayed>(delaySystem.delays, (Delayed x) => x.timeInTicks > -1));
+        delays = delays.Where(x => x.timeInTicks > -1).ToList();
     }
 
     public static void cancel_delayed(string name, string modeName)
     {
         StringBuilder stringBuilder = new StringBuilder(name);
         stringBuilder.Append(modeName);
-        delaySystem.delays = Enumerable.ToList<Delayed>(Enumerable.Where<Delayed>(delaySystem.delays, (Delayed x) => x.Name != stringBuilder.ToString()));
+        delays = delays.Where(x => x.Name != stringBuilder.ToString()).ToList();
     }
 
     public static void cancel_delayed_mode(string killModeName)
     {
-        delaySystem.delays.RemoveAll((Delayed x) => x.modeName == killModeName);
+        delays.RemoveAll(x => x.modeName == killModeName);
     }
 
     public static void cancel_all_delays()
     {
-        Delayed[] array = new Delayed[delaySystem.delays.Count<Delayed>()];
-        delaySystem.delays.CopyTo(array);
-        foreach (Delayed delayed in array)
+        foreach (Delayed delayed in delays.ToArray())
         {
             string nameContains = delayed.Name;
-            delaySystem.delays = Enumerable.ToList<Delayed>(Enumerable.Where<Delayed>(delaySystem.delays, (Delayed x) => !x.Name.Contains(nameContains)));
+            delays = delays.Where(x => !x.Name.Contains(nameContains)).ToList();
         }
-        delaySystem.reset();
+        reset();
     }
 }
