@@ -74,14 +74,14 @@ public class matchMode : Mode
     }
     public void checkForMatchNumber()
     {
-        int num = 0;
+        int matches = 0;
         int playerCount = game.getPlayerCount();
         for (int i = 0; i < playerCount; i++)
         {
             appendTextX component = blinkTens[i].GetComponent<appendTextX>();
             if (playerNumbers[i].Contains(winningMatchNumber))
             {
-                num++;
+                matches++;
                 component.blink_speed = 1;
                 component.set_color(game.TCMoffwhite);
             }
@@ -92,13 +92,13 @@ public class matchMode : Mode
                 component.isBlinking = false;
             }
         }
-        if (num > 0)
+        if (matches > 0)
         {
-            game.knockershakermode.knockerCounts(num);
+            game.knockershakermode.knockerCounts(matches);
         }
         if (!game.freeplay)
         {
-            game.coindropmode.credits += num;
+            game.coindropmode.credits += matches;
         }
     }
     public void matchSkip()
@@ -123,45 +123,44 @@ public class matchMode : Mode
     public string get_false_number()
     {
         System.Random random = new System.Random();
-        bool flag = false;
+        bool matchAPlayer = false;
         int playerCount = game.getPlayerCount();
-        int num = (int)game.machine_pricing.match_boost.value / 10;
-        bool flag2 = false;
-        if (random.Next(0, 9) >= num)
+        int boost = (int)game.machine_pricing.match_boost.value / 10;
+        bool avoidPlayers = false;
+        if (random.Next(0, 9) >= boost)
         {
-            num = (int)game.machine_pricing.match_boost.value / 10;
-            if (random.Next(0, 9) >= num)
+            boost = (int)game.machine_pricing.match_boost.value / 10;
+            if (random.Next(0, 9) >= boost)
             {
-                flag2 = false;
+                avoidPlayers = false;
             }
         }
-        ArrayList arrayList = new ArrayList();
+        ArrayList numbers = new ArrayList();
         for (int i = 0; i < 10; i++)
         {
-            arrayList.Add(i + "0");
+            numbers.Add(i + "0");
         }
         for (int j = 0; j < playerCount; j++)
         {
-            string text = "";
             long playerScore = game.getPlayerScore(j + 1);
-            text = ((playerScore != 0) ? playerScore.ToString() : "00");
-            string text2 = text[text.Length - 2].ToString();
-            if (flag)
+            string score = (playerScore != 0) ? playerScore.ToString() : "00";
+            string tens = score[score.Length - 2].ToString();
+            if (matchAPlayer)
             {
-                return text2;
+                return tens;
             }
-            if (flag2 && arrayList.Contains(text2))
+            if (avoidPlayers && numbers.Contains(tens))
             {
-                arrayList.Remove(text2);
+                numbers.Remove(tens);
             }
         }
-        int index = random.Next(0, arrayList.Count);
-        return arrayList[index].ToString();
+        int index = random.Next(0, numbers.Count);
+        return numbers[index].ToString();
     }
     public void drawMatchPlayerScores(bool getReference)
     {
         int playerCount = game.getPlayerCount();
-        int[,] array = new int[4, 2]
+        int[,] positions = new int[4, 2]
         {
             { 100, 550 },
             { 720, 550 },
@@ -170,29 +169,29 @@ public class matchMode : Mode
         };
         for (int i = 0; i < playerCount; i++)
         {
-            drawMatchScore((i + 1), array[i, 0], array[i, 1], getReference);
+            drawMatchScore(i + 1, positions[i, 0], positions[i, 1], getReference);
         }
     }
     public void drawMatchScore(int playerNumber, int x, int y, bool getReference)
     {
-        StringBuilder stringBuilder = new StringBuilder("P");
-        stringBuilder.Append(playerNumber.ToString());
-        game.display.baseTextChunky(stringBuilder.ToString(), game.TCMyellow, game.TCMblack, -5, 0f, 7, stringBuilder.ToString(), x, y, 0, "TCM_1", "center");
-        stringBuilder.Append("_score");
-        StringBuilder stringBuilder2 = new StringBuilder((game.getPlayerScore(playerNumber) != 0) ? game.convertScore(game.getPlayerScore(playerNumber)) : "00");
-        int length = stringBuilder2.Length;
-        stringBuilder2.Remove(length - 1, 1);
-        StringBuilder stringBuilder3 = new StringBuilder("");
-        stringBuilder3.Append(stringBuilder2[length - 2]);
-        stringBuilder3.Append("0");
-        playerNumbers.Add(stringBuilder3.ToString());
-        stringBuilder2.Remove(length - 2, 1);
-        game.display.baseTextChunky(stringBuilder.ToString(), game.TCMyellow, game.TCMblack, -5, 0f, 7, stringBuilder2.ToString(), x + 428, y, 0, "TCM_1", "right");
-        stringBuilder.Append("_digits");
-        GameObject item = game.display.baseTextChunky(stringBuilder.ToString(), game.TCMyellow, game.TCMblack, -5, 0f, 7, stringBuilder3.ToString(), x + 500, y, 5, "TCM_1", "right");
+        StringBuilder name = new StringBuilder("P");
+        name.Append(playerNumber.ToString());
+        game.display.baseTextChunky(name.ToString(), game.TCMyellow, game.TCMblack, -5, 0f, 7, name.ToString(), x, y, 0, "TCM_1", "center");
+        name.Append("_score");
+        StringBuilder score = new StringBuilder((game.getPlayerScore(playerNumber) != 0) ? game.convertScore(game.getPlayerScore(playerNumber)) : "00");
+        int length = score.Length;
+        score.Remove(length - 1, 1);
+        StringBuilder digits = new StringBuilder("");
+        digits.Append(score[length - 2]);
+        digits.Append("0");
+        playerNumbers.Add(digits.ToString());
+        score.Remove(length - 2, 1);
+        game.display.baseTextChunky(name.ToString(), game.TCMyellow, game.TCMblack, -5, 0f, 7, score.ToString(), x + 428, y, 0, "TCM_1", "right");
+        name.Append("_digits");
+        GameObject digitsText = game.display.baseTextChunky(name.ToString(), game.TCMyellow, game.TCMblack, -5, 0f, 7, digits.ToString(), x + 500, y, 5, "TCM_1", "right");
         if (getReference)
         {
-            blinkTens.Add(item);
+            blinkTens.Add(digitsText);
         }
     }
     public bool sw_startButton_active()

@@ -73,23 +73,23 @@ public class ballsearchMode : Mode
 		{
 			return;
 		}
-		bool flag = false;
+		bool eitherFlipperHeld = false;
 		if (game.getSwitchState("leftFlipper") == 1)
 		{
-			flag = true;
+			eitherFlipperHeld = true;
 		}
 		if (game.getSwitchState("rightFlipper") == 1)
 		{
-			flag = true;
+			eitherFlipperHeld = true;
 		}
-		flipperHeld = flag;
+		flipperHeld = eitherFlipperHeld;
 		if (game.machinemode.gameActive)
 		{
 			if (devMode)
 			{
 				return;
 			}
-			if (searchEnabled && !flag)
+			if (searchEnabled && !eitherFlipperHeld)
 			{
 				tickCounter++;
 				if (tickCounter == 50)
@@ -200,8 +200,7 @@ public class ballsearchMode : Mode
 		tickCounter = 0;
 		if (gapTilNext > 0)
 		{
-			int num = (int)game.standardBallSearchStartAfter;
-			secondsCounter = num - gapTilNext;
+			secondsCounter = (int)game.standardBallSearchStartAfter - gapTilNext;
 		}
 		else
 		{
@@ -295,14 +294,14 @@ public class ballsearchMode : Mode
 	{
 		clearMissingInfo();
 		StringBuilder stringBuilder = new StringBuilder("");
-		int num = 10;
+		int textSize = 10;
 		if (game.myballsearch.bootSearchActive)
 		{
 			stringBuilder.Append("SEARCHING FOR BALLS");
 		}
 		else if (!returnBalls)
 		{
-			num = 12;
+			textSize = 12;
 			stringBuilder.Append("INSTALL ");
 			stringBuilder.Append(game.ballsMissing + " BALL");
 			if (game.ballsMissing > 1)
@@ -314,7 +313,7 @@ public class ballsearchMode : Mode
 		{
 			stringBuilder.Append("PLEASE WAIT FOR BALLS");
 		}
-		game.display.baseTextChunkyCredits("balls_missing_text", num, stringBuilder.ToString(), 640, 340);
+		game.display.baseTextChunkyCredits("balls_missing_text", textSize, stringBuilder.ToString(), 640, 340);
 		game.display.baseImage("info_slice", "balls_missing_info_slice", 640, 340, -50);
 		delaySystem.delay("remove_missing_info", Name, 2.0, delegate
 		{
