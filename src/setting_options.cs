@@ -51,9 +51,9 @@ public class setting_options
         }
         else
         {
-            var L = this.options.Count;
+            var optionCount = this.options.Count;
             this.which = this.which + 1;
-            if (this.which == L)
+            if (this.which == optionCount)
             {
                 which = 0;
             }
@@ -82,11 +82,11 @@ public class setting_options
         }
         else
         {
-            var L = this.options.Count;
+            var optionCount = this.options.Count;
             this.which = this.which - 1;
             if (this.which < 0)
             {
-                which = L - 1;
+                which = optionCount - 1;
             }
         }
     }
