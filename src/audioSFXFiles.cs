@@ -56,10 +56,10 @@ public static class audioSFXFiles
     
 
 
-    public static IEnumerator co_load(string key, string output, int type)
+    public static IEnumerator co_load(string key, string filename, int type)
     {
         yield return null; // wait one frame
-        audioHelper.LoadAudio(key, output,type);
+        audioHelper.LoadAudio(key, filename,type);
 
     }
 
@@ -83,10 +83,10 @@ public static class audioSFXFiles
 
         try
         {
-            string[] subDirectories2 = Directory.GetDirectories(directoryPath, "*", SearchOption.AllDirectories); // Get all subdirectories
+            string[] subDirectories = Directory.GetDirectories(directoryPath, "*", SearchOption.AllDirectories); // Get all subdirectories
             string[] wavFiles = Directory.GetFiles(directoryPath, "*.wav", SearchOption.AllDirectories); // Get all .wav files
 
-            int dirCount = subDirectories2.Length; // Total number of subdirectories
+            int dirCount = subDirectories.Length; // Total number of subdirectories
             fileNameCount = wavFiles.Length; // Total number of .wav files
 
             Debug.Log("------------------------------| SFX directories: " + dirCount + " | SFX files: " + fileNameCount);
