@@ -132,7 +132,7 @@ public class arrow
     }
     public int getBaseValue()
     {
-        return (int)((float)this.game.scoreBase * this.shotMultiplier);
+        return (int)(this.game.scoreBase * this.shotMultiplier);
     }
 
     public void setHandlerFlash(Color32 theColor, int theTime = 25)
@@ -526,28 +526,28 @@ public class arrow
                 break;
         }
 
-        bool whatItIs = false;
+        bool anyComboOn = false;
         if (this.upLeftCombo)
         {
-            whatItIs = true;
+            anyComboOn = true;
         }
 
         if (this.upRightCombo)
         {
-            whatItIs = true;
+            anyComboOn = true;
         }
 
         if (this.lowLeftCombo)
         {
-            whatItIs = true;
+            anyComboOn = true;
         }
 
         if (this.lowRightCombo)
         {
-            whatItIs = true;
+            anyComboOn = true;
         }
 
-        if (whatItIs == false)
+        if (anyComboOn == false)
         {
             this.whichComboIndex = 99;
         }
