@@ -17,7 +17,7 @@ public class skillShot_BBQ : Mode{
 	private int secondsTick;
 	private int secondsRollover;
 	public int skillShotState = 99;
-	private int secondsTick2;
+	private int launchedTicks;
 	public string dropTargetState;
 	private int dropTries;
 	private int liftTries;
@@ -125,8 +125,8 @@ public class skillShot_BBQ : Mode{
 				}
 			}
 			if (skillShotLaunched == true){
-				secondsTick2++;
-				if (secondsTick2 > 100){
+				launchedTicks++;
+				if (launchedTicks > 100){
 					skillShotState = 99;
 					endSkillShot(false,0); 
 				}
@@ -135,10 +135,10 @@ public class skillShot_BBQ : Mode{
 		if (maddenKick == true){
 			float ballSpeed = game.getCurrentBall();
 			if (maddenDir == true){
-				needle += (needleSpeedAdjust + ((float)ballSpeed*needleSpeedAdjust));
+				needle += (needleSpeedAdjust + (ballSpeed*needleSpeedAdjust));
 				if (needle > 115f){ maddenDir = false; needle = 115f; }
 			} else {
-				needle -= (needleSpeedAdjust + ((float)ballSpeed*needleSpeedAdjust));
+				needle -= (needleSpeedAdjust + (ballSpeed*needleSpeedAdjust));
 				if (needle < 0f){ maddenDir = true; needle = 0f; }
 			}
 			maddenPower = (int) ((needle / 14f) + 5);
@@ -190,7 +190,7 @@ public class skillShot_BBQ : Mode{
 		audioHelper.stopSFX(7);
 		audioHelper.fadeSFXChannelTo(8,0f,0.5f);
 		maddenKick = false;
-		secondsTick2 = 0;
+		launchedTicks = 0;
 		skillShotLaunched = true;
 	}
 
@@ -424,7 +424,7 @@ public class skillShot_BBQ : Mode{
 		audioHelper.playSFX("BBQ_collected",-1,false,1f,0.5f);
 		BBQcompleteInOrder = false;
 		game.lightShows.BBQget.play(2);
-		StringBuilder msg2 = new StringBuilder("+"+theIncrease+"% PER COMPLETION");
+		StringBuilder perCompletion = new StringBuilder("+"+theIncrease+"% PER COMPLETION");
 		game.bonusMultiplier += theIncrease;
 		BBQcompleteVideo = false;
 		if (game.logicMode.standupMaskSwitch == false && game.display.videoSplash("collected_BBQ",80,0D,false,true)){
@@ -432,7 +432,7 @@ public class skillShot_BBQ : Mode{
 			game.display.splashTextChunky("mod_prompt1",game.TCMoffwhite,game.TCMblack,0f,10,"BONUS MODIFIER",862,200,0,0d,1999d,"center",-5);
 			game.display.splashTextChunky("mod_prompt2",game.TCMoffwhite,game.TCMblack,0f,20,game.getBonusMuxAsString(),862,385,0,0d,1999d,"center",-5);
 			game.display.addAnimatedText(new textAnimate(game,"mod_prompt2","chunky",862,380,4,4,"shake","single"),"splash");
-			game.display.splashTextChunky("mod_prompt3",game.TCMoffwhite,game.TCMblack,0f,7,msg2.ToString(),862,570,0,0d,1999d,"center",-5);
+			game.display.splashTextChunky("mod_prompt3",game.TCMoffwhite,game.TCMblack,0f,7,perCompletion.ToString(),862,570,0,0d,1999d,"center",-5);
 			BBQcompleteVideo = true;
 		}
 		game.callEvent("BBQ_complete");
@@ -442,7 +442,6 @@ public class skillShot_BBQ : Mode{
 	public bool BBQcomplete_InOrder(int theIncrease) {
 		audioHelper.playSFX("BBQ_collected",-1,false,1f,0.5f);
 		game.lightShows.BBQgetINORDER.play(2);
-		StringBuilder msg2 = new StringBuilder("");
 		BBQcompleteInOrder = true;      
         BBQinOrderCount++;
 		game.bonusMultiplier += theIncrease;
