@@ -73,14 +73,14 @@ public class graveMode : Mode
         this.game.display.videoSplash("graveModeStart", 100, 0.25, false, true);
         if (game.logicMode.getCharacter() == "hitchhiker" )
         {
-            var hitchMux = 0.3f * (game.logicMode.graveWins+1);
-            this.hitchMux = 1.0f + hitchMux;
-            int bonus = (int)(hitchMux*100);
+            var hitchBonus = 0.3f * (game.logicMode.graveWins+1);
+            this.hitchMux = 1.0f + hitchBonus;
+            int bonus = (int)(hitchBonus*100);
             game.display.splashTextChunky("graveBonusA", game.TCMyellow, game.TCMblack, 0.0f, 8, "HITCHHIKER", 640, 540, 0, 3.0, 1999.0, "center", -5);
-            var tempstring1 = new StringBuilder(bonus.ToString());
-            tempstring1.Append("%");
-            game.display.splashTextChunky("graveBonusB", game.TCMyellow, game.TCMblack, 0.0f, 8, "CHARACTER BONUS: +" + tempstring1.ToString(), 640, 630, 4, 3.0, 1999.0, "center", -5);
-            game.basegamemode.changeScoreModifier("HITCHHIKER BONUS " + tempstring1.ToString());
+            var bonusPercent = new StringBuilder(bonus.ToString());
+            bonusPercent.Append("%");
+            game.display.splashTextChunky("graveBonusB", game.TCMyellow, game.TCMblack, 0.0f, 8, "CHARACTER BONUS: +" + bonusPercent.ToString(), 640, 630, 4, 3.0, 1999.0, "center", -5);
+            game.basegamemode.changeScoreModifier("HITCHHIKER BONUS " + bonusPercent.ToString());
         }
         delaySystem.delay("riseFromYourGwave", Name, 2.8, delegate ()
         {
@@ -107,27 +107,27 @@ public class graveMode : Mode
         var doorGraveBoost = game.logicMode.graveWins+2;
         if (doorGraveBoost > 6) doorGraveBoost = 6;
         dugUp[7] = true;
-        List<bool> lusers = new List<bool>();
-        for (int lmao = 0; lmao < 7; lmao++)
+        List<bool> diggable = new List<bool>();
+        for (int slot = 0; slot < 7; slot++)
         {
             if (doorGraveBoost > 0)
             {
-                lusers.Add(true);
+                diggable.Add(true);
                 doorGraveBoost--;
             }
             else
             {
-                lusers.Add(false);
+                diggable.Add(false);
             }
         }
-        lusers.Shuffle<bool>();
+        diggable.Shuffle<bool>();
         for (int grave = 0; grave < 12; grave++)
         {
             
             if (validGravesOtherThanDoor[grave])
             {
-                dugUp[grave] = lusers[0];
-                lusers.RemoveAt(0);
+                dugUp[grave] = diggable[0];
+                diggable.RemoveAt(0);
             }
         }
     }
@@ -483,17 +483,17 @@ public class graveMode : Mode
                 int points = digProgress*((digCount+1)*100000);
                 addModeScore(points, 0d, true);
                 game.display.videoSplash("dig_progress", 100, 0.0, false, true);
-                var tempString = new StringBuilder("DIG PROGRESS " + digProgress.ToString());
-                tempString.Append("/" + digTarget.ToString());
-                game.display.splashTextChunky("digprogress", game.TCMoffwhite, game.TCMred, 0.0f, 14, tempString.ToString(), 640, 150, 0, 0.0, 1999.0, "center", -5);
+                var progressText = new StringBuilder("DIG PROGRESS " + digProgress.ToString());
+                progressText.Append("/" + digTarget.ToString());
+                game.display.splashTextChunky("digprogress", game.TCMoffwhite, game.TCMred, 0.0f, 14, progressText.ToString(), 640, 150, 0, 0.0, 1999.0, "center", -5);
                 game.display.splashTextChunky("theProgress", game.TCMoffwhite, game.TCMred, 0.0f, 16, game.convertScore((long)points), 640, 450, 0, 0.0, 1999.0, "center", -5);
                 audioHelper.playAmbienceChannel("grave_ramp_2", 0.75f, 1f, false);
-                byte theScore = (byte)(this.digTarget + 2 - digProgress);
-                if (theScore < 1)
+                byte blinkSpeed = (byte)(this.digTarget + 2 - digProgress);
+                if (blinkSpeed < 1)
                 {
-                    theScore = 1;
+                    blinkSpeed = 1;
                 }
-                game.arrows[graveLoc[currentGrave]].modeSet(this, game.arrowColorBuild, "blinking", theScore, false);
+                game.arrows[graveLoc[currentGrave]].modeSet(this, game.arrowColorBuild, "blinking", blinkSpeed, false);
             }
             this.resetTimer();
             audioHelper.fadeMusicChannelTo(0.1f, 0.75f);
@@ -715,23 +715,23 @@ public class graveMode : Mode
         }
         public void superWinGrave(int whichShot)
         {
-            int count = 10000000 * (game.logicMode.graveWins+1);
+            int points = 10000000 * (game.logicMode.graveWins+1);
             if (whichShot ==7)
             {
-                count = count*3;
+                points = points*3;
             }
-            addModeScore(count, 0d, true);
+            addModeScore(points, 0d, true);
             game.display.videoSplash("grave_complete_5", 100, 0.0, false, true);
             game.display.splashTextChunky("digprogressX", game.TCMoffwhite, game.TCMblack, 0.0f, 12, "GRAVEYARD COMPLETE", 640, 250, 0, 0.0, 1999.0, "center", -5);
             graveMode visMe = this;
             if (whichShot == 7)
             {
-                game.display.splashTextChunky("theProgressY", game.TCMred, game.TCMblack, 0.0f, 16, game.convertScore((long)count), 640, 450, 1, 0.0, 1999.0, "center", -5);
+                game.display.splashTextChunky("theProgressY", game.TCMred, game.TCMblack, 0.0f, 16, game.convertScore((long)points), 640, 450, 1, 0.0, 1999.0, "center", -5);
                 game.display.splashTextChunky("theProgressZ", game.TCMred, game.TCMblack, 0.0f, 8, "MASOLEUM ENDING BONUS!", 640, 600, 4, 0.0, 1999.0, "center", -5);
             }
             else
             {
-                game.display.splashTextChunky("theProgressY", game.TCMred, game.TCMblack, 0.0f, 16, game.convertScore((long)count), 640, 450, 2, 0.0, 1999.0, "center", -5);
+                game.display.splashTextChunky("theProgressY", game.TCMred, game.TCMblack, 0.0f, 16, game.convertScore((long)points), 640, 450, 2, 0.0, 1999.0, "center", -5);
             }
                 delaySystem.delay("modeComplete", this.Name, 3.0, delegate ()
                 {
