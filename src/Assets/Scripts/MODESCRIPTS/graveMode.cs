@@ -46,13 +46,10 @@ public class graveMode : Mode
     private List<string> corpseVideo = new List<string>();
     public graveMode(pinballController game) : base(game, 100, "graveMode", "game")
     {
-        graveMode m = this;
         game.modesStartedThisGame++;
         player_name = "PLAYER " + game.getCurrentPlayer().ToString();
         modeScoreObject = highscoreHandler.getModeScoreObject("GRAVE ROBBING");
-        (string modeTopName, long modeTopScore) = highscoreHandler.getRecordsFromMode(modeScoreObject);
-        this.modeTopName = modeTopName;
-        this.modeTopScore = modeTopScore;
+        (this.modeTopName, this.modeTopScore) = highscoreHandler.getRecordsFromMode(modeScoreObject);
         winStatusString = "TOTAL WINS: " + game.logicMode.graveWins.ToString();
         this.game = game;
         modestarted = true;
@@ -84,12 +81,12 @@ public class graveMode : Mode
         }
         delaySystem.delay("riseFromYourGwave", Name, 2.8, delegate ()
         {
-            m.startPickAGrave(true);
+            startPickAGrave(true);
         }, null);
         delaySystem.delay("first_video", Name, 3.8, delegate ()
         {
-            m.game.combomode.showTopModeScoreSlice(m.modeScoreObject.modeName, m.modeTopName, m.modeTopScore);
-            m.update_display();
+            game.combomode.showTopModeScoreSlice(modeScoreObject.modeName, modeTopName, modeTopScore);
+            update_display();
         }, null);
         game.doorMode.rearScoopTimer(3.0, true, true, null);
         busted = false;
@@ -135,8 +132,8 @@ public class graveMode : Mode
     {
         game.statusmode.clearInfoScreens();
         game.statusmode.addInfoScreen(modeScoreObject.modeName, winStatusString);
-        game.statusmode.addInfoDetail(1, "YELLOW SHOTS SELECT GRAVE", 2, 0);
-        game.statusmode.addInfoDetail(3, "MODE SCORE:", game.convertScore((long)this.modeTotalScore), 0, 0);
+        game.statusmode.addInfoDetail(1, "YELLOW SHOTS SELECT GRAVE", InfoDetail.ROW, 0);
+        game.statusmode.addInfoDetail(3, "MODE SCORE:", game.convertScore(this.modeTotalScore), 0, 0);
         game.statusmode.addInfoDetail(4, "TOP: " + game.parseCurrentPlayer(player_name, this.modeTopName), game.convertScore(modeTopScore), 0, 0);
     }
     public override void mode_tick()
@@ -412,10 +409,9 @@ public class graveMode : Mode
             game.arrows[graveLoc[currentGrave]].modeSet(this, game.arrowColorBuild, "blinking", setTimes, false);
             game.display.videoSplash("grave_found", 100, 0.0, false, true);
             game.display.splashTextChunky("theProgress", game.TCMoffwhite, game.TCMred, 0.0f, 16, "GRAVE SELECTED", 640, 150, 0, 0.0, 1999.0, "center", -5);
-            graveMode myself = this;
             delaySystem.delay("nextGraveBG", this.Name, 1.0, delegate ()
             {
-                myself.update_display();
+                update_display();
             }, null);
             resetTimer();
             audioHelper.playAmbienceChannel("grave_ramp_1", 0.75f, 1f, false);
@@ -486,7 +482,7 @@ public class graveMode : Mode
                 var progressText = new StringBuilder("DIG PROGRESS " + digProgress.ToString());
                 progressText.Append("/" + digTarget.ToString());
                 game.display.splashTextChunky("digprogress", game.TCMoffwhite, game.TCMred, 0.0f, 14, progressText.ToString(), 640, 150, 0, 0.0, 1999.0, "center", -5);
-                game.display.splashTextChunky("theProgress", game.TCMoffwhite, game.TCMred, 0.0f, 16, game.convertScore((long)points), 640, 450, 0, 0.0, 1999.0, "center", -5);
+                game.display.splashTextChunky("theProgress", game.TCMoffwhite, game.TCMred, 0.0f, 16, game.convertScore(points), 640, 450, 0, 0.0, 1999.0, "center", -5);
                 audioHelper.playAmbienceChannel("grave_ramp_2", 0.75f, 1f, false);
                 byte blinkSpeed = (byte)(this.digTarget + 2 - digProgress);
                 if (blinkSpeed < 1)
@@ -505,7 +501,6 @@ public class graveMode : Mode
         }
         public void digComplete(int whichGraveShot)
         {
-            graveMode myself = this;
             whichCorpse++;
             digCount++;
             if (whichCorpse > 5)
@@ -520,7 +515,7 @@ public class graveMode : Mode
             game.arrows[graveLoc[whichGraveShot]].modeSet(this, game.arrowColorModeActive, "solid", 1, false);	
             delaySystem.delay("whoTurnedtheLightsOut", Name, 1.5, delegate ()
             {
-                myself.game.arrows[graveLoc[myself.currentGrave]].modeOff();
+                game.arrows[graveLoc[currentGrave]].modeOff();
                 return;
             }, null);
             lightShowManager.stop_all();
@@ -530,7 +525,7 @@ public class graveMode : Mode
             {
 				delaySystem.delay("delay_shot_light", Name, 2.5, delegate ()
                 {
-					myself.startPickAGrave(false);
+					startPickAGrave(false);
                     return;
 				}, null);
                 return;
@@ -539,7 +534,7 @@ public class graveMode : Mode
             {
                 delaySystem.delay("winnerIsYou", Name, 3.8, delegate ()
                 {
-                    myself.superWinGrave(whichGraveShot);
+                    superWinGrave(whichGraveShot);
                 }, null);
                 return;
             }          
@@ -723,19 +718,18 @@ public class graveMode : Mode
             addModeScore(points, 0d, true);
             game.display.videoSplash("grave_complete_5", 100, 0.0, false, true);
             game.display.splashTextChunky("digprogressX", game.TCMoffwhite, game.TCMblack, 0.0f, 12, "GRAVEYARD COMPLETE", 640, 250, 0, 0.0, 1999.0, "center", -5);
-            graveMode visMe = this;
             if (whichShot == 7)
             {
-                game.display.splashTextChunky("theProgressY", game.TCMred, game.TCMblack, 0.0f, 16, game.convertScore((long)points), 640, 450, 1, 0.0, 1999.0, "center", -5);
+                game.display.splashTextChunky("theProgressY", game.TCMred, game.TCMblack, 0.0f, 16, game.convertScore(points), 640, 450, 1, 0.0, 1999.0, "center", -5);
                 game.display.splashTextChunky("theProgressZ", game.TCMred, game.TCMblack, 0.0f, 8, "MASOLEUM ENDING BONUS!", 640, 600, 4, 0.0, 1999.0, "center", -5);
             }
             else
             {
-                game.display.splashTextChunky("theProgressY", game.TCMred, game.TCMblack, 0.0f, 16, game.convertScore((long)points), 640, 450, 2, 0.0, 1999.0, "center", -5);
+                game.display.splashTextChunky("theProgressY", game.TCMred, game.TCMblack, 0.0f, 16, game.convertScore(points), 640, 450, 2, 0.0, 1999.0, "center", -5);
             }
                 delaySystem.delay("modeComplete", this.Name, 3.0, delegate ()
                 {
-                    visMe.checkWinCondition();
+                    checkWinCondition();
                     return;
                 }, null);
         }
@@ -772,8 +766,7 @@ public class graveMode : Mode
                     }
                     game.display.baseTextChunky("graveSelectA", game.TCMoffwhite, game.TCMred, -10, 0.0f, 9, "DIG UP GRAVE", 640, 225, 2, "TCM_1", "center");
                     game.display.baseTextChunky("graveSelectB", game.TCMoffwhite, game.TCMred, -10, 0.0f, 9, "BEFORE CAUGHT", 640, 325, 0, "TCM_1", "center");
-                    int count = digProgress;
-                    var builder = new StringBuilder(count.ToString());
+                    var builder = new StringBuilder(digProgress.ToString());
                     builder.Append("/");
                     builder.Append(digTarget.ToString());
                     game.display.baseTextChunky("graveSelectC", game.TCMoffwhite, game.TCMred, -10, 0.0f, 10, builder.ToString(), 640, 425, 0, "TCM_1", "center");
@@ -788,9 +781,9 @@ public class graveMode : Mode
         public int addModeScore(int points, double theDelay = 0.0, bool canShowRecord = true)
 		{
 			this.modeTotalScore = this.modeTotalScore + points;
-			if ((long)this.modeTotalScore > this.modeTopScore)
+			if (this.modeTotalScore > this.modeTopScore)
 			{
-				this.modeTopScore = (long)this.modeTotalScore;
+				this.modeTopScore = this.modeTotalScore;
 				if (this.modeScoreBeatFlag == false)
 				{
                     if (canShowRecord)
