@@ -77,9 +77,7 @@ public class woodsChaseMode : Mode
         game.modesStartedThisGame++;
         player_name = "PLAYER " + game.getCurrentPlayer().ToString();
         modeScoreObject = highscoreHandler.getModeScoreObject("WOODS CHASE");
-        var (tname, tscore) = highscoreHandler.getRecordsFromMode(modeScoreObject);
-        modeTopName = tname;
-        modeTopScore = tscore;
+        (modeTopName, modeTopScore) = highscoreHandler.getRecordsFromMode(modeScoreObject);
         this.winStatusString = "TOTAL WINS: " + game.logicMode.woodsChaseWins.ToString();
 
         this.game = game;
@@ -116,9 +114,9 @@ public class woodsChaseMode : Mode
 
         if (game.logicMode.getCharacter() == "leatherface")
         {
-            float ten = 0.1f * (game.logicMode.woodsChaseWins+1);
-            this.woodsMux = 1.0f + ten;
-            int percent = (int)(ten * 100);
+            float leatherfaceBonus = 0.1f * (game.logicMode.woodsChaseWins+1);
+            this.woodsMux = 1.0f + leatherfaceBonus;
+            int percent = (int)(leatherfaceBonus * 100);
             game.display.splashTextChunky("LFBonusA", this.game.TCMyellow, this.game.TCMblack, 0, 8, "LEATHERFACE", 640, 540, 0, 3, 1999, "center", -5);
             System.Text.StringBuilder percentValue = new System.Text.StringBuilder(percent.ToString());
             percentValue.Append("%");
@@ -325,26 +323,26 @@ public class woodsChaseMode : Mode
     public void drawWorm()
     {
         game.logicMode.update_lamps();
-        int t = wormIndex;
+        int slot = wormIndex;
         for (int i = 0; i < 5; i++)
         {
-            if (t < wormLastIndex)
+            if (slot < wormLastIndex)
             {
-                pinAPI.led_color(wormLights[t], wormColor[i]);
+                pinAPI.led_color(wormLights[slot], wormColor[i]);
             }
-            t++;
+            slot++;
         }
     }
     public void eraseWorm()
     {
-        int t = wormIndex;
+        int slot = wormIndex;
         for (int i = 0; i < 4; i++)
         {
-            pinAPI.led_disable(wormLights[t]);
-            t++;
-            if (t > wormLastIndex)
+            pinAPI.led_disable(wormLights[slot]);
+            slot++;
+            if (slot > wormLastIndex)
             {
-                t = 0;
+                slot = 0;
             }
         }
     }
@@ -356,14 +354,14 @@ public class woodsChaseMode : Mode
             return;
         }
         bool Hit = false;
-        int t = wormIndex;
+        int slot = wormIndex;
         for (int i = 0; i < 4; i++)
         {
-            if (name == wormSwitches[t]) Hit = true;
-            t++;
-            if (t > wormLastIndex)
+            if (name == wormSwitches[slot]) Hit = true;
+            slot++;
+            if (slot > wormLastIndex)
             {
-                t = 0;
+                slot = 0;
             }
         }
         if (Hit)
@@ -455,14 +453,14 @@ public class woodsChaseMode : Mode
         game.display.videoSplash("woods_combo_lit");
         audioHelper.playSFX("comboAppear");
         game.display.splashTextChunky("vic20found", this.game.TCMyellow, this.game.TCMblack, 0, 14, "VICTIM " + victimNumber + " FOUND!", 640, 100, 0, 0, 1999, "center", -5);
-        textAnimate ta = game.display.addAnimatedText(new textAnimate(game, "vic20found", "chunky", 640, 100, 5, 5, "shake", "single"), "splash");
+        game.display.addAnimatedText(new textAnimate(game, "vic20found", "chunky", 640, 100, 5, 5, "shake", "single"), "splash");
         int baseAdd = secondsCounter * (2000 * (game.logicMode.woodsChaseWins + 1));
         int thisVictim = game.logicMode.comboLastBaseValue * victimNumber;
         string modifyer = "";
         if (victimValue != 0) modifyer = "NOW: "; else modifyer = "START: ";
-        int v1 = thisVictim + baseAdd;
-        victimValue = victimValue + v1;
-        victimTotal = victimTotal + v1;
+        int valueGained = thisVictim + baseAdd;
+        victimValue = victimValue + valueGained;
+        victimTotal = victimTotal + valueGained;
         game.display.splashTextChunky("comboValue3", this.game.TCMyellow, this.game.TCMblack, 0, 9, "VICTIM " + victimNumber + " VALUE " + modifyer, 640, 510, 0, 0, 1999, "center", -5);
 
         game.display.splashTextChunky("comboValue4", this.game.TCMyellow, this.game.TCMblack, 0, 12, game.convertScore(victimValue), 640, 625, 5, 0, 1999, "center", -5);
@@ -615,9 +613,9 @@ public class woodsChaseMode : Mode
         combovalue2.Append(game.convertScore(baseAdd));
 
         game.display.splashTextChunky("comboValue2", this.game.TCMoffwhite, this.game.TCMblack, 0, 6, combovalue2.ToString(), 640, 80, 0, 0, 1999, "center", -5);
-        int v2 = baseAdd + thisVictim;
-        victimValue = victimValue + v2;
-        victimTotal = victimTotal + v2;
+        int valueGained = baseAdd + thisVictim;
+        victimValue = victimValue + valueGained;
+        victimTotal = victimTotal + valueGained;
         game.display.splashTextChunky("comboValue3", this.game.TCMyellow, this.game.TCMblack, 0, 10, "VICTIM " + victimNumber + " VALUE NOW:", 640, 510, 0, 0, 1999, "center", -5);
         
 
