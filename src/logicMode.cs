@@ -292,7 +292,7 @@ public class logicMode:Mode
                 }
                 if(ballEnteredGrinder == true)
                 {
-                    leftRampToDiverterAverage = (int)timerAccess("left_ramp-divert_grinder", leftRampToDivertedTicks);
+                    leftRampToDiverterAverage = timerAccess("left_ramp-divert_grinder", leftRampToDivertedTicks);
                     leftRampToDivertedTimer = false;
                     leftRampToDivertedTicks = 0;
                     grinderDiverterEnable = false;
@@ -654,8 +654,7 @@ public class logicMode:Mode
     public bool evt_player_added()
     {
         int newPlayerIndex = game.players.Count - 1;
-        Player p = game.players[newPlayerIndex];
-        p.playfieldModifierTimeStarted = game.gameplay_settings.pfMuxTimerMinimum.value;
+        game.players[newPlayerIndex].playfieldModifierTimeStarted = game.gameplay_settings.pfMuxTimerMinimum.value;
         game.players[newPlayerIndex].playfieldModifierLit = false;
         game.players[newPlayerIndex].sallyValue = 50000;
         game.players[newPlayerIndex].skillShotBaseValue = 200000;
@@ -1334,7 +1333,7 @@ public class logicMode:Mode
                 delaySystem.cancel_delayed("rightOrbitSuppressCLEAR", Name);
                 rightOrbitSuppress = false;
             }
-            rightOrbitAverage = (int)timerAccess("orbit_right-left", rightOrbitTimer);
+            rightOrbitAverage = timerAccess("orbit_right-left", rightOrbitTimer);
             rightOrbitTimer = 299;
             //force a left combo
             if(game.arrows[0].comboEnabled == true)
@@ -1658,7 +1657,7 @@ public class logicMode:Mode
     {
         if(leftRampToInlaneTimer == true)
         {
-            leftRampToInlaneAverage = (int)timerAccess("left_ramp-left_inlane", leftRampToInlaneTicks);
+            leftRampToInlaneAverage = timerAccess("left_ramp-left_inlane", leftRampToInlaneTicks);
             leftRampToInlaneTimer = false;
             leftRampToInlaneTicks = 0;
             leftRampExit();
@@ -2031,7 +2030,7 @@ public class logicMode:Mode
         }
         if(rightRamp2ToLeftLoopTimer < rightRamp2ToLeftLoopAverage + 15)
         {
-            rightRamp2ToLeftLoopAverage = (int)timerAccess("right_ramp2-leftOrbit", rightRamp2ToLeftLoopTimer);
+            rightRamp2ToLeftLoopAverage = timerAccess("right_ramp2-leftOrbit", rightRamp2ToLeftLoopTimer);
             rightRamp2ToLeftLoopTimer = 299;
             return true;
         }
@@ -2042,7 +2041,7 @@ public class logicMode:Mode
                 delaySystem.cancel_delayed("rightLoopSuppressCLEAR", Name);
                 rightLoopSuppress = false;
             }
-            rightLoopAverage = (int)timerAccess("loop_right-left", rightLoopTimer);
+            rightLoopAverage = timerAccess("loop_right-left", rightLoopTimer);
             rightLoopTimer = 299;
             return true;
         }
@@ -2261,7 +2260,7 @@ public class logicMode:Mode
                 delaySystem.cancel_delayed("leftLoopSuppressCLEAR", Name);
                 leftLoopSuppress = false;
             }
-            leftLoopAverage = (int)timerAccess("loop_left-right", leftLoopTimer);
+            leftLoopAverage = timerAccess("loop_left-right", leftLoopTimer);
             leftLoopTimer = 299;
             game.bbqMode.targetDown();
             dropLoopHurryUp = true;
@@ -2316,7 +2315,7 @@ public class logicMode:Mode
     {
         if(rightRamp1ToInlaneTimer < 299)
         {
-            rightRamp1ToInlaneAverage = (int)timerAccess("right_ramp1-rollover", rightRamp1ToInlaneTimer);
+            rightRamp1ToInlaneAverage = timerAccess("right_ramp1-rollover", rightRamp1ToInlaneTimer);
             rightRamp1ToInlaneTimer = 299;
         }
         pamPopsAt = rightRamp1ToInlaneAverage / 2 + 10;
@@ -2410,7 +2409,7 @@ public class logicMode:Mode
                 delaySystem.cancel_delayed("leftOrbitSuppressCLEAR", Name);
                 leftOrbitSuppress = false;
             }
-            leftOrbitAverage = (int)timerAccess("orbit_left-right", leftOrbitTimer);
+            leftOrbitAverage = timerAccess("orbit_left-right", leftOrbitTimer);
             leftOrbitTimer = 299;
             //force a right combo
             if(game.arrows[3].comboEnabled == true)
@@ -3103,7 +3102,7 @@ public class logicMode:Mode
     public void resetComboMeter(bool sadAnimate = false)
     {
         comboBarPointer = -1;
-        pinAPI.led_disable((byte)76, 18, true);
+        pinAPI.led_disable(76, 18, true);
         for(int i = 0; i < 18; i++)
         {
             killerCombosValue[i] = 0;
