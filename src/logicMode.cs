@@ -1763,8 +1763,8 @@ public class logicMode:Mode
                 }
                 else
                 {
-                    int theTempInt = game.players[game.getCurrentPlayer() - 1].holdMultiplierCount - dropLoopHurryUpCount;
-                    dropLine1.Append("CHAIN " + theTempInt + " MORE TO HOLD MULTIPLIER");
+                    int combosToHold = game.players[game.getCurrentPlayer() - 1].holdMultiplierCount - dropLoopHurryUpCount;
+                    dropLine1.Append("CHAIN " + combosToHold + " MORE TO HOLD MULTIPLIER");
                 }
             }
             else
@@ -1780,9 +1780,9 @@ public class logicMode:Mode
             {
                 game.lightShows.scoop_chain_ring_red.play(2, false);
             }
-            int theIntValue = dropLoopHurryUpValue;
+            int scoredValue = dropLoopHurryUpValue;
             game.addScore(dropLoopHurryUpValue);
-            scoopComboDisplay("LOOP COMBO", priority, theIntValue, dropLine1.ToString(), valueForMessageBlink);
+            scoopComboDisplay("LOOP COMBO", priority, scoredValue, dropLine1.ToString(), valueForMessageBlink);
             dropLoopHurryUpValue += 100000 * chainMux;
             suppressNextMidScoopLightshow = true;
             dropChainActive = true;
@@ -1802,7 +1802,7 @@ public class logicMode:Mode
             {
                 game.lightShows.scoop_chain_ring_red.play(2, false);
             }
-            int theIntValue = dropHurryUpValue;
+            int scoredValue = dropHurryUpValue;
             game.addScore(dropHurryUpValue);
             string dropLine1 = null;
             int valueForMessageBlink = 0;
@@ -1815,7 +1815,7 @@ public class logicMode:Mode
                 dropLine1 = "GO FOR LOOP COMBO!";
                 valueForMessageBlink = 2;
             }
-            scoopComboDisplay("SCOOP COMBO", 80, theIntValue, dropLine1, valueForMessageBlink);
+            scoopComboDisplay("SCOOP COMBO", 80, scoredValue, dropLine1, valueForMessageBlink);
             dropHurryUpValue += 75000 * chainMux;
             suppressNextMidScoopLightshow = true;
             dropChainActive = true;
@@ -2130,26 +2130,26 @@ public class logicMode:Mode
             doorFrenzyTimeout = false;
         });
         doorFrenzyProgress++;
-        int tempTarget = doorFrenzyWins + 3;
-        if(tempTarget > 6)
+        int frenzyTarget = doorFrenzyWins + 3;
+        if(frenzyTarget > 6)
         {
-            tempTarget = 6;
+            frenzyTarget = 6;
         }
         game.lightShows.doorDummyHit_0.play(2, false);
         game.doorMode.leatherfaceSpin(1, (UnityEngine.Random.Range(0, 10) > 5));
         game.knockershakermode.shakeItBaby(200, 15);
-        StringBuilder tempItem = new StringBuilder("dummyHit_");
+        StringBuilder hitSound = new StringBuilder("dummyHit_");
         if(doorFrenzyProgress > 5)
         {
-            tempItem.Append("5");
+            hitSound.Append("5");
         }
         else
         {
-            tempItem.Append(doorFrenzyProgress);
+            hitSound.Append(doorFrenzyProgress);
         }
-        audioHelper.playSFX(tempItem.ToString());
+        audioHelper.playSFX(hitSound.ToString());
         game.display.videoSplash("doorModeAdvance");
-        if(doorFrenzyProgress == tempTarget - 1)
+        if(doorFrenzyProgress == frenzyTarget - 1)
         {
             doorFrenzyProgress = 99;
             game.doorMode.addModeStart("subJ_dummydoor"); //queued 99 here
@@ -2157,11 +2157,11 @@ public class logicMode:Mode
         }
         else
         {
-            StringBuilder tempChars = new StringBuilder("");
-            tempChars.Append(doorFrenzyProgress);
-            tempChars.Append("/");
-            tempChars.Append(tempTarget - 1);
-            game.display.splashTextFlat("doorModeAdvance", game.TCMblack, 0.0f, 30, tempChars.ToString(), 950, 525, 0, 0.25, 1999.0, "center");
+            StringBuilder progressText = new StringBuilder("");
+            progressText.Append(doorFrenzyProgress);
+            progressText.Append("/");
+            progressText.Append(frenzyTarget - 1);
+            game.display.splashTextFlat("doorModeAdvance", game.TCMblack, 0.0f, 30, progressText.ToString(), 950, 525, 0, 0.25, 1999.0, "center");
             game.doorMode.doorAdvanceAnimation(1614, true, 950); //end spot, true, center of screen, left of door 1
         }
         update_lamps();
@@ -2695,11 +2695,11 @@ public class logicMode:Mode
             }
             else
             {
-                StringBuilder tempProgress = new StringBuilder("" + pamProgress);
-                tempProgress.Append("/");
-                tempProgress.Append(game.pamShotsToStart.ToString());
+                StringBuilder progressText = new StringBuilder("" + pamProgress);
+                progressText.Append("/");
+                progressText.Append(game.pamShotsToStart.ToString());
                 game.display.videoSplash("pamAdvance");
-                game.display.splashTextFlat("doorModeAdvance", game.TCMblack, 0.0f, 26, tempProgress.ToString(), 330, 525, 0, 0.25, 1999.0, "center");
+                game.display.splashTextFlat("doorModeAdvance", game.TCMblack, 0.0f, 26, progressText.ToString(), 330, 525, 0, 0.25, 1999.0, "center");
                 game.doorMode.doorAdvanceAnimation(-334, false, 330); //left, true, center of screen, left of door 1
                 bgDisplayUpdate();  //this is needed if it doesn't call another mode
             }
@@ -3023,7 +3023,7 @@ public class logicMode:Mode
                         }
                         yPos -= 30;
                     }
-                    int tempXpos = 540;
+                    int labelYpos = 540;
                     for(int i = 1; i < 4; i++)
                     {
                         int theBlink = 0;
@@ -3031,9 +3031,9 @@ public class logicMode:Mode
                         {
                             theBlink = 2;
                         }
-                        StringBuilder tempString = new StringBuilder(meterMuxLevel[i] + "X");
-                        game.display.splashTextChunky("mux_" + i, meterColors[i], game.TCMblack, 0.0f, 8, tempString.ToString(), 255, tempXpos, theBlink, 0.0, 1999.0, "center");
-                        tempXpos -= 180;
+                        StringBuilder muxLabel = new StringBuilder(meterMuxLevel[i] + "X");
+                        game.display.splashTextChunky("mux_" + i, meterColors[i], game.TCMblack, 0.0f, 8, muxLabel.ToString(), 255, labelYpos, theBlink, 0.0, 1999.0, "center");
+                        labelYpos -= 180;
                     }
                 }  
                 else
@@ -3068,11 +3068,11 @@ public class logicMode:Mode
         {
             theMux = 0;
         }
-        byte tempMux = (byte)(theMux * 10);
-        tempMux += 5; //from PWM on the 24v board, setColor doesn't setColor black
+        byte fadeStep = (byte)(theMux * 10);
+        fadeStep += 5; //from PWM on the 24v board, setColor doesn't setColor black
         if(actionCashInEnable == true)
         {
-            rgbMode.setFade("buttons", tempMux, true, meterColors[theMux], game.TCMblack);
+            rgbMode.setFade("buttons", fadeStep, true, meterColors[theMux], game.TCMblack);
         }
         return theMux;
     }
@@ -3270,9 +3270,9 @@ public class logicMode:Mode
         if(featureAtScoop.Count > 1 && modeProgress == true)
         {
             int theCount = featureAtScoop.Count;
-            string theTempItem = featureAtScoop[theCount - 1];
+            string lastFeature = featureAtScoop[theCount - 1];
             featureAtScoop.RemoveAt(theCount - 1);
-            featureAtScoop.Insert(0, theTempItem);
+            featureAtScoop.Insert(0, lastFeature);
             updateFrontScoopInserts();
             if(game.doorMode.doorModeCount < 2)
             {
