@@ -14,14 +14,14 @@ public class appendMatch : MonoBehaviour
 
     public void spawn_(TCPChat.MyPacket p)
     {
-        Bounds b        = gameObject.GetComponent<TextMeshPro>().bounds;
-        Vector3 MaxPos  = b.max;
+        Bounds bounds   = gameObject.GetComponent<TextMeshPro>().bounds;
+        Vector3 MaxPos  = bounds.max;
     }
 
     private void Update()
     {
-        Bounds b        = gameObject.GetComponent<TextMeshPro>().bounds;
-        Vector3 MaxPos  = b.max;
+        Bounds bounds   = gameObject.GetComponent<TextMeshPro>().bounds;
+        Vector3 MaxPos  = bounds.max;
         subNumber.transform.position = MaxPos;
     }
 }
