@@ -73,7 +73,7 @@ public static class audioMusicFiles
     {
         string assetLocation = "music";
         string[] subDirectories = Directory.GetDirectories(Application.dataPath + "/Resources/" + assetLocation,"*",SearchOption.TopDirectoryOnly);
-        int num = 0;
+        int loadedCount = 0;
 
         foreach (string subDirectory in subDirectories)
         {
@@ -92,7 +92,7 @@ public static class audioMusicFiles
                 {
                     clips[fileName] = loadedClip;
                     Debug.Log("Loaded OGG: " + fileName);
-                    num = num + 1;
+                    loadedCount = loadedCount + 1;
                 }
                 else
                 {
@@ -101,7 +101,7 @@ public static class audioMusicFiles
             }
         }
 
-        Debug.Log("Loaded " + num + " audio clips from the 'music' folder.");
+        Debug.Log("Loaded " + loadedCount + " audio clips from the 'music' folder.");
 
     }
 
