@@ -56,9 +56,9 @@ public class matchMode : Mode
     }
     public void match_Reveal()
     {
-        StringBuilder stringBuilder = new StringBuilder("match");
-        stringBuilder.Append(this.winningMatchNumber);
-        game.display.videoBase(stringBuilder.ToString(), -1.0);
+        StringBuilder videoName = new StringBuilder("match");
+        videoName.Append(this.winningMatchNumber);
+        game.display.videoBase(videoName.ToString(), -1.0);
         audioHelper.playSFX("match_number", -1, false);
         drawMatchPlayerScores(true);
         delaySystem.delay("matchD", Name, 1.2, delegate
