@@ -284,8 +284,7 @@ public class menuSystem : Mode
 
         for (int i = 0; i < 5; i++)
         {
-            var val = index - 2 + i;
-            sel.Add(val);
+            sel.Add(index - 2 + i);
         }
         return sel;
     }
