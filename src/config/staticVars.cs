@@ -62,8 +62,8 @@ public static class staticVars
         var builder = new StringBuilder(config_path);
         builder.Append("asset_list.json");
        
-        var j1 = File.ReadAllText(builder.ToString());
-        IList<Animation> deserializedProduct = JsonConvert.DeserializeObject<IList<Animation>>(j1);
+        var assetListJson = File.ReadAllText(builder.ToString());
+        IList<Animation> assetList = JsonConvert.DeserializeObject<IList<Animation>>(assetListJson);
         Animation thisAnimation;
 
         float xPivot = 0.5f;
@@ -72,23 +72,23 @@ public static class staticVars
         int persist_cnt = 0;
         int search_cnt = 0;
 
-		foreach (var key in deserializedProduct)
+		foreach (var asset in assetList)
         {
              thisAnimation = new Animation();
-             thisAnimation.key = key.key;
-             thisAnimation.persistant = key.persistant;
+             thisAnimation.key = asset.key;
+             thisAnimation.persistant = asset.persistant;
             
              builder = new StringBuilder(dmd_path);
-             builder.Append(key.file);
+             builder.Append(asset.file);
              thisAnimation.filename = builder.ToString();
 
-            thisAnimation.x_loc = key.x_loc;
-            thisAnimation.y_loc = key.y_loc;
-            thisAnimation.loop = key.repeatAnim;
-            thisAnimation.anchor = key.anchor;
+            thisAnimation.x_loc = asset.x_loc;
+            thisAnimation.y_loc = asset.y_loc;
+            thisAnimation.loop = asset.repeatAnim;
+            thisAnimation.anchor = asset.anchor;
 
             // if we have numbered frames, load them into memory as a list
-            if (key.@file.Contains("%"))
+            if (asset.@file.Contains("%"))
             {
                 animation_frames png_frames_ = new animation_frames();
                 for (int img_count = 0; img_count < 100000; img_count++)
@@ -107,7 +107,7 @@ public static class staticVars
                     }
                     else
                     {
-                        png_frames[key.key] = png_frames_;
+                        png_frames[asset.key] = png_frames_;
                         break;
                     }
 
@@ -157,12 +157,12 @@ public static class staticVars
             if (thisAnimation.persistant)
             {
                 thisAnimation.sprite_ = LoadNewSprite(thisAnimation.filename, pixelPerUnit_, xPivot, yPivot);
-                Animations_[key.key] = thisAnimation;
+                Animations_[asset.key] = thisAnimation;
                 persist_cnt++;
             }
             else
             {
-                Animations_[key.key] = thisAnimation; 
+                Animations_[asset.key] = thisAnimation; 
                 search_cnt++;
             }
 
