@@ -111,7 +111,7 @@ public class comboMode : Mode
 				if (dialRotate < 8)
 				{
 					//flip off the previous one
-					pinAPI.led_disable((byte)windDial[dialRotate + 1]);
+					pinAPI.led_disable(windDial[dialRotate + 1]);
 				}
 
 				//did we reach the end?
@@ -262,10 +262,10 @@ public class comboMode : Mode
 		if (startSlice(50) == false){ return; }
 
 		game.display.sliceImage("lower_slice", 640, 520);
-		var foobar = new StringBuilder();
-		foobar.Append(whichMultiple.ToString());
-		foobar.Append("<size=10>X</size> COMBO");
-		game.display.sliceText(370, 620, 0f, -1, 12, "COMBO_TEXT", "center", game.TCMblack, foobar.ToString(), "TCM_1", 0, 65535, false, false, false, 4);
+		var comboText = new StringBuilder();
+		comboText.Append(whichMultiple.ToString());
+		comboText.Append("<size=10>X</size> COMBO");
+		game.display.sliceText(370, 620, 0f, -1, 12, "COMBO_TEXT", "center", game.TCMblack, comboText.ToString(), "TCM_1", 0, 65535, false, false, false, 4);
 		game.display.sliceText(910, 620, 0f, -1, 12, "COMBO_VALUE", "center", game.TCMblack, game.convertScore(whatValue), "TCM_1", 0, 65535, true, false, false, 4);
 	}
 
@@ -283,11 +283,11 @@ public class comboMode : Mode
 		if (startSlice(100) == false) { return; }
 
 		game.display.sliceImage("lower_slice_shot", 640, 520);
-		StringBuilder bungus = new StringBuilder("SHOT ");
-		bungus.Append(whatMux.ToString());
-		bungus.Append("X ");
-		bungus.Append(game.convertScore(whatValue));
-		game.display.sliceText(640, 620, 0f, -1, 14, "COMBO_VALUE", "center", game.TCMblack, bungus.ToString(), "TCM_1", 0, 65535, true, false, false, 2);
+		StringBuilder shotText = new StringBuilder("SHOT ");
+		shotText.Append(whatMux.ToString());
+		shotText.Append("X ");
+		shotText.Append(game.convertScore(whatValue));
+		game.display.sliceText(640, 620, 0f, -1, 14, "COMBO_VALUE", "center", game.TCMblack, shotText.ToString(), "TCM_1", 0, 65535, true, false, false, 2);
 	}
 
 	public void showTopModeScoreSlice(string theMode, string theName, long theScore)
