@@ -154,19 +154,19 @@ public static class SwitchConfig
 
 
 
-        string loc;
+        string switchReportPath;
         if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
         {
-            loc = "/game/audits/_switch_reports.json";
+            switchReportPath = "/game/audits/_switch_reports.json";
         }
         else
         {
-            loc = "c:\\TCM_game\\audits\\_switch_reports.json";
+            switchReportPath = "c:\\TCM_game\\audits\\_switch_reports.json";
         }
 
         try
         {
-            string jsonString = File.ReadAllText(loc);
+            string jsonString = File.ReadAllText(switchReportPath);
             List<switch_log_structure> loadedSwitchData = JsonConvert.DeserializeObject<List<switch_log_structure>>(jsonString);
             loadedSwitchData.AddRange(switchData.Skip(loadedSwitchData.Count));
             switchData.Clear();
@@ -193,19 +193,19 @@ public static class SwitchConfig
         timerDefaults.Add(new timing_log_structure("vuk-lock_2", 30));
         timerDefaults.Add(new timing_log_structure("vuk-lock_3", 30));
 
-        string loc2;
+        string timingReportPath;
         if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
         {
-            loc2 = "/game/audits/_timing_reports.json";
+            timingReportPath = "/game/audits/_timing_reports.json";
         }
         else
         {
-            loc2 = "c:\\TCM_game\\audits\\_timing_reports.json";
+            timingReportPath = "c:\\TCM_game\\audits\\_timing_reports.json";
         }
 
         try
         {
-            List<timing_log_structure> loadedTimingData = JsonConvert.DeserializeObject<List<timing_log_structure>>(File.ReadAllText(loc2));
+            List<timing_log_structure> loadedTimingData = JsonConvert.DeserializeObject<List<timing_log_structure>>(File.ReadAllText(timingReportPath));
             foreach (var entry in loadedTimingData)
             {
                 timingData.Add(entry);
@@ -442,22 +442,22 @@ public static class SwitchConfig
     public static void setDebounce(byte num, int debounce) { Prinodex.setDebounce(num, debounce); }
     public static string getSwitchObject(byte n)
     {
-        foreach (KeyValuePair<int, string> obj in SwitchConfig.switchNumKey)
+        foreach (KeyValuePair<int, string> pair in SwitchConfig.switchNumKey)
         {
-            if (obj.Key == n)
+            if (pair.Key == n)
             {
-                return obj.Value;
+                return pair.Value;
             }
         }
         return "NONE";
     }
     public static int getSwitchNum(string whatName)
     {
-        foreach (KeyValuePair<string, int> obj in SwitchConfig.switchKeyNum)
+        foreach (KeyValuePair<string, int> pair in SwitchConfig.switchKeyNum)
         {
-            if (obj.Key == whatName)
+            if (pair.Key == whatName)
             {
-                return obj.Value;
+                return pair.Value;
             }
         }
         return 0;
@@ -474,7 +474,7 @@ public static class SwitchConfig
 
     public static int getState(byte n, byte state)
     {
-        string tmw = SwitchConfig.getSwitchObject(n);
-        return SwitchConfig.sw_reverse(SwitchConfig.switches[tmw], state);
+        string switchName = SwitchConfig.getSwitchObject(n);
+        return SwitchConfig.sw_reverse(SwitchConfig.switches[switchName], state);
     }
 }
