@@ -684,13 +684,13 @@ public class menuPricing : Mode
         int counter = 145;
         for (int i = 0; i < 10; i++)
         {
-            dynamic onject = items[j]._getValue();
+            dynamic settingValue = items[j]._getValue();
             string value;
             if ((items[j].increments != 0))
-                value = onject.ToString("N0");
+                value = settingValue.ToString("N0");
             else
             {
-                value = onject.ToString();
+                value = settingValue.ToString();
             }
                 game.drawItem(isEditing, counter, items[j].display_string, value, items[j].value_type);
             // display options have three possible areas.
