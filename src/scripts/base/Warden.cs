@@ -225,28 +225,28 @@ public static class Warden
                             Thread.Sleep(20);
                             continue;
                         }
-                        int b = serialPort.ReadByte();
+                        int received = serialPort.ReadByte();
                         if(pointer == 0)
                         {
-                            if(b != 60)
+                            if(received != OPCODE_REPLY_START)
                             {
-                                message[pointer++] = 60;
-                                message[pointer++] = (byte) b;
-                                switch(b)
+                                message[pointer++] = OPCODE_REPLY_START;
+                                message[pointer++] = (byte) received;
+                                switch(received)
                                 {
-                                    case 1: //switch press
+                                    case OPCODE_SWITCH_PRESS: //switch press
                                     length = 1;
                                     break;
-                                    case 0: // switch release
+                                    case OPCODE_SWITCH_RELEASE: // switch release
                                     length = 1;
                                     break;
-                                    case 152: //switch state
+                                    case OPCODE_SWITCH_STATE: //switch state
                                     length = 2;
                                     break;
-                                    case 168: //coil configuration
+                                    case OPCODE_GET_COIL_CONFIG: //coil configuration
                                     length = 5;
                                     break;
-                                    case 162: //Error message
+                                    case OPCODE_ERROR: //Error message
                                     length = 1;
                                     break;
                                 }
@@ -255,7 +255,7 @@ public static class Warden
                         }
                         else
                         {
-                                message[pointer] = (byte)b;
+                                message[pointer] = (byte)received;
                                 if(pointer == length)
                                 {
                                     lock(receivedDataQueue)
@@ -487,8 +487,7 @@ public static class Warden
     }
     public static byte palette_color_maker(byte color_1, byte color_2)
     {
-            byte output = (byte)((color_1 << 4) | color_2);
-            return output;
+            return (byte)((color_1 << 4) | color_2);
     }
     public static void blink_led(byte which, byte r, byte g,byte b, byte speed = 1, byte howMany = 1, bool is_overlay = false)
     {
@@ -814,12 +813,12 @@ public static class Warden
         if(serial.BytesToRead == 0) {
             return null;
         }
-        int c = -1;
-        int b = -1;
+        int startByte = -1;
+        int opcode = -1;
         try{
             try
             {
-                c = serial.ReadByte();
+                startByte = serial.ReadByte();
              }
              catch(System.IO.IOException e)
              {
@@ -833,14 +832,14 @@ public static class Warden
         {
             return null;
         }
-        if(c == OPCODE_REPLY_START)
+        if(startByte == OPCODE_REPLY_START)
         {
             while(true)
             {
                 try
                 {
-                    b = serial.ReadByte();
-                    if(b != OPCODE_REPLY_START)
+                    opcode = serial.ReadByte();
+                    if(opcode != OPCODE_REPLY_START)
                     {
                         break;
                     }
@@ -851,7 +850,7 @@ public static class Warden
                     return null;
                 }
             }
-            switch(b)
+            switch(opcode)
             {
                 case OPCODE_SWITCH_PRESS:
                     return switchChange(serial.ReadByte(), true);
@@ -916,7 +915,7 @@ public static class Warden
                     UnityEngine.Debug.LogError("Warden Error: 0x" + serial.ReadByte().ToString("X2") );
                     return null;
                 default:
-                    UnityEngine.Debug.LogError("UNRECOGNIZED OPCODE: 0x" + b.ToString("X2"));
+                    UnityEngine.Debug.LogError("UNRECOGNIZED OPCODE: 0x" + opcode.ToString("X2"));
                     return null;
             }
         }
@@ -929,13 +928,13 @@ public static class Warden
         {
             return null;
         }
-        int c = -1;
-        int b = -1;
+        int startByte = -1;
+        int opcode = -1;
         try
         {
             try
             {
-                c = serialManager.ReceiveByte();
+                startByte = serialManager.ReceiveByte();
              }
              catch(System.IO.IOException e)
              {
@@ -947,14 +946,14 @@ public static class Warden
         {
             return null;
         }
-        if(c == OPCODE_REPLY_START)
+        if(startByte == OPCODE_REPLY_START)
         {
             while(true)
             {
                 try
                 {
-                    b = serialManager.ReceiveByte();
-                    if(b != OPCODE_REPLY_START)
+                    opcode = serialManager.ReceiveByte();
+                    if(opcode != OPCODE_REPLY_START)
                     {
                         break;
                     }
@@ -962,11 +961,11 @@ public static class Warden
                 catch(System.TimeoutException e)
                 {
                     UnityEngine.Debug.Log(e + "Serial read failed.");
-                    b = 0;
+                    opcode = 0;
                     return null;
                 }
             }
-            switch(b)
+            switch(opcode)
             {
                 case OPCODE_SWITCH_PRESS:
                     return switchChange(serialManager.ReceiveByte(), true);
@@ -1034,7 +1033,7 @@ public static class Warden
                     UnityEngine.Debug.LogError("Warden Error: 0x" + serialManager.ReceiveByte().ToString("X2") );
                     return null;
                 default:
-                    UnityEngine.Debug.LogError("UNRECOGNIZED OPCODE: 0x" + b.ToString("X2"));
+                    UnityEngine.Debug.LogError("UNRECOGNIZED OPCODE: 0x" + opcode.ToString("X2"));
                     return null;
             }
         }
