@@ -65,9 +65,9 @@ public class hitchhikerMode : Mode
 		game.modesStartedThisGame += 1;
 		this.player_name = "PLAYER " + (game.getCurrentPlayer());
 		this.modeScoreObject = highscoreHandler.getModeScoreObject("HITCHHIKER");
-		(string, long) ret = highscoreHandler.getRecordsFromMode(this.modeScoreObject);
-		this.modeTopName = ret.Item1;
-		this.modeTopScore = ret.Item2;
+		(string, long) records = highscoreHandler.getRecordsFromMode(this.modeScoreObject);
+		this.modeTopName = records.Item1;
+		this.modeTopScore = records.Item2;
 		
 		this.winStatusString = "TOTAL WINS: " + game.logicMode.hitchhikerWins;
 		
@@ -115,14 +115,14 @@ public class hitchhikerMode : Mode
 		
 		
 		if (game.logicMode.getCharacter() == "hitchhiker") {
-			float mp = 0.30f * ((float) game.logicMode.hitchhikerWins + 1);
-			this.hitchMux = 1.0f + mp;
-			int percent = (int) (mp * 100);
+			float bonus = 0.30f * (game.logicMode.hitchhikerWins + 1);
+			this.hitchMux = 1.0f + bonus;
+			int percent = (int) (bonus * 100);
 			game.display.splashTextChunky("hitchBonusA", this.game.TCMyellow, this.game.TCMblack, 0, 8, "HITCHHIKER", 640, 540, 0, 3.0, 1999, "center");
-			StringBuilder sb0 = new StringBuilder(percent.ToString());
-			sb0.Append("%");
-			game.display.splashTextChunky("hitchBonusB", this.game.TCMyellow, this.game.TCMblack, 0, 8, "CHARACTER BONUS: +" + sb0, 640, 630, 4, 3.0, 1999, "center");
-			game.basegamemode.changeScoreModifier("HITCHHIKER BONUS " + sb0);
+			StringBuilder percentText = new StringBuilder(percent.ToString());
+			percentText.Append("%");
+			game.display.splashTextChunky("hitchBonusB", this.game.TCMyellow, this.game.TCMblack, 0, 8, "CHARACTER BONUS: +" + percentText, 640, 630, 4, 3.0, 1999, "center");
+			game.basegamemode.changeScoreModifier("HITCHHIKER BONUS " + percentText);
 			
 		}
 		
@@ -421,11 +421,9 @@ public void musicRamp(string rampToWhat, double howLong)
   {
     this.vanAdvanceShots[whichShot] = 11;
     rgbMode.setFlash("speakers", 1, 30, game.kitWhite);
-    int idx = 0;
     for (int i = 0; i < 10; i ++)
     {
-      this.game.arrows[shotLoc[idx]].modeHandlerOff(true);
-      idx = idx + 1;
+      this.game.arrows[shotLoc[i]].modeHandlerOff(true);
     }
 		
     this.game.arrows[shotLoc[whichShot]].modeTemp(255,255,255, "blinking", 1, 20);
@@ -439,12 +437,12 @@ public void musicRamp(string rampToWhat, double howLong)
 		this.addModeScore(this.rideAdvanceValue, .3, true);
 		
 		 
-		 StringBuilder rid = new StringBuilder("RIDE ADVANCE " + this.carProgress + "/" + this.carProgressGoal);
-    this.game.display.splashTextChunky("ride", this.game.TCMoffwhite, this.game.TCMblack, 0, 15,rid.ToString(), 620, 400, 0, 0, 1999, "center"); 
+		 StringBuilder rideText = new StringBuilder("RIDE ADVANCE " + this.carProgress + "/" + this.carProgressGoal);
+    this.game.display.splashTextChunky("ride", this.game.TCMoffwhite, this.game.TCMblack, 0, 15,rideText.ToString(), 620, 400, 0, 0, 1999, "center"); 
     this.game.display.addAnimatedText(new textAnimate(this.game, "ride", "chunky", 620, 400, 660, 400, "move", "single"), "splash").setMoveSpeed(0.26f);
     
-	StringBuilder rgreater = new StringBuilder(this.game.convertScore(this.rideAdvanceValue));
-    this.game.display.splashTextChunky("ridevalue", this.game.TCMyellow, this.game.TCMblack, 0, 18, rgreater.ToString(), 640, 570, 2, 0, 1999, "center"); 
+	StringBuilder rideValueText = new StringBuilder(this.game.convertScore(this.rideAdvanceValue));
+    this.game.display.splashTextChunky("ridevalue", this.game.TCMyellow, this.game.TCMblack, 0, 18, rideValueText.ToString(), 640, 570, 2, 0, 1999, "center"); 
     this.game.display.addAnimatedText(new textAnimate(this.game, "ridevalue", "chunky", 640, 570, 5, 100, "zoom", "single"), "splash").setScaleTime(0.4, false);
 		
 		
@@ -612,42 +610,40 @@ public void musicRamp(string rampToWhat, double howLong)
     this.speedSecondsBonus += this.secondsCounter;
 	
 	
-    int idx = 0;
 	for (int i = 0; i < 10; i ++)
 	{
-		this.game.arrows[shotLoc[idx]].modeHandlerOff(true);
-		idx = idx + 1;
+		this.game.arrows[shotLoc[i]].modeHandlerOff(true);
 	}
 
     this.hitchPhase = 10;
 
 
-    int spawnF = 250000* (1 + game.logicMode.hitchhikerWins);
+    int hitchedValue = 250000* (1 + game.logicMode.hitchhikerWins);
 	
 	musicRamp ("hitch_ramp_4", 10);
 	game.display.videoSplash("hitchRideHitched",100,0, false, true);
     
     this.game.display.splashTextChunky("hitchRideHitched", this.game.TCMoffwhite, this.game.TCMblack, 0, 12, "RIDE HITCHED!", 640, 100, 0, 0, 1999, "center");
     
-    this.game.display.splashTextChunky("splashJackpot", this.game.TCMoffwhite, this.game.TCMblack, 0, 14, this.game.convertScore(spawnF), 640, 250, 4, 0, 1999, "center"); 
+    this.game.display.splashTextChunky("splashJackpot", this.game.TCMoffwhite, this.game.TCMblack, 0, 14, this.game.convertScore(hitchedValue), 640, 250, 4, 0, 1999, "center"); 
     this.game.display.addAnimatedText(new textAnimate(this.game, "splashJackpot", "chunky", 640, 250, 4, 4, "shake", "single"), "base");
 	
 	
     //compute ride advance value
     this.rideAdvanceValue = 150000 + this.secondsCounter * 10000 ;
-    StringBuilder sb7 = new StringBuilder("RIDE ADVANCE VALUE: ");
-    sb7.Append(this.game.convertScore(this.rideAdvanceValue));
+    StringBuilder advanceValueText = new StringBuilder("RIDE ADVANCE VALUE: ");
+    advanceValueText.Append(this.game.convertScore(this.rideAdvanceValue));
     
-    this.game.display.splashTextChunky("RIDE ADVANCE VALUEX", this.game.TCMyellow, this.game.TCMblack, 0, 8, sb7.ToString(), 640, 430, 0, 0, 1999, "center");
+    this.game.display.splashTextChunky("RIDE ADVANCE VALUEX", this.game.TCMyellow, this.game.TCMblack, 0, 8, advanceValueText.ToString(), 640, 430, 0, 0, 1999, "center");
     
     
     audioHelper.speechRange("pickup_",7);
 
-    StringBuilder sb8 = new StringBuilder("SPEED BONUS NOW: ");
-    sb8.Append(this.speedSecondsBonus);
-    if (this.speedSecondsBonus == 1) {sb8.Append(" SECOND");}
-    else {sb8.Append(" SECONDS");}
-    this.game.display.splashTextChunky("timebonus1", this.game.TCMyellow, this.game.TCMblack, 0, 7, sb8.ToString(), 640, 523, 0, 0, 1999, "center");
+    StringBuilder speedBonusText = new StringBuilder("SPEED BONUS NOW: ");
+    speedBonusText.Append(this.speedSecondsBonus);
+    if (this.speedSecondsBonus == 1) {speedBonusText.Append(" SECOND");}
+    else {speedBonusText.Append(" SECONDS");}
+    this.game.display.splashTextChunky("timebonus1", this.game.TCMyellow, this.game.TCMblack, 0, 7, speedBonusText.ToString(), 640, 523, 0, 0, 1999, "center");
 	
 	delaySystem.delay("startRideA", this.Name, 4.5f, () => this.update_display());
 	delaySystem.delay("startRideB", this.Name, 5.0f, ()=>
@@ -657,7 +653,7 @@ public void musicRamp(string rampToWhat, double howLong)
 	});
     delaySystem.delay("startRideArrows", this.Name, 2.0f, ()=>this.drawRideArrows());
 	
-    this.resetTimer(this.secondsTarget + (int)(this.secondsTarget / 2));
+    this.resetTimer(this.secondsTarget + (this.secondsTarget / 2));
 	
     this.game.doorMode.doorScoopAutoKick = true;
 	this.promptTimer = 5;
@@ -754,19 +750,19 @@ public void startHitchMultiball()
 	 
 	this.hitch_JackpotValue += this.secondsCounter * 10000;
 	
-    StringBuilder sb3 = new StringBuilder("SPEED BONUS NOW: ");
-    sb3.Append(this.speedSecondsBonus);
-    if (this.speedSecondsBonus == 1) {sb3.Append(" SECOND");}
-    else {sb3.Append(" SECONDS");}
-    this.game.display.splashTextChunky("timebonus1",this.game.TCMyellow, this.game.TCMblack, 0,7, sb3.ToString(), 640, 600, 0, 0, 1999, "center"); 
+    StringBuilder speedBonusText = new StringBuilder("SPEED BONUS NOW: ");
+    speedBonusText.Append(this.speedSecondsBonus);
+    if (this.speedSecondsBonus == 1) {speedBonusText.Append(" SECOND");}
+    else {speedBonusText.Append(" SECONDS");}
+    this.game.display.splashTextChunky("timebonus1",this.game.TCMyellow, this.game.TCMblack, 0,7, speedBonusText.ToString(), 640, 600, 0, 0, 1999, "center"); 
     
     //How many jackpot shots are available
     this.jackpotShots.Clear();
     this.jackpotShots.Add(10);
     for (int i = 0; i < 9; i++) {this.jackpotShots.Add(0);}
-    int numJ = 6 - game.logicMode.hitchhikerProgress;
-    if (numJ < 3) {numJ = 3;}
-    for (int i = 0; i < numJ+1; i++) {this.jackpotShots[i+1] = 1;}
+    int jackpotCount = 6 - game.logicMode.hitchhikerProgress;
+    if (jackpotCount < 3) {jackpotCount = 3;}
+    for (int i = 0; i < jackpotCount+1; i++) {this.jackpotShots[i+1] = 1;}
     
     delaySystem.delay("hitchSMBstart3", this.Name, 1, () => {
 		this.update_display();
@@ -837,11 +833,9 @@ public void spawnHitchJackpots()
   
 public void hitchJackpot(int whichShot, bool isSuper)
 {
-    int idx = 0;
 	for (int i = 0; i < 10; i ++)
 	{
-		this.game.arrows[this.shotLoc[idx]].modeOff();
-		idx = idx + 1;
+		this.game.arrows[this.shotLoc[i]].modeOff();
 	}
 		
 		//make sure we have a current arrow image for second ball on spawn super
@@ -969,10 +963,10 @@ public void whyYouFailed()
 
 public void sendModeTotals(string modeStatus = "MODE COMPLETE")
 {
-	var speedval = speedSecondsBonus * (10000 * (1 + game.logicMode.hitchhikerWins));
+	var speedBonusScore = speedSecondsBonus * (10000 * (1 + game.logicMode.hitchhikerWins));
 	
-	this.addModeScore(speedval, .3, false);
-	game.showTotalsMode.addModeTotal("HITCHHIKER","SPEED BONUS", game.convertScore(speedval), modeStatus);
+	this.addModeScore(speedBonusScore, .3, false);
+	game.showTotalsMode.addModeTotal("HITCHHIKER","SPEED BONUS", game.convertScore(speedBonusScore), modeStatus);
 	
 	game.showTotalsMode.addModeTotal("HITCHHIKER","JACKPOTS", game.convertScore(jackpotsTotal), modeStatus);
 	game.showTotalsMode.addModeTotal("HITCHHIKER","MODE TOTAL", game.convertScore(this.modeTotalScore), modeStatus);
@@ -982,10 +976,10 @@ public void sendModeTotals(string modeStatus = "MODE COMPLETE")
 public bool modeWasWon()
 {
 	if (game.tiltmode.tilted) {return false;}
-	bool bval = false;
+	bool won = false;
 	if (this.jackpotsTotal > 0)
 	{
-		bval = true;
+		won = true;
 		if (!game.logicMode.theCookEnable)
 		{
 			game.logicMode.theCookEnable = true;
@@ -994,8 +988,7 @@ public bool modeWasWon()
 		
 		if (game.logicMode.theCookWins > 0)
 		{
-			bool b = game.doorMode.addModeStart("subS_kirk");
-			if (b)
+			if (game.doorMode.addModeStart("subS_kirk"))
 			{
 			game.showTotalsMode.addNextLit("KIRK", "kirk_thumb", "kirkModeStartPrompt");
 			}
@@ -1003,7 +996,7 @@ public bool modeWasWon()
 		
 		game.logicMode.modeCompletedCheck(true);
 	}
-	return bval;
+	return won;
 }
 
 
@@ -1026,11 +1019,9 @@ public bool modeWasWon()
     pinAPI.led_disable("door_mode_square", 1,true);
     pinAPI.led_disable("door_kill_square", 1,true);
 	
-    int idx = 0;
     for (int i = 0; i < 10; i ++)
     {
-      this.game.arrows[shotLoc[idx]].modeHandlerOff(true);
-   	idx = idx + 1;
+      this.game.arrows[shotLoc[i]].modeHandlerOff(true);
     }
 	
     this.game.displaylist.clearDisplayList();
@@ -1130,24 +1121,24 @@ public bool modeWasWon()
 //===============================================================================
   public void phase2text()
   {
-    StringBuilder sj = new StringBuilder("NEXT ADVANCE SHOT: ");
-    sj.Append(this.game.convertScore(this.rideAdvanceValue));
-    this.game.display.baseTextChunky("nextAdvance",this.game.TCMyellow, this.game.TCMblack, -5, 0, 7, sj.ToString(), 640, 080, 0, "TCM_1", "center");
+    StringBuilder advanceText = new StringBuilder("NEXT ADVANCE SHOT: ");
+    advanceText.Append(this.game.convertScore(this.rideAdvanceValue));
+    this.game.display.baseTextChunky("nextAdvance",this.game.TCMyellow, this.game.TCMblack, -5, 0, 7, advanceText.ToString(), 640, 080, 0, "TCM_1", "center");
 	
     this.game.display.baseTextChunky("yellowBGB", this.game.TCMoffwhite, this.game.TCMblack, -10, 0, 8, "WHITE SHOTS", 640, 380, 4, "TCM_1", "center");
     this.game.display.addAnimatedText(new textAnimate(this.game, "yellowBGB", "chunky", 640, 380, 630, 650, "hori", "single"), "base");
 	
-    StringBuilder sd = new StringBuilder("ADVANCE VAN RIDE " + this.carProgress + "/" + this.carProgressGoal);
-    this.game.display.baseTextChunky("advance_ride", this.game.TCMyellow, this.game.TCMblack, -10, 0, 8, sd.ToString(), 640, 480, 0, "TCM_1", "center");
+    StringBuilder rideText = new StringBuilder("ADVANCE VAN RIDE " + this.carProgress + "/" + this.carProgressGoal);
+    this.game.display.baseTextChunky("advance_ride", this.game.TCMyellow, this.game.TCMblack, -10, 0, 8, rideText.ToString(), 640, 480, 0, "TCM_1", "center");
     this.game.display.baseTextChunky("timer_left", this.game.TCMoffwhite, this.game.TCMred, -10, 0, 10, this.secondsCounter.ToString(), 110, 480, 0, "TCM_1", "center");
     this.game.display.baseTextChunky("timer_right", this.game.TCMoffwhite, this.game.TCMred, -10, 0, 10, this.secondsCounter.ToString(), 1170, 480, 0, "TCM_1", "center");
   }
 
   public bool dis_hitchFlag_A()
   {
-    StringBuilder sk = new StringBuilder("CURRENT JACKPOT: ");
-    sk.Append(this.game.convertScore(this.hitch_JackpotValue));
-    this.game.display.baseTextChunky("MBpromptBBB", this.game.TCMyellow, this.game.TCMblack, -10, 0, 7, sk.ToString(), 640, 80, 0, "TCM_1", "center");
+    StringBuilder jackpotText = new StringBuilder("CURRENT JACKPOT: ");
+    jackpotText.Append(this.game.convertScore(this.hitch_JackpotValue));
+    this.game.display.baseTextChunky("MBpromptBBB", this.game.TCMyellow, this.game.TCMblack, -10, 0, 7, jackpotText.ToString(), 640, 80, 0, "TCM_1", "center");
 	
 	this.game.display.arrowLCD("whiteArrow", 210, 340,  10, 5);
     this.game.display.arrowLCD("whiteArrow", 1070, 340, -10, 5);
@@ -1165,9 +1156,9 @@ public bool modeWasWon()
 
   public bool dis_hitchFlag_B()
   {
-    StringBuilder jk = new StringBuilder("CURRENT JACKPOT: ");
-    jk.Append(this.game.convertScore(this.hitch_JackpotValue));
-    this.game.display.baseTextChunky("MBpromptAAA", this.game.TCMyellow, this.game.TCMblack, -10, 0, 7, jk.ToString(), 640, 80, 0, "TCM_1", "center");
+    StringBuilder jackpotText = new StringBuilder("CURRENT JACKPOT: ");
+    jackpotText.Append(this.game.convertScore(this.hitch_JackpotValue));
+    this.game.display.baseTextChunky("MBpromptAAA", this.game.TCMyellow, this.game.TCMblack, -10, 0, 7, jackpotText.ToString(), 640, 80, 0, "TCM_1", "center");
 	
 	this.game.display.arrowLCD("yellowArrow", 150, 340,  10, 2);
     this.game.display.arrowLCD("yellowArrow", 1130, 340, -10, 2);
@@ -1197,9 +1188,9 @@ public bool modeWasWon()
 
   public bool dis_hitchMB_A()
   {
-    StringBuilder jk = new StringBuilder("NEXT JACKPOT: ");
-    jk.Append(this.game.convertScore(this.hitch_JackpotValue));
-    this.game.display.baseTextChunky("jackpot_valueA", this.game.TCMyellow, this.game.TCMblack, -5, 0, 8, jk.ToString(), 640, 080, 0, "TCM_1", "center");
+    StringBuilder jackpotText = new StringBuilder("NEXT JACKPOT: ");
+    jackpotText.Append(this.game.convertScore(this.hitch_JackpotValue));
+    this.game.display.baseTextChunky("jackpot_valueA", this.game.TCMyellow, this.game.TCMblack, -5, 0, 8, jackpotText.ToString(), 640, 080, 0, "TCM_1", "center");
 	
     this.game.display.baseTextChunky("redjackpotA", this.game.TCMred, this.game.TCMblack, -10, 0, 10, "RED SHOTS FOR JACKPOTS", 640, 480, 0, "TCM_1", "center");
 	this.game.display.addAnimatedText(new textAnimate(this.game, "redjackpotA", "chunky", 640, 480, 620, 660, "hori", "single"), "base");
@@ -1210,9 +1201,9 @@ public bool modeWasWon()
 
   public bool dis_hitchMB_B()
   {
-    StringBuilder jk = new StringBuilder("NEXT JACKPOT: ");
-    jk.Append(this.game.convertScore(this.hitch_JackpotValue));
-    this.game.display.baseTextChunky("jackpot_valueB", this.game.TCMoffwhite, this.game.TCMblack, -5, 0, 8, jk.ToString(), 640, 080, 0, "TCM_1", "center");
+    StringBuilder jackpotText = new StringBuilder("NEXT JACKPOT: ");
+    jackpotText.Append(this.game.convertScore(this.hitch_JackpotValue));
+    this.game.display.baseTextChunky("jackpot_valueB", this.game.TCMoffwhite, this.game.TCMblack, -5, 0, 8, jackpotText.ToString(), 640, 080, 0, "TCM_1", "center");
 	
     this.game.display.baseTextChunky("magenta_prompt", this.game.TCMmagenta, this.game.TCMblack, -10, 0, 10, "MAGENTA SCORES SUPER", 640, 480, 0, "TCM_1", "center");
     this.game.display.addAnimatedText(new textAnimate(this.game, "magenta_prompt", "chunky", 640, 480, 4, 4, "shake", "single"), "base");
@@ -1254,8 +1245,8 @@ public bool modeWasWon()
 
 public int addModeScore(int points, double theDelay = 0, bool canShowRecord = true)
 {
-  int val = (int)(points * this.hitchMux);
-  this.modeTotalScore += val;
+  int scaledPoints = (int)(points * this.hitchMux);
+  this.modeTotalScore += scaledPoints;
   if (this.modeTotalScore > this.modeTopScore)
   {
     this.modeTopScore = this.modeTotalScore;
@@ -1267,8 +1258,8 @@ public int addModeScore(int points, double theDelay = 0, bool canShowRecord = tr
       
     }
   }
-	this.game.addScore(val, theDelay, false);
-	return val;
+	this.game.addScore(scaledPoints, theDelay, false);
+	return scaledPoints;
 }
 
   public bool evt_resume_game()
