@@ -206,20 +206,20 @@ public static class Prinodex
         byte hi_delay = (byte)((delay >> 8) & 0xff);
         byte lo_delay = (byte)((delay)&0xff);
 
-        byte[] cmd = { (byte)'<', 0x5B, 0x8B, (byte)whichSwitch, (byte)whichCoil, hi_delay, lo_delay, (byte)stateToTrigger };
+        byte[] cmd = { (byte)'<', 0x5B, 0x8B, whichSwitch, whichCoil, hi_delay, lo_delay, stateToTrigger };
         prinodex_send(cmd);
     }
 
     public static void setUpEOSswitch(byte eos_sw, byte which_high_coil, byte coil_type)
     {
-        byte[] cmd = { (byte)'<', 0x5e, 0x87, (byte)eos_sw, (byte)which_high_coil, (byte)coil_type };
+        byte[] cmd = { (byte)'<', 0x5e, 0x87, eos_sw, which_high_coil, coil_type };
         prinodex_send(cmd);
     }
 
     // Command byte 0x5C [92]: "clear_auto_action()"
     public static void clearAutoAction(byte whichSwitch)
     {
-        byte[] cmd = { (byte)'<', 0x5C, 0x83, (byte)whichSwitch };
+        byte[] cmd = { (byte)'<', 0x5C, 0x83, whichSwitch };
         prinodex_send(cmd);
     }
 
@@ -306,7 +306,7 @@ public static class Prinodex
     //
     public static void get_switch_state(byte which)
     {
-        byte[] cmd = { (byte)'<', (byte)'X', (byte)0x83, (byte)which };
+        byte[] cmd = { (byte)'<', (byte)'X', (byte)0x83, which };
         prinodex_send(cmd);
     }
 
@@ -318,7 +318,7 @@ public static class Prinodex
     //
     public static void disable_coil(byte which)
     {
-        byte[] cmd = { (byte)'<', (byte)'\u0016', (byte)0x83, (byte)which };
+        byte[] cmd = { (byte)'<', (byte)'\u0016', (byte)0x83, which };
         prinodex_send(cmd);
     }
 
@@ -336,7 +336,7 @@ public static class Prinodex
         byte current_hi = (byte)((current >> 8) & 0xFF);
         byte current_lo = (byte)((current)&0xFF);
 
-        byte[] cmd = { (byte)'<', 0x10, 0x85, (byte)current_hi, (byte)current_lo };
+        byte[] cmd = { (byte)'<', 0x10, 0x85, current_hi, current_lo };
         prinodex_send(cmd);
     }
 
@@ -385,19 +385,19 @@ public static class Prinodex
     //
     public static void recycle_coil(byte which, byte ms) // send timed delay specific to any coil
     {
-        byte[] cmd = { (byte)'<', (byte)'\u0019', (byte)'\u0085', (byte)which, (byte)ms };
+        byte[] cmd = { (byte)'<', (byte)'\u0019', (byte)'\u0085', which, ms };
         prinodex_send(cmd);
     }
 
     public static void pulse(string name, byte ms = 0x00)
     {
         byte which = coilControl.getNumber(name);
-        byte[] cmd = { (byte)'<', (byte)'\u0017', (byte)'\u0085', (byte)which, (byte)ms };
+        byte[] cmd = { (byte)'<', (byte)'\u0017', (byte)'\u0085', which, ms };
         prinodex_send(cmd);
     }
     public static void pulse(byte which, byte ms = 0x00)
     {
-        byte[] cmd = { (byte)'<', (byte)'\u0017', (byte)'\u0085', (byte)which, (byte)ms };
+        byte[] cmd = { (byte)'<', (byte)'\u0017', (byte)'\u0085', which, ms };
         prinodex_send(cmd);
     }
 
@@ -418,11 +418,11 @@ public static class Prinodex
             (byte)'<',
             (byte)'\u001e',
             (byte)'\u008B',
-            (byte)which,
-            (byte)coil1,
-            (byte)coil2,
-            (byte)coil3,
-            (byte)coil4
+            which,
+            coil1,
+            coil2,
+            coil3,
+            coil4
         };
         prinodex_send(cmd);
     }
@@ -455,7 +455,7 @@ public static class Prinodex
     //
     public static void setCoilFlipperType(byte whichHighCoil, byte coilType)
     {
-        byte[] cmd = { (byte)'<', (byte)']', 0x85, (byte)whichHighCoil, (byte)coilType };
+        byte[] cmd = { (byte)'<', (byte)']', 0x85, whichHighCoil, coilType };
         prinodex_send(cmd);
     }
 
@@ -485,7 +485,7 @@ public static class Prinodex
     //
     public static void set_coil_pulse_time(byte which, byte msecs)
     {
-        byte[] cmd = { (byte)'<', (byte)'\u0018', (byte)'\u0085', (byte)which, (byte)msecs };
+        byte[] cmd = { (byte)'<', (byte)'\u0018', (byte)'\u0085', which, msecs };
         prinodex_send(cmd);
     }
 
@@ -502,7 +502,7 @@ public static class Prinodex
     //
     public static void set_coil_hold_pwm(byte which, byte onTime, byte period)
     {
-        byte[] cmd = { (byte)'<', (byte)'\u0013', (byte)'\u0087', (byte)which, (byte)onTime, (byte)period };
+        byte[] cmd = { (byte)'<', (byte)'\u0013', (byte)'\u0087', which, onTime, period };
         prinodex_send(cmd);
     }
 
@@ -525,7 +525,7 @@ public static class Prinodex
         byte onTimeHiByte = (byte)((onTime >> 8) & 0xFF);
         byte onTimeLoByte = (byte)((onTime) & 0xFF);
 
-        byte[] cmd = { (byte)'<', (byte)'\u0011', (byte)'\u0087', (byte)which, (byte)onTimeHiByte, (byte)onTimeLoByte };
+        byte[] cmd = { (byte)'<', (byte)'\u0011', (byte)'\u0087', which, onTimeHiByte, onTimeLoByte };
         prinodex_send(cmd);
     }
 
@@ -536,7 +536,7 @@ public static class Prinodex
 
     public static void set_next_coil(byte coilFrom, byte coilTo)
     {
-        byte[] cmd = { (byte)'<', (byte)'\u001f', (byte)'\u0085', (byte)coilFrom, (byte)coilTo };
+        byte[] cmd = { (byte)'<', (byte)'\u001f', (byte)'\u0085', coilFrom, coilTo };
         prinodex_send(cmd);
     }
 
@@ -565,7 +565,7 @@ public static class Prinodex
         byte maxCurrent_highByte = (byte)((maxCurrent >> 8) & 0xFF);
         byte maxCurrent_lowByte = (byte)((maxCurrent) & 0xFF);
 
-        byte[] cmd = { (byte)'\u003c', (byte)'\u001c', (byte)'\u008B', (byte)which, (byte)normalCurrent_highByte, (byte)normalCurrent_lowByte, (byte)maxCurrent_highByte, (byte)maxCurrent_lowByte };
+        byte[] cmd = { (byte)'\u003c', (byte)'\u001c', (byte)'\u008B', which, normalCurrent_highByte, normalCurrent_lowByte, maxCurrent_highByte, maxCurrent_lowByte };
         prinodex_send(cmd);
     }
 
@@ -630,7 +630,7 @@ public static class Prinodex
         if (state)
         {
             lightshowrunning = true;
-            byte[] cmd = { (byte)'<', (byte)'?', (byte)'\u0083', (byte)mask };
+            byte[] cmd = { (byte)'<', (byte)'?', (byte)'\u0083', mask };
             prinodex_send(cmd);
             return;
         }
@@ -902,13 +902,13 @@ public static class Prinodex
 
     public static void profileAMotor(byte which)
     {
-        byte[] cmd = { (byte)'<', (byte)'@', (byte)0x83, (byte)which };
+        byte[] cmd = { (byte)'<', (byte)'@', (byte)0x83, which };
         prinodex_send(cmd);
     }
 
     public static void readLastCoilCurrent(byte which)
     {
-        byte[] cmd = { (byte)'<', (byte)'\u001a', (byte)0x83, (byte)which };
+        byte[] cmd = { (byte)'<', (byte)'\u001a', (byte)0x83, which };
         prinodex_send(cmd);
     }
 
