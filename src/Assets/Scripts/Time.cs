@@ -6,6 +6,6 @@ class Time {
     {
         TimeSpan epochTicks = new TimeSpan(new DateTime(1970, 1, 1).Ticks);
         TimeSpan unixTicks = new TimeSpan(DateTime.UtcNow.Ticks) - epochTicks;
-        return (double)unixTicks.TotalSeconds;
+        return unixTicks.TotalSeconds;
     }
 }
