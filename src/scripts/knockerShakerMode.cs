@@ -45,7 +45,7 @@ public class knockerShakerMode : Mode {
 
     public void shakeItBaby(int time_ms=250, int duty=25)
     {
-        double shaker_mask_time = ((double)time_ms / (double)1000) + 0.5;
+        double shaker_mask_time = ((double)time_ms / 1000) + 0.5;
 
 		game.hookLockMode.shakerIgnore = true;
 
@@ -60,7 +60,7 @@ public class knockerShakerMode : Mode {
 		AnonDelayedHandler endShake = delegate() {
 			shakerActive = false;
 		};
-		delaySystem.delay("shakerMaskOff", this.Name , (double)time_ms / (double)1000, endShake, null);
+		delaySystem.delay("shakerMaskOff", this.Name , (double)time_ms / 1000, endShake, null);
 
 
         pinAPI.disableCoil(coilControl.getNumber("shaker"));
