@@ -31,7 +31,7 @@ public class firmware : Mode {
 		firmware_updating = false;
 		waiting_to_send_data = false;
 
-		row_data = new byte[(int)32];
+		row_data = new byte[32];
 	}
 
 	public bool sw_target_4_active() {
@@ -88,7 +88,7 @@ public class firmware : Mode {
 
 		address = 0x20000;
 		current_index = 0;
-		firmware_remaining_pages = (int) (firmware_size / 64) + 1;
+		firmware_remaining_pages = (firmware_size / 64) + 1;
 
 		Prinodex.setNVMaddress(address);
 		Prinodex.writeHalfPage(getNextPage());
@@ -197,7 +197,7 @@ public class firmware : Mode {
 			configDir = "C:/Users/devuser/Desktop/PINATAR/GameEngine/config/";
 		}
 
-		if((int)bank == 0) {
+		if(bank == 0) {
 
 			firmware_data = System.IO.File.ReadAllBytes(configDir + "firmware_4000.bin");
 
