@@ -54,11 +54,11 @@ public static class highscoreHandler
     //Search for the score object of the mode given
     public static mode_score getModeScoreObject(string modeName)
     {
-        foreach (mode_score a in mode_scores)
+        foreach (mode_score modeScore in mode_scores)
         {
-            if (a.modeName == modeName)
+            if (modeScore.modeName == modeName)
             {
-                return a;
+                return modeScore;
             }
         }
         return null;
@@ -69,26 +69,26 @@ public static class highscoreHandler
         return mode_scores[index];
     }
 
-    public static (string, long) getRecordsFromMode(mode_score s)
+    public static (string, long) getRecordsFromMode(mode_score modeScore)
     {
-        return (s.modeTopScore.theName, s.modeTopScore.theScore);
+        return (modeScore.modeTopScore.theName, modeScore.modeTopScore.theScore);
     }
 
-    public static void setModeNewTopScore(mode_score s, int playerIndex, string name, long score)
+    public static void setModeNewTopScore(mode_score modeScore, int playerIndex, string name, long score)
     {
-        s.playerIndex = playerIndex;
-        s.modeTopScore.theName = name;
-        s.modeTopScore.theScore = score;
-        s.newTopScoreSet = true;
+        modeScore.playerIndex = playerIndex;
+        modeScore.modeTopScore.theName = name;
+        modeScore.modeTopScore.theScore = score;
+        modeScore.newTopScoreSet = true;
     }
 
     public static long getRecordScoreFromMode(string modeName)
     {
-        foreach (mode_score a in mode_scores)
+        foreach (mode_score modeScore in mode_scores)
         {
-            if (a.modeName == modeName)
+            if (modeScore.modeName == modeName)
             {
-                return a.modeTopScore.theScore;
+                return modeScore.modeTopScore.theScore;
             }
         }
         return 0;
@@ -96,11 +96,11 @@ public static class highscoreHandler
 
     public static string getRecordNameFromMode(string modeName)
     {
-        foreach (mode_score a in mode_scores)
+        foreach (mode_score modeScore in mode_scores)
         {
-            if (a.modeName == modeName)
+            if (modeScore.modeName == modeName)
             {
-                return a.modeTopScore.theName;
+                return modeScore.modeTopScore.theName;
             }
         }
         return "";
@@ -108,21 +108,21 @@ public static class highscoreHandler
 
     public static (string, long) getScore(int place)
     {
-        score a = top_scores[place];
-        return (a.theName, a.theScore);
+        score entry = top_scores[place];
+        return (entry.theName, entry.theScore);
     }
 
     // can be used in mode select screen to show mode records
     public static (string, long) getModeNameAndScore(int place)
     {
-        mode_score a = mode_scores[place];
-        return (a.modeName, a.modeTopScore.theScore);
+        mode_score modeScore = mode_scores[place];
+        return (modeScore.modeName, modeScore.modeTopScore.theScore);
     }
 
     public static (string, string, long) getModeNamePlayerAndScore(int place)
     {
-        mode_score a = mode_scores[place];
-        return (a.modeName, a.modeTopScore.theName, a.modeTopScore.theScore);
+        mode_score modeScore = mode_scores[place];
+        return (modeScore.modeName, modeScore.modeTopScore.theName, modeScore.modeTopScore.theScore);
     }
 
     public static int getModeScoreCount()
@@ -132,10 +132,10 @@ public static class highscoreHandler
 
     public static void setModeScore(int place, string name, long score)
     {
-        mode_score a = mode_scores[place];
-        a.modeTopScore.theName = name;
-        a.modeTopScore.theScore = score;
-        a.newTopScoreSet = false;
+        mode_score modeScore = mode_scores[place];
+        modeScore.modeTopScore.theName = name;
+        modeScore.modeTopScore.theScore = score;
+        modeScore.newTopScoreSet = false;
     }
 
     public static void make_default_highscores()
@@ -267,15 +267,14 @@ public static class highscoreHandler
         last_scores.Add(0);
     }
 
-    public static void update_last_score(int p, long s)
+    public static void update_last_score(int player, long score)
     {
-        last_scores[p] = s;
+        last_scores[player] = score;
     }
 
-    public static void classic_score_replace(int p, string n, long s)
+    public static void classic_score_replace(int place, string name, long score)
     {
-        score a = new score(n, s);
-        top_scores[p] = a;
+        top_scores[place] = new score(name, score);
     }
 
     public static void save_scores()
@@ -284,28 +283,26 @@ public static class highscoreHandler
         {
             //classic scores section
             outputFile.Write("[CLASSIC]\n");
-            foreach (score e in top_scores)
+            foreach (score entry in top_scores)
             {
-                outputFile.Write(e.theName + "\n");
-                outputFile.Write(e.theScore.ToString() + "\n");
+                outputFile.Write(entry.theName + "\n");
+                outputFile.Write(entry.theScore.ToString() + "\n");
             }
 
             // last scores section
             outputFile.Write("[LAST SCORES]\n");
-            int count = 1;
-            foreach (long a in last_scores)
+            foreach (long lastScore in last_scores)
             {
-                outputFile.Write(a.ToString() + "\n");
-                count += 1;
+                outputFile.Write(lastScore.ToString() + "\n");
             }
 
             // mode scores section
-            foreach (mode_score a in mode_scores)
+            foreach (mode_score modeScore in mode_scores)
             {
                 outputFile.Write("[MODE]\n");
-                outputFile.Write(a.modeName + "\n");
-                outputFile.Write(a.modeTopScore.theName + "\n");
-                outputFile.Write(a.modeTopScore.theScore.ToString() + "\n");
+                outputFile.Write(modeScore.modeName + "\n");
+                outputFile.Write(modeScore.modeTopScore.theName + "\n");
+                outputFile.Write(modeScore.modeTopScore.theScore.ToString() + "\n");
             }
         }
 
