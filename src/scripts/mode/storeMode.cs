@@ -156,9 +156,9 @@ public class storeMode : Mode {
 	}
 
 	public void drawSolidOut(int whichItem) {
-		StringBuilder sb2 = new StringBuilder("owned_");
-		sb2.Append(whichItem);
-		game.display.baseImage("itemSoldout", sb2.ToString(), itemLoc[whichItem], 30, -8, 0f, 0, 65535, 0, 0f, false, false, 100f);
+		StringBuilder soldOutName = new StringBuilder("owned_");
+		soldOutName.Append(whichItem);
+		game.display.baseImage("itemSoldout", soldOutName.ToString(), itemLoc[whichItem], 30, -8, 0f, 0, 65535, 0, 0f, false, false, 100f);
 	}
 	
 	public void updateArrows() {
@@ -179,7 +179,7 @@ public class storeMode : Mode {
 		
 		game.display.update_image("item_selector", itemLoc[selectorIndex], 30, 0);
 
-		StringBuilder sb = new StringBuilder (itemName[selectorIndex]);
+		StringBuilder itemText = new StringBuilder (itemName[selectorIndex]);
 		
 		int modValue = 0;
 		switch (selectorIndex) {
@@ -201,13 +201,13 @@ public class storeMode : Mode {
 		}
 		
 		if (modValue > 0)
-			sb.Append(" +" + modValue);
+			itemText.Append(" +" + modValue);
 
 		if (sold[selectorIndex] == 99) {
 			game.display.update_flat_text("item_name", "SOLD OUT");
 			game.display.update_flat_text("item_desc", "Come back later for new stock");
 		} else {
-			game.display.update_flat_text("item_name", sb.ToString());
+			game.display.update_flat_text("item_name", itemText.ToString());
 			game.display.update_flat_text("item_desc", itemDesc[selectorIndex]);
 		}
 	}
@@ -222,9 +222,9 @@ public class storeMode : Mode {
 			game.display.baseImage(itemImg.ToString(), itemLoc[x], 30, -5, 0f, 0, 65535, 0, 0f);
 				
 			if (x < 5) {
-				StringBuilder recycle = new StringBuilder ("price_");
-				recycle.Append(x);
-				game.display.baseTextFlat(recycle.ToString(), game.TCMoffwhite, -9, 0f, 7f, itemPrice[x].ToString("0.00"), itemLoc[x]+95, 245, 0, 0, 1999, "center", "TCM_1", false, "appendText_DH_flat");
+				StringBuilder priceName = new StringBuilder ("price_");
+				priceName.Append(x);
+				game.display.baseTextFlat(priceName.ToString(), game.TCMoffwhite, -9, 0f, 7f, itemPrice[x].ToString("0.00"), itemLoc[x]+95, 245, 0, 0, 1999, "center", "TCM_1", false, "appendText_DH_flat");
 			}
 		}
 	}
