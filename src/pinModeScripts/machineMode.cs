@@ -87,10 +87,10 @@ public class machineMode : Mode {
 
     void draw_volume() {
         game.coindropmode.clearInfoSplashes();
-        System.Text.StringBuilder str = new System.Text.StringBuilder("VOLUME: ");
-        str.Append(game.volume.ToString());
-        str.Append("/20");
-        game.display.baseTextChunkyCredits("volume_level", 14, str.ToString(), 640, 340, 0);
+        System.Text.StringBuilder volumeText = new System.Text.StringBuilder("VOLUME: ");
+        volumeText.Append(game.volume.ToString());
+        volumeText.Append("/20");
+        game.display.baseTextChunkyCredits("volume_level", 14, volumeText.ToString(), 640, 340, 0);
         game.display.baseImage("info_slice", "volume_info_slice", 640, 340, -50, 0f, 0, ushort.MaxValue, 0, 0f, true, true);
         delaySystem.delay("remove_volume_info", Name, 2.0f, () => {
             game.coindropmode.clearInfoSplashes();
@@ -145,9 +145,9 @@ public class machineMode : Mode {
                 game.coindropmode.clearInfoSplashes();
                 gameended = false;
                 gameActive = true;
-                System.Text.StringBuilder str = new System.Text.StringBuilder("playerAdd_");
-                str.Append((game.players.Count + 1).ToString());
-                game.display.videoSplash(str.ToString(), 100, 0.0d, false, true);
+                System.Text.StringBuilder splashName = new System.Text.StringBuilder("playerAdd_");
+                splashName.Append((game.players.Count + 1).ToString());
+                game.display.videoSplash(splashName.ToString(), 100, 0.0d, false, true);
                 audioHelper.playSFX("player_added", -1, false, 0.75f, 0.5f);
                 delaySystem.delay("addPlayerUnderSplash", "blah", 0.5d, () => {
                     evt_add_player();
@@ -274,10 +274,10 @@ public class machineMode : Mode {
 
     void playerRemoveInfo(int whichRemoved) {
         game.coindropmode.clearInfoSplashes();
-        System.Text.StringBuilder str = new System.Text.StringBuilder("PLAYER ");
-        str.Append(whichRemoved.ToString());
-        str.Append(" REMOVED");
-        game.display.baseTextChunkyCredits("volume_level", 12, str.ToString(), 640, 340, 0);
+        System.Text.StringBuilder removedText = new System.Text.StringBuilder("PLAYER ");
+        removedText.Append(whichRemoved.ToString());
+        removedText.Append(" REMOVED");
+        game.display.baseTextChunkyCredits("volume_level", 12, removedText.ToString(), 640, 340, 0);
         game.display.baseImage("info_slice", "volume_info_slice", 640, 340, -50, 0f, 0, ushort.MaxValue, 0, 0f, true, true);
         delaySystem.delay("remove_player_info", Name, 2.0f, () => {
             game.coindropmode.clearInfoSplashes();
@@ -307,8 +307,8 @@ public class machineMode : Mode {
             if (game.gameStarted) {
                 game.gamePaused = true;
             }                
-            menuSystem mmenu = new menuSystem(game, "menu_base");
-            game.add_mode(mmenu, true, -1);
+            menuSystem menu = new menuSystem(game, "menu_base");
+            game.add_mode(menu, true, -1);
         }
         return true;
     }
@@ -413,11 +413,11 @@ public class machineMode : Mode {
 
     public void lightExtraBall(bool standalone = false) {
         if (standalone) {
-            System.Text.StringBuilder sb = new System.Text.StringBuilder("EB_is_lit_");
+            System.Text.StringBuilder voiceClip = new System.Text.StringBuilder("EB_is_lit_");
             if (UnityEngine.Random.Range(0, 1) == 0) {
-                sb.Append("H_");
+                voiceClip.Append("H_");
             }
-            game.showTotalsMode.addNextLit("EXTRA BALL", "IS LIT", "EB_thumb", sb.ToString(), 5);
+            game.showTotalsMode.addNextLit("EXTRA BALL", "IS LIT", "EB_thumb", voiceClip.ToString(), 5);
         }
         
         game.game_audits.extra_balls_lit.which++;
@@ -481,25 +481,25 @@ public class machineMode : Mode {
 
         game.game_audits.games_played.which += game.getPlayerCount();
         game.game_audits.total_seconds_played.which += game.secondsPerGame;
-        int avgGameL = (int)game.game_audits.games_played.value;
+        int gamesPlayed = (int)game.game_audits.games_played.value;
         int totalPlayed = (int)game.game_audits.total_seconds_played.value;
-        int avgPlayTime = totalPlayed / avgGameL;
+        int avgPlayTime = totalPlayed / gamesPlayed;
         game.game_audits.average_game_length.value = avgPlayTime;
 
         game.game_audits.total_modes_started.which += game.modesStartedThisGame;
-        int avgModes = (int)game.game_audits.total_modes_started.value / avgGameL;
+        int avgModes = (int)game.game_audits.total_modes_started.value / gamesPlayed;
         game.game_audits.average_modes_started.value = avgModes;
 
         game.game_audits.total_modes_completed.which += game.modesCompletedThisGame;
-        avgModes = (int)game.game_audits.total_modes_completed.value / avgGameL;
+        avgModes = (int)game.game_audits.total_modes_completed.value / gamesPlayed;
         game.game_audits.average_modes_completed.value = avgModes;
 
-        int totalMB = (int)game.game_audits.total_hook_multiballs_started.value / avgGameL;
-        game.game_audits.average_hook_multiballs_started.value = totalMB;
+        int avgHookStarted = (int)game.game_audits.total_hook_multiballs_started.value / gamesPlayed;
+        game.game_audits.average_hook_multiballs_started.value = avgHookStarted;
         
 
-        int totalMBC = (int)game.game_audits.total_hook_multiballs_completed.value / avgGameL;
-        game.game_audits.average_hook_multiballs_completed.value = totalMBC;
+        int avgHookCompleted = (int)game.game_audits.total_hook_multiballs_completed.value / gamesPlayed;
+        game.game_audits.average_hook_multiballs_completed.value = avgHookCompleted;
 
         game.highscoremode.start_highscore_mode();
         return true;
