@@ -12,8 +12,8 @@ public static class pinAPI
 
     // master process: set these - keep prototype IO and RGB types independent for now
     // ALL OTHER GAME - USE API FUNCTIONS ONLY!!!
-    public static int IOsystem = 20;
-    public static int RGBsystem = 20;
+    public static int IOsystem = wardenCode;
+    public static int RGBsystem = wardenCode;
     static string IOsystemCOM = "COM12";
     static int protoSystem = 2023;
     public static string RGBsystemCOM = "COM11";
@@ -69,9 +69,7 @@ public static class pinAPI
 
     public static double getPrototypeName()
     {
-        double toReturn = 0.0;
-        toReturn = (double)protoSystem;
-        return toReturn;
+        return protoSystem;
     }
 
     public static Boolean connect(pinballController _game)
