@@ -105,17 +105,17 @@ public class highscoreMode : Mode {
 
 		for (int i = 0; i < player_count; ++i)
         {
-			StringBuilder _tempStr_ = new StringBuilder("PLAYER_");
-			_tempStr_.Append((i  + 1).ToString());
-            temp_high_score_table.Add( (_tempStr_.ToString(), game.getPlayerScore(i+1))); //push the player scores in to find where they'll go
+			StringBuilder playerLabel = new StringBuilder("PLAYER_");
+			playerLabel.Append((i  + 1).ToString());
+            temp_high_score_table.Add( (playerLabel.ToString(), game.getPlayerScore(i+1))); //push the player scores in to find where they'll go
         }
 
         this.temp_high_score_table.Sort((e1, e2) => e2.Item2.CompareTo(e1.Item2));
 
         for (int i = 0; i < 6; i++){
-			(string, long) kes = temp_high_score_table[i];
-			string playerName = kes.Item1;
-			long playerScore = kes.Item2;
+			(string, long) entry = temp_high_score_table[i];
+			string playerName = entry.Item1;
+			long playerScore = entry.Item2;
             if(playerName.Contains("PLAYER_"))
             {
 				high_score_entries.Add(new highScoreEntry(playerName,playerScore, true,  i, false,  " ", 0));
@@ -123,22 +123,21 @@ public class highscoreMode : Mode {
 		}
 
 		{
-			int mode_success_count = highscoreHandler.getModeScoreCount();
-			for (int i = 0; i < mode_success_count; i++)
+			int modeCount = highscoreHandler.getModeScoreCount();
+			for (int i = 0; i < modeCount; i++)
 			{
-				var mode_temp_score = highscoreHandler.getModeScoreObject(i);
+				var modeScore = highscoreHandler.getModeScoreObject(i);
 
-				if(mode_temp_score.newTopScoreSet)
+				if(modeScore.newTopScoreSet)
 				{
-					int pIndex = mode_temp_score.playerIndex;
+					int pIndex = modeScore.playerIndex;
 
 					if(pIndex > -1 && pIndex <4)//top score only works for 4 players for right now
 					{
-						game.display.Text("PLAYER_" + (pIndex+1).ToString() + " GOT A HIGH SCORE IN " + mode_temp_score.modeName);
-                        StringBuilder _tempStr_ = new StringBuilder("PLAYER_");
-						int pIndexName = (pIndex+1);
-                        _tempStr_.Append(pIndexName.ToString());
-                        high_score_entries.Add(new highScoreEntry(_tempStr_.ToString(), mode_temp_score.modeTopScore.theScore, false, 0, true, mode_temp_score.modeName, i));
+						game.display.Text("PLAYER_" + (pIndex+1).ToString() + " GOT A HIGH SCORE IN " + modeScore.modeName);
+                        StringBuilder playerLabel = new StringBuilder("PLAYER_");
+                        playerLabel.Append((pIndex+1).ToString());
+                        high_score_entries.Add(new highScoreEntry(playerLabel.ToString(), modeScore.modeTopScore.theScore, false, 0, true, modeScore.modeName, i));
 					}
 				}
 			}
@@ -263,9 +262,9 @@ public class highscoreMode : Mode {
 			canTypeName = true;
 			this.update_char();
 			delaySystem.delay("nameTimeOut", Name, nameTimeoutPer, new AnonDelayedHandler(() => nameTimeOut()));
-			StringBuilder _playerState_ = new StringBuilder(this.player_entering);
-			_playerState_.Append("_state_name");
-			audioHelper.playVoice(_playerState_.ToString(), false);
+			StringBuilder stateNameVoice = new StringBuilder(this.player_entering);
+			stateNameVoice.Append("_state_name");
+			audioHelper.playVoice(stateNameVoice.ToString(), false);
 			if(UnityEngine.Random.Range(0, 99) < 10)
 			{
 				audioHelper.playVoice("hitch_high_0", false);
@@ -284,9 +283,9 @@ public class highscoreMode : Mode {
 		}
 	}
 
-    public string convert_place(int p)
+    public string convert_place(int place)
     {
-        if (p == 0)
+        if (place == 0)
         {
             audioHelper.speechRange("new_grand_", 2, false, true, true);
         }
@@ -295,7 +294,7 @@ public class highscoreMode : Mode {
             audioHelper.speechRange("new_highscore_", 2, false, true, true);
         }
 
-        switch (p)
+        switch (place)
         {
             case 0:
                 checkForTop();
@@ -400,8 +399,8 @@ public class highscoreMode : Mode {
 		var total_players = game.getPlayerCount();
 		    for (int j = 0; j < total_players; j++)
         {
-            var lsc = game.getPlayerScore(j+1);
-			highscoreHandler.update_last_score(j, lsc);
+            var lastScore = game.getPlayerScore(j+1);
+			highscoreHandler.update_last_score(j, lastScore);
         }
 		highscoreHandler.save_scores();
 	}
@@ -420,13 +419,13 @@ public class highscoreMode : Mode {
 		}
 
 
-		StringBuilder _initialsLong_ = new StringBuilder(initials[0]);
-		_initialsLong_.Append(initials[1]);
-		_initialsLong_.Append(initials[2]);
-		_initialsLong_.Append(initials[3]);
-		_initialsLong_.Append(initials[4]);
-		_initialsLong_.Append(initials[5]);
-		enterName(_initialsLong_.ToString());
+		StringBuilder allInitials = new StringBuilder(initials[0]);
+		allInitials.Append(initials[1]);
+		allInitials.Append(initials[2]);
+		allInitials.Append(initials[3]);
+		allInitials.Append(initials[4]);
+		allInitials.Append(initials[5]);
+		enterName(allInitials.ToString());
     }
 
 	public void writeNameAuto()
@@ -442,13 +441,13 @@ public class highscoreMode : Mode {
 
 	public void nameAutoFill()
 	{
-		StringBuilder _initialsLong_ = new StringBuilder(initials[0]);
-		_initialsLong_.Append(initials[1]);
-		_initialsLong_.Append(initials[2]);
-		_initialsLong_.Append(initials[3]);
-		_initialsLong_.Append(initials[4]);
-		_initialsLong_.Append(initials[5]);
-		enterName(_initialsLong_.ToString());
+		StringBuilder allInitials = new StringBuilder(initials[0]);
+		allInitials.Append(initials[1]);
+		allInitials.Append(initials[2]);
+		allInitials.Append(initials[3]);
+		allInitials.Append(initials[4]);
+		allInitials.Append(initials[5]);
+		enterName(allInitials.ToString());
 
 	}
 
@@ -609,22 +608,22 @@ public class highscoreMode : Mode {
 		game.display.update_image("back_icon", -200, 545, 0);
 		game.display.update_image("space_icon", -200, 545, 0);
 
-		StringBuilder _initialsLong_ = new StringBuilder(initials[0]);
-		_initialsLong_.Append(initials[1]);
-		_initialsLong_.Append(initials[2]);
-		_initialsLong_.Append(initials[3]);
-		_initialsLong_.Append(initials[4]);
-		_initialsLong_.Append(initials[5]);
-        enterName(_initialsLong_.ToString());
+		StringBuilder allInitials = new StringBuilder(initials[0]);
+		allInitials.Append(initials[1]);
+		allInitials.Append(initials[2]);
+		allInitials.Append(initials[3]);
+		allInitials.Append(initials[4]);
+		allInitials.Append(initials[5]);
+        enterName(allInitials.ToString());
     }
 
 	public void enterName(string theName)
 	{
 		bool invalidName = false;
 
-		foreach(string iw in invalidWords)
+		foreach(string word in invalidWords)
 		{
-			if(theName.Contains(iw))
+			if(theName.Contains(word))
 			{
 				invalidName = true;
 			}
@@ -659,9 +658,9 @@ public class highscoreMode : Mode {
 			game.display.Text("No more entries, exiting...");
 			for(int i = 0; i < 6; i++)
 			{
-				(string, long) kes = temp_high_score_table[i];
-				string playerName = kes.Item1;
-				long playerScore = kes.Item2;
+				(string, long) entry = temp_high_score_table[i];
+				string playerName = entry.Item1;
+				long playerScore = entry.Item2;
 				highscoreHandler.classic_score_replace(i, playerName, playerScore);
 			}
 			modeStarted = false;
