@@ -164,13 +164,13 @@ public class SoundManager : MonoBehaviour
             {
                 case audioState.fadeTo:
                     {
-                        bool done_flag0 = false;
+                        bool fadeDone = false;
                         if (fadeDirection[2] == true) // volume up
                         {
                             ambience_channel.volume += fadeStep[2];
                             if (ambience_channel.volume >= targetVolume[2])
                             {
-                                done_flag0 = true;
+                                fadeDone = true;
                             }
                         }
                         else
@@ -178,10 +178,10 @@ public class SoundManager : MonoBehaviour
                             ambience_channel.volume -= fadeStep[2];
                             if (ambience_channel.volume <= targetVolume[2])
                             {
-                                done_flag0 = true;
+                                fadeDone = true;
                             }
                         }
-                        if (done_flag0)
+                        if (fadeDone)
                         {
                             ambience_channel.volume = targetVolume[2];
                             this.ambienceChannelState = audioState.playing;
@@ -210,13 +210,13 @@ public class SoundManager : MonoBehaviour
 
         if (panActive[2])
         {
-            bool done_pan0 = false;
+            bool panDone = false;
             if (panDirection[2] == true) // pan right
             {
                 this.ambience_channel.panStereo += panStep[2];
                 if (this.ambience_channel.panStereo >= targetPan[2])
                 {
-                    done_pan0 = true;
+                    panDone = true;
                 }
             }
             else
@@ -224,10 +224,10 @@ public class SoundManager : MonoBehaviour
                 this.ambience_channel.panStereo -= panStep[2];
                 if (this.ambience_channel.panStereo <= targetPan[2])
                 {
-                    done_pan0 = true;
+                    panDone = true;
                 }
             }
-            if (done_pan0)
+            if (panDone)
             {
                 this.ambience_channel.panStereo = targetPan[2];
                 panActive[2] = false;
@@ -235,82 +235,81 @@ public class SoundManager : MonoBehaviour
         }
 
         // pan the active music channel, if it is active
-        int jj;
-        for (jj = 0; jj < 2; jj++)
+        for (int channel = 0; channel < 2; channel++)
         {
-            if (musicChannelState[jj] != audioState.off && musicChannelState[jj] != audioState.playing)
+            if (musicChannelState[channel] != audioState.off && musicChannelState[channel] != audioState.playing)
             {
-                switch (musicChannelState[jj])
+                switch (musicChannelState[channel])
                 {
                     case audioState.fadeTo:
                         {
-                            bool done_flag1 = false;
-                            if (fadeDirection[jj] == true) // volume up
+                            bool fadeDone = false;
+                            if (fadeDirection[channel] == true) // volume up
                             {
-                                music_channel[jj].volume += fadeStep[jj];
-                                if (music_channel[jj].volume >= targetVolume[jj])
+                                music_channel[channel].volume += fadeStep[channel];
+                                if (music_channel[channel].volume >= targetVolume[channel])
                                 {
-                                    done_flag1 = true;
+                                    fadeDone = true;
                                 }
                             }
                             else
                             {
-                                music_channel[jj].volume -= fadeStep[jj];
-                                if (music_channel[jj].volume <= targetVolume[jj])
+                                music_channel[channel].volume -= fadeStep[channel];
+                                if (music_channel[channel].volume <= targetVolume[channel])
                                 {
-                                    done_flag1 = true;
+                                    fadeDone = true;
                                 }
                             }
-                            if (done_flag1)
+                            if (fadeDone)
                             {
-                                music_channel[jj].volume = targetVolume[jj];
-                                musicChannelState[jj] = audioState.playing;
+                                music_channel[channel].volume = targetVolume[channel];
+                                musicChannelState[channel] = audioState.playing;
                             }
                         }
                         break;
 
                     case audioState.fadeOut:
                         {
-                            if (music_channel[jj].volume > 0.0f)
+                            if (music_channel[channel].volume > 0.0f)
                             {
-                                music_channel[jj].volume -= fadeStep[jj];
-                                if (music_channel[jj].volume < 0.001f)
+                                music_channel[channel].volume -= fadeStep[channel];
+                                if (music_channel[channel].volume < 0.001f)
                                 {
-                                    music_channel[jj].volume = 0.0f;
+                                    music_channel[channel].volume = 0.0f;
                                 }
                             }
                             else
                             {
-                                this.stopMusic(0.0f, jj);
+                                this.stopMusic(0.0f, channel);
                             }
                         }
                         break;
                 }
             }
 
-            if (panActive[jj])
+            if (panActive[channel])
             {
-                bool done_pan1 = false;
-                if (panDirection[jj] == true) // pan right
+                bool panDone = false;
+                if (panDirection[channel] == true) // pan right
                 {
-                    this.music_channel[jj].panStereo += panStep[jj];
-                    if (this.music_channel[jj].panStereo >= targetPan[jj])
+                    this.music_channel[channel].panStereo += panStep[channel];
+                    if (this.music_channel[channel].panStereo >= targetPan[channel])
                     {
-                        done_pan1 = true;
+                        panDone = true;
                     }
                 }
                 else
                 {
-                    this.music_channel[jj].panStereo -= panStep[jj];
-                    if (this.music_channel[jj].panStereo <= targetPan[jj])
+                    this.music_channel[channel].panStereo -= panStep[channel];
+                    if (this.music_channel[channel].panStereo <= targetPan[channel])
                     {
-                        done_pan1 = true;
+                        panDone = true;
                     }
                 }
-                if (done_pan1)
+                if (panDone)
                 {
-                    this.music_channel[jj].panStereo = targetPan[jj];
-                    panActive[jj] = false;
+                    this.music_channel[channel].panStereo = targetPan[channel];
+                    panActive[channel] = false;
                 }
             }
         }
@@ -342,11 +341,11 @@ public class SoundManager : MonoBehaviour
 
     public void fadeSFX(int whichChannel, float toWhere, float fadeTime) {
         float target = toWhere * (this.masterVolume*this.sfxMasterVolume);      
-        foreach (fadeObject looper in this.fadeObjects)
+        foreach (fadeObject fade in this.fadeObjects)
         {
-            if (looper.channel == whichChannel)
+            if (fade.channel == whichChannel)
             {
-                this.fadeObjects.Remove(looper);
+                this.fadeObjects.Remove(fade);
                 break;
             }
         }
@@ -363,9 +362,9 @@ public class SoundManager : MonoBehaviour
         this.game = gameit;
     }
 
-    public void setMaxVolume(byte v)
+    public void setMaxVolume(byte newMax)
     {
-        SoundManager.maxVolume = v;
+        SoundManager.maxVolume = newMax;
     }
 
     public byte getMaxVolume()
@@ -378,18 +377,18 @@ public class SoundManager : MonoBehaviour
         return SoundManager.volume;
     }
 
-    public byte setVolume(byte v)
+    public byte setVolume(byte newVolume)
     {
-        if(v >= SoundManager.maxVolume)
+        if(newVolume >= SoundManager.maxVolume)
         {
-            v = SoundManager.maxVolume;
+            newVolume = SoundManager.maxVolume;
         }
-        if(v <= 0)
+        if(newVolume <= 0)
         {
-            v = 0;
+            newVolume = 0;
         }
 
-        SoundManager.volume = v;
+        SoundManager.volume = newVolume;
         
         this.masterVolume = (float)SoundManager.volume/(float)SoundManager.maxVolume;
 
@@ -398,7 +397,7 @@ public class SoundManager : MonoBehaviour
         return SoundManager.volume;
     }
     
-    public void PlaySFX(string key, bool loops = false, AudioClip ac = null, float _volume = 1.0f, int channel = -1, float pan = 0.5f)
+    public void PlaySFX(string key, bool loops = false, AudioClip clip = null, float _volume = 1.0f, int channel = -1, float pan = 0.5f)
     {
         int myChannel;
         if(channel == -1) {
@@ -412,7 +411,7 @@ public class SoundManager : MonoBehaviour
         }
 
         this.sfx_channel_input_volume[myChannel] = _volume;
-        sfx_channel[myChannel].clip = ac;
+        sfx_channel[myChannel].clip = clip;
         sfx_channel[myChannel].volume = _volume * (this.masterVolume*sfxMasterVolume);
         sfx_channel[myChannel].loop = loops;
         this.sfx_channel[myChannel].panStereo = pan;
@@ -528,7 +527,7 @@ public class SoundManager : MonoBehaviour
         voice_channel.clip = (AudioClip)audioVoiceFiles.clips[key];
         voice_channel.volume = this.masterVolume * this.voiceMasterVolume;
 
-        this.last_voice_length = (float)voice_channel.clip.length;
+        this.last_voice_length = voice_channel.clip.length;
 
         voice_channel.Play();
         
@@ -551,9 +550,9 @@ public class SoundManager : MonoBehaviour
         this.voice_channel.clip = null;
         if(voice_queue.Count > 0)
         {
-            string val = voice_queue[0];
+            string nextKey = voice_queue[0];
             voice_queue.RemoveAt(0);
-            this.PlayVoice(val);
+            this.PlayVoice(nextKey);
         }
     }
 
@@ -600,8 +599,8 @@ public class SoundManager : MonoBehaviour
         SoundManager.increaseMusicVolume = false;
     }
 
-    public float playAmbienceChannel(AudioClip ac, float _volume = 1.0f, bool loop = true, float crossFade = 0.0f) {
-        game.display.Text("Playing ambience channel" + ac.name);
+    public float playAmbienceChannel(AudioClip clip, float _volume = 1.0f, bool loop = true, float crossFade = 0.0f) {
+        game.display.Text("Playing ambience channel" + clip.name);
         this.lastMusicVolumePrescaled[2] = _volume;
         _volume *= (this.masterVolume * ambienceMasterVolume);
 
@@ -618,7 +617,7 @@ public class SoundManager : MonoBehaviour
             game.display.Text("FADE IN to ambience channel volume " + _volume + " over " + crossFade + " seconds");
         }
         
-        ambience_channel.clip = ac;
+        ambience_channel.clip = clip;
         ambience_channel.time = 0.0f;
         ambience_channel.loop = loop;
         ambience_channel.Play();
@@ -702,16 +701,16 @@ public class SoundManager : MonoBehaviour
         game.display.Text("Panning ambience channel to " + panTo + " over " + panTime + " seconds");
     }
 
-    public float playMusicChannel(AudioClip ac, float _volume = 1.0f, bool loop = true, float crossFade = 0.0f)
+    public float playMusicChannel(AudioClip clip, float _volume = 1.0f, bool loop = true, float crossFade = 0.0f)
     {
-        game.display.Text("Playing music: " + ac.name + " volume " + _volume + " loop " + loop.ToString() + " crossfade " + crossFade);
+        game.display.Text("Playing music: " + clip.name + " volume " + _volume + " loop " + loop.ToString() + " crossfade " + crossFade);
         if(this.musicWillLoop) {
             //music was going to loop already - cancel that task
             this.musicWillLoop = false;
             delaySystem.cancel_delayed_mode("music");
         }
         
-        this.currentMainClip = ac;
+        this.currentMainClip = clip;
 
         if (_volume == 99.0f) {
             _volume = music_channel[activeMusicChannel].volume;
@@ -752,7 +751,7 @@ public class SoundManager : MonoBehaviour
             }
         }
         
-        music_channel[this.activeMusicChannel].clip = ac;
+        music_channel[this.activeMusicChannel].clip = clip;
         this.lastMusicVolume[this.activeMusicChannel] = _volume;
         music_channel[this.activeMusicChannel].time = 0.0f;
         music_channel[this.activeMusicChannel].loop = false;
