@@ -345,10 +345,10 @@ public class hookLock : Mode
     public void hookLockLitVideoDelayed()
     {
         game.display.videoSplash("hook_lock_lit_" + nextLock, 100, 0, false, true);
-        StringBuilder sb = new StringBuilder("HOOK LOCK ");
-        sb.Append(nextLock);
-        sb.Append(" LIT");
-        game.display.splashTextChunky("lock#lit", game.TCMoffwhite, game.TCMblack, 0f, 12, sb.ToString(), 570, 550);
+        StringBuilder lockLitText = new StringBuilder("HOOK LOCK ");
+        lockLitText.Append(nextLock);
+        lockLitText.Append(" LIT");
+        game.display.splashTextChunky("lock#lit", game.TCMoffwhite, game.TCMblack, 0f, 12, lockLitText.ToString(), 570, 550);
         game.display.addAnimatedText(new textAnimate(game, "lock#lit", "chunky", 570, 550, 0, 100, "zoom", "chainStart"), "splash").setScaleTime(0.3f, true);
         game.display.addAnimatedText(new textAnimate(game, "lock#lit", "chunky", 570, 550, 4, 4, "shake", "chainEnd"), "splash");
         game.display.splashImage("greenArrow", 1080, 550, -5, -10,0,65535,4,"greenArrowHOOKSPLASH");
@@ -425,12 +425,12 @@ public class hookLock : Mode
         switch (lockState[whichLock]) {
            // throw ball back at me
             case 0:
-                int inactive = 0;
+                int activeLocks = 0;
                 for (int i = 1; i < 4; i++) {
                     if (lockState[i] == 1 || lockState[i] == 10)
-                        inactive++;
+                        activeLocks++;
                 }
-                if (inactive == 0) {
+                if (activeLocks == 0) {
                     game.display.Text("Hook lock " + whichLock + " not active, dumping");
                     hookMovingManual = true;
                     moveIndexer(0, true);
@@ -483,10 +483,10 @@ public class hookLock : Mode
                 game.knockershakermode.shakeItBaby(400, 15);
                 game.display.videoSplash("hook_ball_locked", 100, 0, false, true);
                 delaySystem.delay("addABall", Name, 0.5, delegate { game.basegamemode.evt_update_display(); });
-                StringBuilder sb = new StringBuilder("BALL ");
-                sb.Append(whichLock);
-                sb.Append(" HOOK LOCKED");
-                game.display.splashTextChunky("lock#", game.TCMoffwhite, game.TCMblack, 0f, 10, sb.ToString(), 640, 470);
+                StringBuilder lockedText = new StringBuilder("BALL ");
+                lockedText.Append(whichLock);
+                lockedText.Append(" HOOK LOCKED");
+                game.display.splashTextChunky("lock#", game.TCMoffwhite, game.TCMblack, 0f, 10, lockedText.ToString(), 640, 470);
                 game.display.addAnimatedText(new textAnimate(game, "lock#", "chunky", 640, 470, 10, 100, "zoom", "chainStart"), "splash").setScaleTime(0.5, true);
                 game.display.addAnimatedText(new textAnimate(game, "lock#", "chunky", 640, 470, 4, 4, "shake", "chainEnd"), "splash");
                 game.display.splashTextChunky("lockValue", game.TCMred, game.TCMblack, 0f, 14, game.convertScore(nextHookLockValue), 640, 590, 2);
@@ -746,9 +746,9 @@ public class hookLock : Mode
     {
         moveIndexer(0);
         hookLockEnable = false;
-        int returnThis = lockedHookBalls;
+        int ballsDumped = lockedHookBalls;
         game.trough.lockedToActive(lockedHookBalls, dumpVia);
-        game.display.Text("-----------------HOOK LOCK GENERIC DUMP via " + dumpVia +" : " + returnThis + " balls");
+        game.display.Text("-----------------HOOK LOCK GENERIC DUMP via " + dumpVia +" : " + ballsDumped + " balls");
         lockedHookBalls = 0;
         isHookLockFull = false;
         for (int i = 1; i < 4; i++)
@@ -758,7 +758,7 @@ public class hookLock : Mode
         if (resetLock == true) {
             delaySystem.delay("resetLocksGeneric", Name, 1.5, delegate { resetLocks(indexTo); });
         }
-        return returnThis;
+        return ballsDumped;
     }
 
     public int countHookBalls()
@@ -829,9 +829,9 @@ public class hookLock : Mode
 
     public void opengate(double theTime = 0.5, bool makeSound = true)
     {
-        int ticks = (int)(theTime * 1000);
-        if (ticks > 2000) ticks = 2000;
-        coilControl.coils["diverter"].configureCoilHold(ticks, 20);
+        int holdMs = (int)(theTime * 1000);
+        if (holdMs > 2000) holdMs = 2000;
+        coilControl.coils["diverter"].configureCoilHold(holdMs, 20);
         coilControl.coils["diverter"].pulse();
         if (makeSound == true) {
             audioHelper.playSFX("diverter_open");
