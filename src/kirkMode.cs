@@ -73,9 +73,7 @@ public class kirkMode : Mode
 
         // setup the scorekeeper
         modeScoreObject = highscoreHandler.getModeScoreObject("KIRK");
-        (string X, long Y) = highscoreHandler.getRecordsFromMode(modeScoreObject);
-        modeTopName = X;
-        modeTopScore = Y;
+        (modeTopName, modeTopScore) = highscoreHandler.getRecordsFromMode(modeScoreObject);
         winStatusString = "TOTAL WINS: " + game.logicMode.kirkWins;
 
         // normal mode class variables
@@ -132,9 +130,9 @@ public class kirkMode : Mode
         leatherMux = 1f;
         if (game.logicMode.getCharacter() == "leatherface")
         {
-            float PCT = 0.1f * (game.logicMode.leatherfaceWins + 1);
-            leatherMux = 1f + PCT;
-            int charMultiplier = (int)(PCT * 100f);
+            float bonusFraction = 0.1f * (game.logicMode.leatherfaceWins + 1);
+            leatherMux = 1f + bonusFraction;
+            int charMultiplier = (int)(bonusFraction * 100f);
             game.display.splashTextChunky("LFBonusA", game.TCMyellow, game.TCMblack, 0, 8, "LEATHERFACE", 640, 540, 0, 3, 1999, "center", -5);
             game.display.splashTextChunky("LFBonusB", game.TCMyellow, game.TCMblack, 0, 8, "CHARACTER BONUS: +" + charMultiplier + "%", 640, 630, 4, 3, 1999, "center", -5);
             game.basegamemode.changeScoreModifier("LEATHERFACE BONUS " + charMultiplier + "%");
@@ -253,16 +251,16 @@ public class kirkMode : Mode
         startGeneratorPathSearch(firstTime);
 
         //topper path tell
-        int path1 = (correctPath*3)+1;
+        int topperPixel = (correctPath*3)+1;
         rgbMode.setAll("topper", game.kitOff);
-        rgbMode.setPixel("topper", (byte)path1, game.kitYellow);
-        rgbMode.setPixel("topper", (byte)(path1 + 1), game.kitYellow);
-        rgbMode.setPixel("topper", (byte)(path1 + 2), game.kitYellow);
+        rgbMode.setPixel("topper", (byte)topperPixel, game.kitYellow);
+        rgbMode.setPixel("topper", (byte)(topperPixel + 1), game.kitYellow);
+        rgbMode.setPixel("topper", (byte)(topperPixel + 2), game.kitYellow);
 
-        path1 = 12-path1;
-        rgbMode.setPixel("topper", (byte)(path1 + 14), game.kitYellow);
-        rgbMode.setPixel("topper", (byte)(path1 + 15), game.kitYellow);
-        rgbMode.setPixel("topper", (byte)(path1 + 16), game.kitYellow);
+        topperPixel = 12-topperPixel;
+        rgbMode.setPixel("topper", (byte)(topperPixel + 14), game.kitYellow);
+        rgbMode.setPixel("topper", (byte)(topperPixel + 15), game.kitYellow);
+        rgbMode.setPixel("topper", (byte)(topperPixel + 16), game.kitYellow);
 
         for (int i=0; i<4; ++i)
         { 
@@ -361,10 +359,10 @@ public class kirkMode : Mode
             audioHelper.playSFX("flash");
 
             var videoName = new System.Text.StringBuilder("kirkChoppedJackpot");
-            var sx = UnityEngine.Random.Range(1, 4);
-            if (sx > 3)
+            var videoNumber = UnityEngine.Random.Range(1, 4);
+            if (videoNumber > 3)
             {
-                sx = 3;
+                videoNumber = 3;
             }
 						
             if (chainsawDir==0)
@@ -378,7 +376,7 @@ public class kirkMode : Mode
                 game.lightShows.chain_ccw.play();
             }
 
-            videoName.Append(sx);
+            videoName.Append(videoNumber);
             game.toggleRot();
 
             game.display.videoSplash(videoName.ToString());
@@ -388,7 +386,7 @@ public class kirkMode : Mode
             addModeScore(kirk_JackpotValue,0.3f);
 
             jackpotTotalScore += kirk_JackpotValue;
-            delaySystem.delay("resetBase" ,this.Name, jpTimes[sx-1]-0.3f, delegate { update_display();});
+            delaySystem.delay("resetBase" ,this.Name, jpTimes[videoNumber-1]-0.3f, delegate { update_display();});
     }
 
     public void kirkSliceBuild()
@@ -671,9 +669,9 @@ public class kirkMode : Mode
 
         if (chainsawValue > 0)
         {
-            var x = new System.Text.StringBuilder("SUPER CHAINSAW BONUS: ");
-            x.Append(game.convertScore(chainsawValue));
-            game.display.splashTextChunky("chainsawValue", game.TCMyellow, game.TCMblack, 0, 7, x.ToString(), 640, 620, 4);
+            var bonusText = new System.Text.StringBuilder("SUPER CHAINSAW BONUS: ");
+            bonusText.Append(game.convertScore(chainsawValue));
+            game.display.splashTextChunky("chainsawValue", game.TCMyellow, game.TCMblack, 0, 7, bonusText.ToString(), 640, 620, 4);
         }
 
         addModeScore((1000000 * (game.logicMode.kirkWins + 1) ) + chainsawValue, 0.3f);
@@ -687,7 +685,7 @@ public class kirkMode : Mode
         game.doorMode.changeDoor("closed");
         failReason = "CLEAR ALL MEAT SHOTS";
         game.logicMode.grinderEnableTicks(20);
-        game.logicMode.grinderEnable(0, true, true, true, new UnityEngine.Color32((byte)255, (byte)255, (byte)0, (byte)255), true);
+        game.logicMode.grinderEnable(0, true, true, true, new UnityEngine.Color32(255, 255, 0, 255), true);
         updateKirkInfoPhase2();
     }
 
@@ -727,8 +725,7 @@ public class kirkMode : Mode
         {
             meatColumnTop[i] = drawMeatColumn(i)-1;
             meatColumnState[i] = 1;
-            int x1 = i;
-            game.arrows[meatColumnArrowIndex[i]].modeHandler(game.arrowColorModeActive, "blinking", 2, (arrowHandler)delegate (int parm1, int parm2, int parm3) { sliceMeatShotMade(parm1); },true,x1);
+            game.arrows[meatColumnArrowIndex[i]].modeHandler(game.arrowColorModeActive, "blinking", 2, (arrowHandler)delegate (int column, int parm2, int parm3) { sliceMeatShotMade(column); },true,i);
         }
 
         game.logicMode.disableInsertPaint = true;
@@ -762,15 +759,15 @@ public class kirkMode : Mode
                 else
                 {
                     meatColumnState[i] = 3;
-                    int y = 0;
+                    int columnsEmptied = 0;
                     for (int x=0; x < 7;++x)
                     {
                         if (meatColumnState[x]==3)
                         {
-                            y += 1;
+                            columnsEmptied += 1;
                         }
                     }
-                    if (y == 7)
+                    if (columnsEmptied == 7)
                     {
                         meatGone = true;
                         delaySystem.delay("redrawMeatX", this.Name, 2.3, delegate {
@@ -966,8 +963,8 @@ public class kirkMode : Mode
     {
         if (kirkPhase==3)
         {
-            var x = UnityEngine.Random.Range(0, 3);
-            audioHelper.playSFX("crunch_" + x);
+            var crunch = UnityEngine.Random.Range(0, 3);
+            audioHelper.playSFX("crunch_" + crunch);
             game.logicMode.apronFlash(0.2f);
             addModeScore(3200);
         }
@@ -1171,15 +1168,15 @@ public class kirkMode : Mode
     }
     public void updateBonusPathText()
     {
-        var x = new System.Text.StringBuilder("BONUS: ");
-        x.Append(game.convertScore(findSpeedBonus));
-        game.display.update_chunky_text("speedBonusText_1", x.ToString());
-        game.display.update_chunky_text("speedBonusText_2", x.ToString());
+        var bonusText = new System.Text.StringBuilder("BONUS: ");
+        bonusText.Append(game.convertScore(findSpeedBonus));
+        game.display.update_chunky_text("speedBonusText_1", bonusText.ToString());
+        game.display.update_chunky_text("speedBonusText_2", bonusText.ToString());
 
-        var y = new System.Text.StringBuilder("PATHS LEFT: ");
-        y.Append(pathShots);
-        game.display.update_chunky_text("pathText_1", y.ToString());
-        game.display.update_chunky_text("pathText_2", y.ToString());
+        var pathsText = new System.Text.StringBuilder("PATHS LEFT: ");
+        pathsText.Append(pathShots);
+        game.display.update_chunky_text("pathText_1", pathsText.ToString());
+        game.display.update_chunky_text("pathText_2", pathsText.ToString());
 
     }
 
@@ -1216,13 +1213,13 @@ public class kirkMode : Mode
         game.display.addAnimatedText(new textAnimate(game, "yellow shotsB", "chunky", 640, 395, 630, 650, "hori", "single"), "base");
 
 
-        StringBuilder x = new StringBuilder("BONUS: ");
-        x.Append(game.convertScore(findSpeedBonus));
-        game.display.baseTextChunky("speedBonusText_1", game.TCMyellow, game.TCMblack, -10, 0, 6, x.ToString(), 50, 495, 0, "TCM_1", "left");
+        StringBuilder bonusText = new StringBuilder("BONUS: ");
+        bonusText.Append(game.convertScore(findSpeedBonus));
+        game.display.baseTextChunky("speedBonusText_1", game.TCMyellow, game.TCMblack, -10, 0, 6, bonusText.ToString(), 50, 495, 0, "TCM_1", "left");
 
-        StringBuilder y = new StringBuilder("PATHS LEFT: ");
-        y.Append(pathShots);
-        game.display.baseTextChunky("pathX_1", game.TCMyellow, game.TCMblack, -10, 0, 6, y.ToString(), 1230, 495, 0, "TCM_1", "right");
+        StringBuilder pathsText = new StringBuilder("PATHS LEFT: ");
+        pathsText.Append(pathShots);
+        game.display.baseTextChunky("pathX_1", game.TCMyellow, game.TCMblack, -10, 0, 6, pathsText.ToString(), 1230, 495, 0, "TCM_1", "right");
 
         game.basegamemode.draw_base_scores();
         return true;
@@ -1236,13 +1233,13 @@ public class kirkMode : Mode
             game.display.baseTextChunky("JERRY_speed_boost", game.TCMyellow, game.TCMblack, -10, 0, 5, "SPEED BOOST ACTIVE", 640, 70, 4);
         }
 
-        StringBuilder x = new StringBuilder("BONUS: ");
-        x.Append(game.convertScore(findSpeedBonus));
-        game.display.baseTextChunky("speedBonusText_1", game.TCMyellow, game.TCMblack, -10, 0, 7, x.ToString(), 50, 490, 0, "TCM_1", "left");
+        StringBuilder bonusText = new StringBuilder("BONUS: ");
+        bonusText.Append(game.convertScore(findSpeedBonus));
+        game.display.baseTextChunky("speedBonusText_1", game.TCMyellow, game.TCMblack, -10, 0, 7, bonusText.ToString(), 50, 490, 0, "TCM_1", "left");
 
-        StringBuilder y = new StringBuilder("PATHS LEFT: ");
-        y.Append(pathShots);
-        game.display.baseTextChunky("pathX_1", game.TCMyellow, game.TCMblack, -10, 0, 7, y.ToString(), 1230, 490, 0, "TCM_1", "right");
+        StringBuilder pathsText = new StringBuilder("PATHS LEFT: ");
+        pathsText.Append(pathShots);
+        game.display.baseTextChunky("pathX_1", game.TCMyellow, game.TCMblack, -10, 0, 7, pathsText.ToString(), 1230, 490, 0, "TCM_1", "right");
 
         game.basegamemode.draw_base_scores();
         return true;
@@ -1253,9 +1250,9 @@ public class kirkMode : Mode
     public bool dis_kirkEnterDoor_A()
     {
 
-        StringBuilder x = new StringBuilder("SLICE VALUE: ");
-        x.Append(game.convertScore(meatSliceValue));
-        game.display.baseTextChunky("jackpot_1A", game.TCMred, game.TCMblack, -10, 0, 7, x.ToString(), 640, 475, 4);
+        StringBuilder sliceText = new StringBuilder("SLICE VALUE: ");
+        sliceText.Append(game.convertScore(meatSliceValue));
+        game.display.baseTextChunky("jackpot_1A", game.TCMred, game.TCMblack, -10, 0, 7, sliceText.ToString(), 640, 475, 4);
         game.display.addAnimatedText(new textAnimate(game, "jackpot_1A", "chunky", 640, 475, 470, 480, "vert", "single"), "base");
 
 
@@ -1287,9 +1284,9 @@ public class kirkMode : Mode
 
     public bool dis_kirkEnterDoor_C()
     {
-        StringBuilder x = new StringBuilder("SLICE VALUE: ");
-        x.Append(game.convertScore(meatSliceValue));
-        game.display.baseTextChunky("jackpot_1B", game.TCMred, game.TCMblack, -10, 0, 7, x.ToString(), 640, 490);
+        StringBuilder sliceText = new StringBuilder("SLICE VALUE: ");
+        sliceText.Append(game.convertScore(meatSliceValue));
+        game.display.baseTextChunky("jackpot_1B", game.TCMred, game.TCMblack, -10, 0, 7, sliceText.ToString(), 640, 490);
 
         game.basegamemode.draw_base_scores();
         return true;
@@ -1308,9 +1305,9 @@ public class kirkMode : Mode
         if (meatGone)
         {
             game.display.baseTextChunky("whiteShotsSteakXX", game.TCMoffwhite, game.TCMblack, -10, 0, 10, "READY", 340, 180, 4);
-            StringBuilder x = new StringBuilder("SLICER ");
-            x.Append(playerText[game.getCurrentPlayer()]);
-            game.display.baseTextChunky("whiteShotsSteakYY", game.TCMoffwhite, game.TCMblack, -10, 0, 10, x.ToString(), 340, 300, 4);
+            StringBuilder slicerText = new StringBuilder("SLICER ");
+            slicerText.Append(playerText[game.getCurrentPlayer()]);
+            game.display.baseTextChunky("whiteShotsSteakYY", game.TCMoffwhite, game.TCMblack, -10, 0, 10, slicerText.ToString(), 340, 300, 4);
         }
         else
         {
@@ -1338,7 +1335,7 @@ public class kirkMode : Mode
         return true;
     }
 
-    public void drawMeat(string c)
+    public void drawMeat(string suffix)
     {
         if (meatGone)
         {
@@ -1349,7 +1346,7 @@ public class kirkMode : Mode
         {
             if (meatColumnState[i]==1)
             {
-                game.display.baseImage("meat_slice_" + i, "meat_" + i + c, 340, 181, -5);
+                game.display.baseImage("meat_slice_" + i, "meat_" + i + suffix, 340, 181, -5);
             }
         }
         game.display.baseImage("meat_BG", "meat_BG", 340, 181, -4);
