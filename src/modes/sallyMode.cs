@@ -350,11 +350,11 @@ public class sallyMode : Mode
 			switch (rovingJackpotStructure[i])
 			{
 				case 1:
-					game.arrows[rovingBuildShots[cursor]].modeHandler(game.arrowColorJackpot, "blinking", 2, (p, q, r) => collectJackpot(p, q), true, i, 0, 0);
+					game.arrows[rovingBuildShots[cursor]].modeHandler(game.arrowColorJackpot, "blinking", 2, (whichSlot, isSuper, _) => collectJackpot(whichSlot, isSuper), true, i, 0, 0);
 					break;
 
 				case 5:
-					game.arrows[rovingBuildShots[cursor]].modeHandler(game.arrowColorSuper, "blinking", 2, (p, q, r) => collectJackpot(p, q), true, i, 1, 0);
+					game.arrows[rovingBuildShots[cursor]].modeHandler(game.arrowColorSuper, "blinking", 2, (whichSlot, isSuper, _) => collectJackpot(whichSlot, isSuper), true, i, 1, 0);
 
 					break;
 			}
@@ -401,7 +401,7 @@ public class sallyMode : Mode
 	public void paint2(int index)
     {
 
-		game.arrows[rovingBuildShots[index]].modeHandler(game.arrowColorBuild, "blinking", 2, (p, q, r) => buildSallyJackpot(p), false, rovingShotsValue[index], 0, 0);
+		game.arrows[rovingBuildShots[index]].modeHandler(game.arrowColorBuild, "blinking", 2, (value, _, _) => buildSallyJackpot(value), false, rovingShotsValue[index], 0, 0);
 
         index++;
 		if (index > 8)
@@ -409,7 +409,7 @@ public class sallyMode : Mode
 			index = 0;
 		}
 
-		game.arrows[rovingBuildShots[index]].modeHandler(game.arrowColorBuild, "blinking", 2, (p, q, r) => buildSallyJackpot(p), false, rovingShotsValue[index], 0, 0);
+		game.arrows[rovingBuildShots[index]].modeHandler(game.arrowColorBuild, "blinking", 2, (value, _, _) => buildSallyJackpot(value), false, rovingShotsValue[index], 0, 0);
 
 	}
 
@@ -486,8 +486,8 @@ public class sallyMode : Mode
 		game.display.videoSplash("sallyBallLost", 90);
 		audioHelper.playSFX("wrong_path");
 
-		string f1 = "BALL LOST!";
-		game.display.splashTextChunky("lostballX", game.TCMyellow, game.TCMblack, 0, 18, f1, 640, 580, 0, 0, 1999, "center", -5);
+		string lostText = "BALL LOST!";
+		game.display.splashTextChunky("lostballX", game.TCMyellow, game.TCMblack, 0, 18, lostText, 640, 580, 0, 0, 1999, "center", -5);
 		game.display.addAnimatedText(new textAnimate(game, "lostballX", "chunky", 640, 580, 5, 5, "shake", "single"), "splash");
 	}
 
@@ -816,8 +816,8 @@ public class sallyMode : Mode
 
 	public bool evt_draw_captive_lights()
     {
-		for (int rmp=1;rmp<6;rmp++){
-			pinAPI.led_color(game.hookLockMode.gasLights[rmp], game.arrowColorProgress1,1,true);
+		for (int i=1;i<6;i++){
+			pinAPI.led_color(game.hookLockMode.gasLights[i], game.arrowColorProgress1,1,true);
 		}
 		return true;
     }
@@ -1002,8 +1002,8 @@ public class sallyMode : Mode
 	{
 		if (sallyPhase > 1)
 		{
-			int whichC = UnityEngine.Random.Range(0, 3);
-			audioHelper.playSFX("crunch_" + whichC);
+			int crunch = UnityEngine.Random.Range(0, 3);
+			audioHelper.playSFX("crunch_" + crunch);
 			game.logicMode.apronFlash(0.2f);
 			addModeScore(3200);
 		}
@@ -1402,17 +1402,17 @@ public class sallyMode : Mode
 		game.logicMode.grinderDisableTicks();
 		game.logicMode.grinderDisable();
 
-		for (int xx = 0; xx < 11; xx++)
+		for (int i = 0; i < 11; i++)
 		{
-			game.arrows[shotLoc[xx]].modeHandlerOff(true);
+			game.arrows[shotLoc[i]].modeHandlerOff(true);
 		}
 
 		//magic boot to clear any open loops
 		subTimer = -50;
 		game.display.videoSplash("sallyFinalPhaseStart");
 
-		string f1 = "ESCAPE VALUE:";
-		game.display.splashTextChunky("finalShotPrompt", game.TCMoffwhite, game.TCMblack, 0, 8, f1, 640, 360, 0, 0, 1999, "center", -5);
+		string escapeLabel = "ESCAPE VALUE:";
+		game.display.splashTextChunky("finalShotPrompt", game.TCMoffwhite, game.TCMblack, 0, 8, escapeLabel, 640, 360, 0, 0, 1999, "center", -5);
 
 		StringBuilder displayStr = new StringBuilder("SALLY ");
 		displayStr.Append(game.convertScore(game.logicMode.sallyValue));
@@ -1929,28 +1929,28 @@ public class sallyMode : Mode
 
 	public void updateEscapeValue()
     {
-		StringBuilder surviveBuilder = new StringBuilder("ESCAPE VALUE: ");
+		StringBuilder escapeText = new StringBuilder("ESCAPE VALUE: ");
 
-		surviveBuilder.Append(game.convertScore(escapeValue));
-		surviveBuilder.Append(" X ");
-		surviveBuilder.Append(sallyJackpotMux);
+		escapeText.Append(game.convertScore(escapeValue));
+		escapeText.Append(" X ");
+		escapeText.Append(sallyJackpotMux);
 
-		game.display.update_chunky_text("escapeValue", surviveBuilder.ToString());
+		game.display.update_chunky_text("escapeValue", escapeText.ToString());
 	}
 
 
 	public void drawTimerJackpot()
 	{
-		StringBuilder igotadollabill = new StringBuilder("FINAL JACKPOT VALUE: ");
-		igotadollabill.Append(game.convertScore(sallyJackpotValue));
+		StringBuilder jackpotText = new StringBuilder("FINAL JACKPOT VALUE: ");
+		jackpotText.Append(game.convertScore(sallyJackpotValue));
 
 		if (sallyJackpotMux > 1)
 		{
-			game.display.baseTextChunky("jackpot_P2_A1", game.TCMyellow, game.TCMblack, -10, 0, 7, igotadollabill.ToString() + " X " + sallyJackpotMux, 640, 80, 0, "TCM_1", "center");
+			game.display.baseTextChunky("jackpot_P2_A1", game.TCMyellow, game.TCMblack, -10, 0, 7, jackpotText.ToString() + " X " + sallyJackpotMux, 640, 80, 0, "TCM_1", "center");
 		}
 		else
 		{
-			game.display.baseTextChunky("jackpot_P2_A1", game.TCMyellow, game.TCMblack, -10, 0, 7, igotadollabill.ToString(), 640, 80, 0, "TCM_1", "center");
+			game.display.baseTextChunky("jackpot_P2_A1", game.TCMyellow, game.TCMblack, -10, 0, 7, jackpotText.ToString(), 640, 80, 0, "TCM_1", "center");
 		}
 		game.display.baseTextChunky("jackpot_P2_A2", game.TCMoffwhite, game.TCMblack, -10, 0, 8, " ", 640, 160, 0, "TCM_1", "center");
 		game.display.addAnimatedText(new textAnimate(game, "jackpot_P2_A2", "chunky", 640, 160, 2, 2, "shake", "single"), "base");
@@ -1959,10 +1959,10 @@ public class sallyMode : Mode
 
 	public void drawJackpotFinale()
     {
-		StringBuilder igotadollabill = new StringBuilder("FINAL JACKPOT VALUE: ");
-		igotadollabill.Append(game.convertScore(sallyJackpotValue));
+		StringBuilder jackpotText = new StringBuilder("FINAL JACKPOT VALUE: ");
+		jackpotText.Append(game.convertScore(sallyJackpotValue));
 
-		game.display.baseTextChunky("jackpot_P2_A1", game.TCMyellow, game.TCMblack, -10, 0, 7, igotadollabill.ToString(), 640, 80, 0, "TCM_1", "center");
+		game.display.baseTextChunky("jackpot_P2_A1", game.TCMyellow, game.TCMblack, -10, 0, 7, jackpotText.ToString(), 640, 80, 0, "TCM_1", "center");
 	}
 
 
@@ -2088,34 +2088,34 @@ public class sallyMode : Mode
 
 						game.display.videoBase("sallyLockBallsPrompt1");
 
-						string f1 = "BASE JACKPOT VALUE: "+ game.convertScore(sallyJackpotValue);
+						string jackpotText = "BASE JACKPOT VALUE: "+ game.convertScore(sallyJackpotValue);
 
-						game.display.baseTextChunky("shot_value_X", game.TCMyellow, game.TCMblack, -10, 0, 7, f1, 640, 80, 0, "TCM_1","center");
+						game.display.baseTextChunky("shot_value_X", game.TCMyellow, game.TCMblack, -10, 0, 7, jackpotText, 640, 80, 0, "TCM_1","center");
 
-						StringBuilder ghostToast = new StringBuilder("");
+						StringBuilder lockPrompt = new StringBuilder("");
 
 						switch (sallyBallsLocked)
 						{
 							case 0:
-								ghostToast.Append("LOCK 3 BALLS ON HOOKS");
+								lockPrompt.Append("LOCK 3 BALLS ON HOOKS");
 								break;
 
 							case 1:
-								ghostToast.Append("LOCK 2 MORE BALLS ON HOOKS");
+								lockPrompt.Append("LOCK 2 MORE BALLS ON HOOKS");
 								break;
 
 							case 2:
-								ghostToast.Append("LOCK 1 MORE BALL ON HOOKS");
+								lockPrompt.Append("LOCK 1 MORE BALL ON HOOKS");
 								break;
 
 							case 3:
-								ghostToast.Append("LOCK 1 BALL IN VUK");
+								lockPrompt.Append("LOCK 1 BALL IN VUK");
 								break;
 
 						}
 
 
-						game.display.baseTextChunky("prompt1", game.TCMoffwhite, game.TCMred, -10, 0, 9, ghostToast.ToString(), 640, 475, 0, "TCM_1","center");
+						game.display.baseTextChunky("prompt1", game.TCMoffwhite, game.TCMred, -10, 0, 9, lockPrompt.ToString(), 640, 475, 0, "TCM_1","center");
 						game.display.addAnimatedText(new textAnimate(game, "prompt1", "chunky", 640, 475, 4, 4, "shake", "single"), "base");
 
 						game.display.arrowLCD("blueArrow", 1180, 325, -14, 2);
@@ -2128,9 +2128,9 @@ public class sallyMode : Mode
 
 						game.display.videoBase("sallyLockBallsPrompt2");
 
-						f1 = "BASE JACKPOT VALUE: " + game.convertScore(sallyJackpotValue);
+						jackpotText = "BASE JACKPOT VALUE: " + game.convertScore(sallyJackpotValue);
 
-						game.display.baseTextChunky("shot_value_X", game.TCMyellow, game.TCMblack, -10, 0, 7, f1, 640, 80, 0, "TCM_1", "center");
+						game.display.baseTextChunky("shot_value_X", game.TCMyellow, game.TCMblack, -10, 0, 7, jackpotText, 640, 80, 0, "TCM_1", "center");
 						game.display.baseTextChunky("prompt5", game.TCMlightblue, game.TCMblack, -10, 0, 9, "LOCK BALL ANY BLUE SHOT", 640, 475, 0, "TCM_1", "center");
 						game.display.addAnimatedText(new textAnimate(game, "prompt5", "chunky", 640, 475, 4, 4, "shake", "single"), "base");
 
