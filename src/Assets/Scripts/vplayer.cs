@@ -901,7 +901,7 @@ public class vplayer : MonoBehaviour {
                 base_video_paused = true;
                 base_layer_A_vid.Pause();
                 if(atWhichFrame != ushort.MaxValue) {
-                    base_layer_A_vid.frame = (long)atWhichFrame;
+                    base_layer_A_vid.frame = atWhichFrame;
                 }
             } else {
                 base_video_paused = false;
@@ -912,7 +912,7 @@ public class vplayer : MonoBehaviour {
                 base_video_paused = true;
                 base_layer_B_vid.Pause();
                 if(atWhichFrame != ushort.MaxValue) {
-                    base_layer_B_vid.frame = (long)atWhichFrame;
+                    base_layer_B_vid.frame = atWhichFrame;
                 }
             } else {
                 base_video_paused = false;
@@ -1120,35 +1120,35 @@ public class vplayer : MonoBehaviour {
             //determine which layer to remove search
             switch(entry.GetComponent<appendImage>().imageWhichLayer) {
                 case ("base_layer_A"):
-                int index = base_trashList_A.IndexOf(entry);
-                if(index > -1) {
-                    base_trashList_A.RemoveAt(index);
+                int baseAIndex = base_trashList_A.IndexOf(entry);
+                if(baseAIndex > -1) {
+                    base_trashList_A.RemoveAt(baseAIndex);
                 }
                 break;
                 case ("base_layer_B"):
-                int index1 = base_trashList_B.IndexOf(entry);
-                if(index1 > -1) {
-                    base_trashList_B.RemoveAt(index1);
+                int baseBIndex = base_trashList_B.IndexOf(entry);
+                if(baseBIndex > -1) {
+                    base_trashList_B.RemoveAt(baseBIndex);
                 }
                 break;
                 case ("splash_layer_A"):
-                int index2 = splash_trashList_A.IndexOf(entry);
-                if(index2 > -1) {
-                    splash_trashList_A.RemoveAt(index2);
+                int splashAIndex = splash_trashList_A.IndexOf(entry);
+                if(splashAIndex > -1) {
+                    splash_trashList_A.RemoveAt(splashAIndex);
                 }
                 break;
                 case ("splash_layer_B"):
                 //NOTE - bug - also checking the other layer - there is something wrong with its parentage sometimes so the defaults need rewriting
                 //but until then, seems to be a bandaid
-                int index4 = splash_trashList_A.IndexOf(entry);
-                if(index4 > -1) {
-                    splash_trashList_A.RemoveAt(index4);
+                int fallbackIndex = splash_trashList_A.IndexOf(entry);
+                if(fallbackIndex > -1) {
+                    splash_trashList_A.RemoveAt(fallbackIndex);
                 }
                 break;
                 default:
-                int index3 = splash_trashList_A.IndexOf(entry);
-                if(index3 > -1) {
-                    splash_trashList_A.RemoveAt(index3);
+                int defaultIndex = splash_trashList_A.IndexOf(entry);
+                if(defaultIndex > -1) {
+                    splash_trashList_A.RemoveAt(defaultIndex);
                 }
                 break;
             }
@@ -1589,8 +1589,7 @@ public class vplayer : MonoBehaviour {
         scaleVector.z = 1;
         inObject.transform.localScale = scaleVector;
 
-        int tempz = p.z;
-        img_script.spawnTime_(returnSprite,newX,newY,p.duration,p.fadeType,tempz);
+        img_script.spawnTime_(returnSprite,newX,newY,p.duration,p.fadeType,p.z);
     }
     public void fade_image(TCPChat.MyPacket p) {
         GameObject image = GameObject.Find(p.image);
@@ -1628,8 +1627,7 @@ public class vplayer : MonoBehaviour {
         scaleVector.z = 1;
         inObject.transform.localScale = scaleVector;
 
-        int tempz = p.z;
-        img_script.spawn_(returnSprite,newX,newY,p.duration,tempz);
+        img_script.spawn_(returnSprite,newX,newY,p.duration,p.z);
     }
 
     //add an image to base layer
@@ -2045,10 +2043,10 @@ public class vplayer : MonoBehaviour {
     public (float worldX, float worldY) worldToScreen(float x, float y) {
         float halfWorldWidth = (worldWidth / 2.0f);
         float WorldX = ((x + halfWorldWidth) / (worldWidth));
-        float screenX = ((float)pixelWidth * WorldX);
+        float screenX = (pixelWidth * WorldX);
         float halfWorldHeight = (worldHeight / 2.0f);
         float WorldY = ((y + halfWorldHeight) / (worldHeight));
-        float screenY = ((float)pixelHeight * WorldY);
+        float screenY = (pixelHeight * WorldY);
         return (screenX, screenY);
     }
 
