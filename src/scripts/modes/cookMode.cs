@@ -86,9 +86,7 @@ public class cookMode : Mode {
 
         // setup the scorekeeper
         modeScoreObject = highscoreHandler.getModeScoreObject("COOK");
-        (string X, long Y) = highscoreHandler.getRecordsFromMode(modeScoreObject);
-        modeTopName = X;
-        modeTopScore = Y;
+        (modeTopName, modeTopScore) = highscoreHandler.getRecordsFromMode(modeScoreObject);
         winStatusString = "TOTAL WINS: " + game.logicMode.theCookWins;
 
         // normal mode class variables
