@@ -400,33 +400,33 @@ public class menuUtilities : Mode
         //do the critical error if there
         if (criticalErrorLogExists) 
         {
-            string fileName2 = "TCM_CRITICAL_ERROR_" + System.DateTime.Now.ToString("MM-dd-yy") + ".txt";
-            string fullPath2 = Path.Combine(usbPath, fileName2);
-            List<string> lines2 = new List<string>();
+            string criticalFileName = "TCM_CRITICAL_ERROR_" + System.DateTime.Now.ToString("MM-dd-yy") + ".txt";
+            string criticalFullPath = Path.Combine(usbPath, criticalFileName);
+            List<string> criticalLines = new List<string>();
 
-            lines2.Add("TCM CRITICAL ERROR LOG EXPORTED ON: " + System.DateTime.Now.ToString("MM-dd-yy"));
-            lines2.Add(string.Empty);
-            lines2.Add("Please fill out the following items:");
-            lines2.Add(string.Empty);
-            lines2.Add("CUSTOMER NAME: < >");
-            lines2.Add("EMAIL: < >");
-            lines2.Add("TCM GAME SERIAL: < >"); 
-            lines2.Add("DESCRIPTION OF PROBLEM: < >");
-            lines2.Add(string.Empty);
-            lines2.Add("Please email this log file to Example Games: support@examplegames.example");
-            lines2.Add("You can also call us at: 555-010-0100");
-            lines2.Add(string.Empty);
-            lines2.Add("--------------------ERROR LOG BEGINS--------------------");
-            lines2.AddRange(criticalErrorLines);
+            criticalLines.Add("TCM CRITICAL ERROR LOG EXPORTED ON: " + System.DateTime.Now.ToString("MM-dd-yy"));
+            criticalLines.Add(string.Empty);
+            criticalLines.Add("Please fill out the following items:");
+            criticalLines.Add(string.Empty);
+            criticalLines.Add("CUSTOMER NAME: < >");
+            criticalLines.Add("EMAIL: < >");
+            criticalLines.Add("TCM GAME SERIAL: < >"); 
+            criticalLines.Add("DESCRIPTION OF PROBLEM: < >");
+            criticalLines.Add(string.Empty);
+            criticalLines.Add("Please email this log file to Example Games: support@examplegames.example");
+            criticalLines.Add("You can also call us at: 555-010-0100");
+            criticalLines.Add(string.Empty);
+            criticalLines.Add("--------------------ERROR LOG BEGINS--------------------");
+            criticalLines.AddRange(criticalErrorLines);
 
             //create the error file
             if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
             {
-                File.WriteAllLines(fullPath2, lines2);
+                File.WriteAllLines(criticalFullPath, criticalLines);
             }
             else
             {
-                File.WriteAllLines(fullPath2, lines2);
+                File.WriteAllLines(criticalFullPath, criticalLines);
             }
         }
         messenger("DONE", true);
