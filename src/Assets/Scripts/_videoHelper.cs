@@ -52,8 +52,8 @@ public class videoHelper
 
     public void splashTextChunky(string name, Color32 textColor, Color32 dropColor, float thisRotation=0, int whatSize = 0, string theText = null, int xPos = 640, int yPos = 360, int blinkSpeed = 2, double startTime = 0, double endTime = 1999, string justified ="center", int whatLayer =-5)
     {
-        startTime = startTime * (double)30.0;
-        endTime = endTime * (double)30.0;
+        startTime = startTime * 30.0;
+        endTime = endTime * 30.0;
 
         
         int offsetD = whatSize / 2;
@@ -75,8 +75,8 @@ public class videoHelper
 
     public void splashTextFlat(string name, Color32 textColor, float thisRotation = 0, int whatSize = 0, string theText = null, int xPos = 640, int yPos = 360, int blinkSpeed = 2, double startTime = 0, double endTime = 1999, string justified = "center")
     {
-        startTime = startTime * (double)30.0;
-        endTime = endTime * (double)30.0;
+        startTime = startTime * 30.0;
+        endTime = endTime * 30.0;
 
         int startF = (int)startTime;
         int endF = (int)endTime;
@@ -134,8 +134,8 @@ public class videoHelper
 
     public void baseTextChunkyAttract(string name, Color32 textColor, Color32 dropColor, int whatLayer, float thisRotation = 0, int whatSize = 0, string theText = null, string justified = "center", int xPos = 640, int yPos = 360, int blinkSpeed = 2, double startTime = 0, double endTime = 1999)
     {
-        startTime = startTime * (double)30.0;
-        endTime = endTime * (double)30.0;
+        startTime = startTime * 30.0;
+        endTime = endTime * 30.0;
 
         int startF = (int)startTime;
         int endF = (int)endTime;
@@ -149,8 +149,8 @@ public class videoHelper
 
     public GameObject baseTextFlat(string name, Color32 textColor, int whatLayer, float thisRotation = 0, float whatSize = 0, string theText = null, int xPos = 640, int yPos = 360, int blinkSpeed = 2, double startTime = 0, double endTime = 1999, string text_justify = "center", string layout = "TCM_1", bool appendTextBool = false, string text_behavior = "appendText_DH_flat")
     {
-        startTime = startTime * (double)30.0;
-        endTime = endTime * (double)30.0;
+        startTime = startTime * 30.0;
+        endTime = endTime * 30.0;
 
         int startF = (int)startTime;
         int endF = (int)endTime;
@@ -254,22 +254,22 @@ public class videoHelper
 
     public void arrowLCD(string image, int x, int y, float rotate = 0, int blinkSpeed = 0, float pulseSpeed = 0, float theScale = 100, string blackArrowFile="blackArrow")
     {
-        StringBuilder zeTerl = new StringBuilder("arrow_");
-        zeTerl.Append(arrowCounter);
-        zeTerl.Append("_FG");
-        pointArrows.Add(zeTerl.ToString());
+        StringBuilder fgName = new StringBuilder("arrow_");
+        fgName.Append(arrowCounter);
+        fgName.Append("_FG");
+        pointArrows.Add(fgName.ToString());
 
-        pulseSpeed = pulseSpeed * (float)0.033;
+        pulseSpeed = pulseSpeed * 0.033f;
 
-        baseImage(image, zeTerl.ToString(), x, y, -5, rotate, 0, 65535, blinkSpeed, pulseSpeed, false,false, theScale);
+        baseImage(image, fgName.ToString(), x, y, -5, rotate, 0, 65535, blinkSpeed, pulseSpeed, false,false, theScale);
 
-        StringBuilder zeTerl2 = new StringBuilder("arrow_");
-        zeTerl2.Append(arrowCounter);
-        zeTerl2.Append("_BG");
-        pointArrows.Add(zeTerl2.ToString());
+        StringBuilder bgName = new StringBuilder("arrow_");
+        bgName.Append(arrowCounter);
+        bgName.Append("_BG");
+        pointArrows.Add(bgName.ToString());
 
         //not a blackArrow, it can be anything
-        baseImage(blackArrowFile, zeTerl2.ToString(), x, y, -4, rotate, 0, 65535, 0, 0, false, false, theScale);
+        baseImage(blackArrowFile, bgName.ToString(), x, y, -4, rotate, 0, 65535, 0, 0, false, false, theScale);
 
         arrowCounter += 1;
     }
