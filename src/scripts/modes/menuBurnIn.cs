@@ -738,16 +738,16 @@ public class menuBurnIn : Mode {
 		return false;
 	}
 
-	public void updateTestName(string nameX) {
-		game.display.update_flat_text("testName", nameX);
+	public void updateTestName(string title) {
+		game.display.update_flat_text("testName", title);
 	}
 
-	public void updateCurrentItem(string testX) {
-		game.display.update_flat_text("currentTestItem", testX);
+	public void updateCurrentItem(string item) {
+		game.display.update_flat_text("currentTestItem", item);
 	}
 
-	public void updateInformation(string infoX) {
-		game.display.update_flat_text("information", infoX);
+	public void updateInformation(string info) {
+		game.display.update_flat_text("information", info);
 	}
 
 	public void update_display() {
