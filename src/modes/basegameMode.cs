@@ -559,13 +559,13 @@ public void drawProgressBar (int whichBar, int xPos, int yPos, string theText, i
     game.display.baseImage(imageFile, "bar_image_" + whichBar, xPos, yPos - 160, -2);
 
     StringBuilder sb = new StringBuilder("progress_bar_");
-    int num = theProgress;
+    int progressStep = theProgress;
     int frame = 0;
-    if (num == 99) {
-        num = 3;
+    if (progressStep == 99) {
+        progressStep = 3;
         frame = 4;
     }
-    sb.Append(num.ToString());
+    sb.Append(progressStep.ToString());
     game.display.baseImage("progress_bar_BG", "bar_BG_" + whichBar, xPos, yPos, -3);
     game.display.baseImage(sb.ToString(), "bar_" + whichBar, xPos, yPos, -4, 0, 0, 0xffff, frame);
     game.display.baseTextFlat("bar_text_" + whichBar, game.TCMwhite, -5, 0f, 3.0f,
