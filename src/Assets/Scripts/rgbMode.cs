@@ -118,7 +118,7 @@ public static class rgbMode
     {
         byte target_object = getObjectIndex(which);
 
-        rgb_send(target_object, (byte)0xFF, theColor.r, theColor.g, theColor.b);
+        rgb_send(target_object, 0xFF, theColor.r, theColor.g, theColor.b);
     }
 
     /// <summary>
@@ -244,7 +244,7 @@ public static class rgbMode
         speed = (byte)(speed << 6);
         speed = (byte)(speed | frames);
 
-        rgb_send(target_object, speed, (byte)whatColor.r, (byte)whatColor.g, (byte)whatColor.b);
+        rgb_send(target_object, speed, whatColor.r, whatColor.g, whatColor.b);
     }
 
     /// <summary>
@@ -471,7 +471,7 @@ public static class rgbMode
                     checksum += cmd[i];
                 }
                 checksum &= 0xFF;
-                buf[7] = (byte)checksum;
+                buf[7] = checksum;
 
                 lightKit.Write(buf, 0, buf.Length);
             }
