@@ -73,41 +73,41 @@ public static class audioHelper
     public static void speechCountdown(string fileName, int whichOne, bool noQueue = false)
     {
         if (whichOne < 1 || whichOne > 10) return;
-        StringBuilder b = new StringBuilder(fileName);
+        StringBuilder voiceKey = new StringBuilder(fileName);
         //-----------------------------------
         if (countdownWho)
         {
-            b.Append("N_");
+            voiceKey.Append("N_");
         }
         else
         {
-            b.Append("H_");
+            voiceKey.Append("H_");
         }
-        b.Append(whichOne.ToString());
-        playVoice(b.ToString(), noQueue, noQueue);
+        voiceKey.Append(whichOne.ToString());
+        playVoice(voiceKey.ToString(), noQueue, noQueue);
     }
 
     public static void speechWhich(string fileName, int whichOne, bool noQueue = false)
     {
-        StringBuilder b = new StringBuilder(fileName);
-        b.Append(whichOne.ToString());
-        playVoice(b.ToString(), noQueue, noQueue);
+        StringBuilder voiceKey = new StringBuilder(fileName);
+        voiceKey.Append(whichOne.ToString());
+        playVoice(voiceKey.ToString(), noQueue, noQueue);
     }
 
     public static float speechRange(string baseFilename, int topRange, bool noDuck = false, bool forcePlay = false, bool killQueue = false)
     {
         int which = Random.Range(0, topRange + 1);
 
-        StringBuilder b = new StringBuilder(baseFilename);
-        b.Append(which.ToString());
+        StringBuilder voiceKey = new StringBuilder(baseFilename);
+        voiceKey.Append(which.ToString());
         //----for voice files must allow it to duck--------
         if (noDuck)
         {
-            return playVoice_noduck(b.ToString());
+            return playVoice_noduck(voiceKey.ToString());
         }
         else
         {
-            return playVoice(b.ToString(), forcePlay, killQueue);
+            return playVoice(voiceKey.ToString(), forcePlay, killQueue);
         }
     }
     //------------------------------------------------------------------------------
