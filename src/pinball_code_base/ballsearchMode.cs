@@ -293,27 +293,27 @@ public class ballsearchMode : Mode
 	public override void balls_missing()
 	{
 		clearMissingInfo();
-		StringBuilder stringBuilder = new StringBuilder("");
+		StringBuilder message = new StringBuilder("");
 		int textSize = 10;
 		if (game.myballsearch.bootSearchActive)
 		{
-			stringBuilder.Append("SEARCHING FOR BALLS");
+			message.Append("SEARCHING FOR BALLS");
 		}
 		else if (!returnBalls)
 		{
 			textSize = 12;
-			stringBuilder.Append("INSTALL ");
-			stringBuilder.Append(game.ballsMissing + " BALL");
+			message.Append("INSTALL ");
+			message.Append(game.ballsMissing + " BALL");
 			if (game.ballsMissing > 1)
 			{
-				stringBuilder.Append("S");
+				message.Append("S");
 			}
 		}
 		else
 		{
-			stringBuilder.Append("PLEASE WAIT FOR BALLS");
+			message.Append("PLEASE WAIT FOR BALLS");
 		}
-		game.display.baseTextChunkyCredits("balls_missing_text", textSize, stringBuilder.ToString(), 640, 340);
+		game.display.baseTextChunkyCredits("balls_missing_text", textSize, message.ToString(), 640, 340);
 		game.display.baseImage("info_slice", "balls_missing_info_slice", 640, 340, -50);
 		delaySystem.delay("remove_missing_info", Name, 2.0, delegate
 		{
