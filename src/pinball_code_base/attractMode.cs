@@ -48,12 +48,9 @@ public class attractMode : Mode
 		last_is_custom = false;
 		foreach (attact_data video_show in Attract_Settings.video_shows)
 		{
-			string text = video_show.name;
-			double time = video_show.time;
-			bool custom_event = video_show.custom_event;
-			video_names.Add(text);
-			vid_times.Add(time);
-			vid_iscustom.Add(custom_event);
+			video_names.Add(video_show.name);
+			vid_times.Add(video_show.time);
+			vid_iscustom.Add(video_show.custom_event);
 		}
 		modestarted = false;
 	}
@@ -79,16 +76,16 @@ public class attractMode : Mode
 			if (chaseTimer == 10)
 			{
 				chaseTimer = 0;
-				pinAPI.led_disable((byte)chaseLight, 1);
+				pinAPI.led_disable(chaseLight, 1);
 				chaseLight--;
 				if (chaseLight == 75)
 				{
 					chaseState = 2;
-					pinAPI.pulseLight((byte)76, 255, 0, 0, 2, 22, true);
+					pinAPI.pulseLight(76, 255, 0, 0, 2, 22, true);
 				}
 				else
 				{
-					pinAPI.led_color((byte)chaseLight, 255, 0, 0, 1);
+					pinAPI.led_color(chaseLight, 255, 0, 0, 1);
 				}
 			}
 			break;
