@@ -176,18 +176,18 @@ public class menuAVsettings : Mode
 		}
 
 		game.display.baseTextFlat("menu_title", game.TCMoffwhite, -20, 0, 8, "AUDIO/VIDEO SETTINGS", 640, 70, 0, 0, 1999, "center", "TCM_1", false, "appendText_DH_flat");
-		game.display.baseImage("menu_arrow_yellow", -640, 145, -2, 0L, 0, 65535, 0, 0);
-		game.display.baseImage("menu_arrow_green", -640, 145, -2, 0L, 0, 65535, 0, 0);
+		game.display.baseImage("menu_arrow_yellow", -640, 145, -2, 0f, 0, 65535, 0, 0);
+		game.display.baseImage("menu_arrow_green", -640, 145, -2, 0f, 0, 65535, 0, 0);
 
-		int j = index;
-		int i = 145;
+		int itemIndex = index;
+		int lineY = 145;
 		checkForCamera();
-		for (int k = 0; k < 10; k++)
+		for (int linesDrawn = 0; linesDrawn < 10; linesDrawn++)
 		{
-			game.drawItem(isEditing, i, items[j].display_string, items[j]._getValue().ToString(), items[j].value_type);
-			i += 50;
-			j++;
-			if (j == count)
+			game.drawItem(isEditing, lineY, items[itemIndex].display_string, items[itemIndex]._getValue().ToString(), items[itemIndex].value_type);
+			lineY += 50;
+			itemIndex++;
+			if (itemIndex == count)
 			{
 				break;
 			}
