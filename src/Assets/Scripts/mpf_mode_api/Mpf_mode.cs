@@ -95,7 +95,7 @@ public abstract class Mode
 			if (delay.Name == Name)
             {
 				delay.modeName = modeName;
-                delay.timeInSeconds = Time.GetTime() + (double)Delay;
+                delay.timeInSeconds = Time.GetTime() + Delay;
                 delay.Handler = Handler;
                 delay.Param = Param;
             
