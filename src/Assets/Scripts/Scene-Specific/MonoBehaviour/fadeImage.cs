@@ -12,7 +12,7 @@ public class fadeImage : MonoBehaviour
     public void spawnTime_(Sprite s, float x, float y, float duration, int fadeOrTime, int z = -300)
     {
         Vector3 position = base.gameObject.transform.position;
-        position.z = (float)z;
+        position.z = z;
         position.x = x;
         position.y = y;
         base.gameObject.transform.position = position;
@@ -38,7 +38,7 @@ public class fadeImage : MonoBehaviour
     public void spawn_(Sprite s, float x, float y, float duration, int z = -300)
     {
         Vector3 position = base.gameObject.transform.position;
-        position.z = (float)z;
+        position.z = z;
         position.x = x;
         position.y = y;
         base.gameObject.transform.position = position;
@@ -66,7 +66,7 @@ public class fadeImage : MonoBehaviour
         {
             this.delta = 1f / (duration_ * 30f);
             this.alpha_ -= delta;
-            this.newColor.a = (float)this.alpha_;
+            this.newColor.a = this.alpha_;
             if (this.alpha_ <= 0)
             {
                 GameObject.Destroy(base.gameObject);
