@@ -98,7 +98,7 @@ public class TCPChat : MonoBehaviour
 
 public class TcpConnectedClient
 {
-    public TcpConnectedClient(TcpClient tcpClient, TCPChat Class)
+    public TcpConnectedClient(TcpClient tcpClient, TCPChat chat)
     {
         
         
