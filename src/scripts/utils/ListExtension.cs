@@ -4,8 +4,8 @@ internal static class ListExtension
 {
     public static T PopAt<T>(this List<T> list, int index)
     {
-        T r = list[index];
+        T item = list[index];
         list.RemoveAt(index);
-        return r;
+        return item;
     }
 }
