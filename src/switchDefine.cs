@@ -8,9 +8,9 @@ public class switchDefine
     public int debounce;
     public bool reversed;
 
-    public switchDefine(byte num, int ramp, int debounce, bool reversed)
+    public switchDefine(byte number, int ramp, int debounce, bool reversed)
     {
-        this.number = num;
+        this.number = number;
         this.ramp = ramp;
         this.debounce = debounce;
         this.reversed = reversed;
