@@ -8,9 +8,9 @@ public class coil
 	public int holdTime;
 	public byte holdDuty;
 	public bool showInSettings = true;
-	public coil(byte Num)
+	public coil(byte index)
 	{
-		index = Num;
+		this.index = index;
 	}
 
 	public void configureCoil(byte coilStartPulse, byte coilStartDuty = 100, int coilHoldTime = 0, byte coilHoldDuty = 0)
