@@ -83,42 +83,42 @@ public class flipperMode : Mode
     public void create_flippers_pinotaur()
     {
         //Left Flipper Config Variables
-        Prinodex.setCoilFlipperType((byte)coilControl.getNumber("leftflipperhigh"), 32);
-        Prinodex.attachFlipperButton((byte)game.getSwitchNumber("leftFlipper"), (byte)coilControl.getNumber("leftflipperhigh"), 255, 255, 255);
-        Prinodex.setUpEOSswitch(left_eos_num, (byte)coilControl.getNumber("leftflipperhigh"), 1);
+        Prinodex.setCoilFlipperType(coilControl.getNumber("leftflipperhigh"), 32);
+        Prinodex.attachFlipperButton(game.getSwitchNumber("leftFlipper"), coilControl.getNumber("leftflipperhigh"), 255, 255, 255);
+        Prinodex.setUpEOSswitch(left_eos_num, coilControl.getNumber("leftflipperhigh"), 1);
 
-        Prinodex.set_coil_pulse_time((byte)coilControl.getNumber("leftflipperhigh"), (byte)coilControl.leftFlipperPower);
-        Prinodex.set_coil_pulse_time((byte)coilControl.getNumber("leftflipperlow"), (byte)30);
-        Prinodex.set_coil_hold_pwm((byte)coilControl.getNumber("leftflipperhigh"), (byte)2, (byte)14);
-        Prinodex.set_coil_hold_pwm((byte)coilControl.getNumber("leftflipperlow"), (byte)7, (byte)14);
+        Prinodex.set_coil_pulse_time(coilControl.getNumber("leftflipperhigh"), (byte)coilControl.leftFlipperPower);
+        Prinodex.set_coil_pulse_time(coilControl.getNumber("leftflipperlow"), (byte)30);
+        Prinodex.set_coil_hold_pwm(coilControl.getNumber("leftflipperhigh"), (byte)2, (byte)14);
+        Prinodex.set_coil_hold_pwm(coilControl.getNumber("leftflipperlow"), (byte)7, (byte)14);
 
         //Right Flipper Config Variables
-        Prinodex.setCoilFlipperType((byte)coilControl.getNumber("rightflipperhigh"), 32);
-        Prinodex.attachFlipperButton((byte)game.getSwitchNumber("rightFlipper"), (byte)coilControl.getNumber("rightflipperhigh"), 255, 255, 255);
-        Prinodex.setUpEOSswitch(right_eos_num, (byte)coilControl.getNumber("rightflipperhigh"), 1);
+        Prinodex.setCoilFlipperType(coilControl.getNumber("rightflipperhigh"), 32);
+        Prinodex.attachFlipperButton(game.getSwitchNumber("rightFlipper"), coilControl.getNumber("rightflipperhigh"), 255, 255, 255);
+        Prinodex.setUpEOSswitch(right_eos_num, coilControl.getNumber("rightflipperhigh"), 1);
 
-        Prinodex.set_coil_pulse_time((byte)coilControl.getNumber("rightflipperhigh"), (byte)coilControl.rightFlipperPower);
-        Prinodex.set_coil_pulse_time((byte)coilControl.getNumber("rightflipperlow"), (byte)30);
-        Prinodex.set_coil_hold_pwm((byte)coilControl.getNumber("rightflipperhigh"), (byte)2, (byte)14);
-        Prinodex.set_coil_hold_pwm((byte)coilControl.getNumber("rightflipperlow"), (byte)7, (byte)14);
+        Prinodex.set_coil_pulse_time(coilControl.getNumber("rightflipperhigh"), (byte)coilControl.rightFlipperPower);
+        Prinodex.set_coil_pulse_time(coilControl.getNumber("rightflipperlow"), (byte)30);
+        Prinodex.set_coil_hold_pwm(coilControl.getNumber("rightflipperhigh"), (byte)2, (byte)14);
+        Prinodex.set_coil_hold_pwm(coilControl.getNumber("rightflipperlow"), (byte)7, (byte)14);
 
         //Upper Left Flipper Config Variables
-        Prinodex.setCoilFlipperType((byte)coilControl.getNumber("upperflipper_left"), 64);
-        Prinodex.attachFlipperButton((byte)game.getSwitchNumber("leftUpperFlipper"), (byte)coilControl.getNumber("upperflipper_left"), 255, 255, 255);
-        Prinodex.setUpEOSswitch(upper_left_eos_num, (byte)coilControl.getNumber("upperflipper_left"), 1);
+        Prinodex.setCoilFlipperType(coilControl.getNumber("upperflipper_left"), 64);
+        Prinodex.attachFlipperButton(game.getSwitchNumber("leftUpperFlipper"), coilControl.getNumber("upperflipper_left"), 255, 255, 255);
+        Prinodex.setUpEOSswitch(upper_left_eos_num, coilControl.getNumber("upperflipper_left"), 1);
 
-        Prinodex.set_coil_pulse_time((byte)coilControl.getNumber("upperflipper_left"), (byte)coilControl.upperLeftFlipperPower);
-        Prinodex.set_coil_pulse_time((byte)coilControl.getNumber("upperflipper_left_low"), (byte)30);
-        Prinodex.set_coil_hold_pwm((byte)coilControl.getNumber("upperflipper_left_low"), (byte)5, (byte)10);
+        Prinodex.set_coil_pulse_time(coilControl.getNumber("upperflipper_left"), (byte)coilControl.upperLeftFlipperPower);
+        Prinodex.set_coil_pulse_time(coilControl.getNumber("upperflipper_left_low"), (byte)30);
+        Prinodex.set_coil_hold_pwm(coilControl.getNumber("upperflipper_left_low"), (byte)5, (byte)10);
 
         //Upper Right Flipper Config Variables
-        Prinodex.setCoilFlipperType((byte)coilControl.getNumber("upperflipper_right"), 64);
-        Prinodex.attachFlipperButton((byte)game.getSwitchNumber("rightUpperFlipper"), (byte)coilControl.getNumber("upperflipper_right"), 255, 255, 255);
-        Prinodex.setUpEOSswitch(upper_right_eos_num, (byte)coilControl.getNumber("upperflipper_right"), 1);
+        Prinodex.setCoilFlipperType(coilControl.getNumber("upperflipper_right"), 64);
+        Prinodex.attachFlipperButton(game.getSwitchNumber("rightUpperFlipper"), coilControl.getNumber("upperflipper_right"), 255, 255, 255);
+        Prinodex.setUpEOSswitch(upper_right_eos_num, coilControl.getNumber("upperflipper_right"), 1);
 
-        Prinodex.set_coil_pulse_time((byte)coilControl.getNumber("upperflipper_right"), (byte)coilControl.upperRightFlipperPower);
-        Prinodex.set_coil_pulse_time((byte)coilControl.getNumber("upperflipper_right_low"), (byte)30);
-        Prinodex.set_coil_hold_pwm((byte)coilControl.getNumber("upperflipper_right_low"), (byte)5, (byte)10);
+        Prinodex.set_coil_pulse_time(coilControl.getNumber("upperflipper_right"), (byte)coilControl.upperRightFlipperPower);
+        Prinodex.set_coil_pulse_time(coilControl.getNumber("upperflipper_right_low"), (byte)30);
+        Prinodex.set_coil_hold_pwm(coilControl.getNumber("upperflipper_right_low"), (byte)5, (byte)10);
     }
 
     
@@ -126,25 +126,25 @@ public class flipperMode : Mode
     {
 
         //Left Flipper Config Variables
-        Warden.configure_flipper(SwitchConfig.getSwitchNumber("leftFlipper"), (byte)coilControl.getNumber("leftflipperhigh"), (byte)coilControl.getNumber("leftflipperlow"), SwitchConfig.getSwitchNumber("left_eos"));
-        Warden.configure_coil((byte)coilControl.getNumber("leftflipperhigh"), 0, (byte)coilControl.leftFlipperPower, 0, 0x10);
-        Warden.configure_coil((byte)coilControl.getNumber("leftflipperlow"), 0, 0xFF, 0, 0xFF);
+        Warden.configure_flipper(SwitchConfig.getSwitchNumber("leftFlipper"), coilControl.getNumber("leftflipperhigh"), coilControl.getNumber("leftflipperlow"), SwitchConfig.getSwitchNumber("left_eos"));
+        Warden.configure_coil(coilControl.getNumber("leftflipperhigh"), 0, (byte)coilControl.leftFlipperPower, 0, 0x10);
+        Warden.configure_coil(coilControl.getNumber("leftflipperlow"), 0, 0xFF, 0, 0xFF);
 
         
         //Right Flipper Config Variables
-        Warden.configure_flipper(SwitchConfig.getSwitchNumber("rightFlipper"), (byte)coilControl.getNumber("rightflipperhigh"), (byte)coilControl.getNumber("rightflipperlow"), SwitchConfig.getSwitchNumber("right_eos"));
-        Warden.configure_coil((byte)coilControl.getNumber("rightflipperhigh"), 0, (byte)coilControl.rightFlipperPower, 0, 0x10);
-        Warden.configure_coil((byte)coilControl.getNumber("rightflipperlow"), 0, 0xFF, 0, 0xFF);
+        Warden.configure_flipper(SwitchConfig.getSwitchNumber("rightFlipper"), coilControl.getNumber("rightflipperhigh"), coilControl.getNumber("rightflipperlow"), SwitchConfig.getSwitchNumber("right_eos"));
+        Warden.configure_coil(coilControl.getNumber("rightflipperhigh"), 0, (byte)coilControl.rightFlipperPower, 0, 0x10);
+        Warden.configure_coil(coilControl.getNumber("rightflipperlow"), 0, 0xFF, 0, 0xFF);
 
         //Upper Left Flipper Config Variables
-        Warden.configure_flipper(SwitchConfig.getSwitchNumber("leftUpperFlipper"), (byte)coilControl.getNumber("upperflipper_left"), (byte)coilControl.getNumber("upperflipper_left_low"), SwitchConfig.getSwitchNumber("upper_left_eos"));
-        Warden.configure_coil((byte)coilControl.getNumber("upperflipper_left"), 0, (byte)coilControl.upperLeftFlipperPower, 0, 0x10);
-        Warden.configure_coil((byte)coilControl.getNumber("upperflipper_left_low"), 0, 0x80, 0, 0x10);
+        Warden.configure_flipper(SwitchConfig.getSwitchNumber("leftUpperFlipper"), coilControl.getNumber("upperflipper_left"), coilControl.getNumber("upperflipper_left_low"), SwitchConfig.getSwitchNumber("upper_left_eos"));
+        Warden.configure_coil(coilControl.getNumber("upperflipper_left"), 0, (byte)coilControl.upperLeftFlipperPower, 0, 0x10);
+        Warden.configure_coil(coilControl.getNumber("upperflipper_left_low"), 0, 0x80, 0, 0x10);
         
         //Upper Right Flipper Config Variables
-        Warden.configure_flipper(SwitchConfig.getSwitchNumber("rightUpperFlipper"), (byte)coilControl.getNumber("upperflipper_right"), (byte)coilControl.getNumber("upperflipper_right_low"), SwitchConfig.getSwitchNumber("upper_right_eos"));
-        Warden.configure_coil((byte)coilControl.getNumber("upperflipper_right"), 0, (byte)coilControl.upperRightFlipperPower, 0, 0x10);
-        Warden.configure_coil((byte)coilControl.getNumber("upperflipper_right_low"), 0, 0x80, 0, 0x10);
+        Warden.configure_flipper(SwitchConfig.getSwitchNumber("rightUpperFlipper"), coilControl.getNumber("upperflipper_right"), coilControl.getNumber("upperflipper_right_low"), SwitchConfig.getSwitchNumber("upper_right_eos"));
+        Warden.configure_coil(coilControl.getNumber("upperflipper_right"), 0, (byte)coilControl.upperRightFlipperPower, 0, 0x10);
+        Warden.configure_coil(coilControl.getNumber("upperflipper_right_low"), 0, 0x80, 0, 0x10);
     }
 
 }
