@@ -118,23 +118,23 @@ public class appendText : MonoBehaviour
 
         RectTransform textT = gameObject.GetComponent<RectTransform>();
 
-        Vector2 var = textT.pivot;
+        Vector2 pivot = textT.pivot;
         switch (p.justify)
         {
             case "center":
                 theText.alignment = TextAlignmentOptions.Center;
-                var.x = 0.5f;
+                pivot.x = 0.5f;
                 break;
             case "left":
                 theText.alignment = TextAlignmentOptions.Left;
-                var.x = 0.0f;
+                pivot.x = 0.0f;
                 break;
             case "right":
                 theText.alignment = TextAlignmentOptions.Right;
-                var.x = 1.0f;
+                pivot.x = 1.0f;
                 break;
         }
-        textT.pivot = var;
+        textT.pivot = pivot;
 
         // color this.
         currentColor             = theText.color;
