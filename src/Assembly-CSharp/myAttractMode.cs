@@ -253,45 +253,45 @@ public class myAttractMode : Mode
 		{
             (string nameScore, long numberScore) = highscoreHandler.getScore(i);
             int j = i + 1;
-			StringBuilder builder = new StringBuilder("_last_place");
-			builder.Append(j.ToString());
-			StringBuilder builder2 = new StringBuilder("_last_player");
-			builder2.Append(j.ToString());
-			StringBuilder builder3 = new StringBuilder("_last_p_score");
-			builder3.Append(j.ToString());
-			StringBuilder builder4 = new StringBuilder("");
+			StringBuilder placeName = new StringBuilder("_last_place");
+			placeName.Append(j.ToString());
+			StringBuilder playerName = new StringBuilder("_last_player");
+			playerName.Append(j.ToString());
+			StringBuilder scoreName = new StringBuilder("_last_p_score");
+			scoreName.Append(j.ToString());
+			StringBuilder place = new StringBuilder("");
 			switch (i)
 			{
 				case 1:
 					{
-						builder4.Append("1ST");
+						place.Append("1ST");
 						break;
 					}
 				case 2:
 					{
-						builder4.Append("2ND");
+						place.Append("2ND");
 						break;
 					}
 				case 3:
 					{
-						builder4.Append("3RD");
+						place.Append("3RD");
 						break;
 					}
 				case 4:
 					{
-						builder4.Append("4TH");
+						place.Append("4TH");
 						break;
 					}
 				case 5:
 					{
-						builder4.Append("5TH");
+						place.Append("5TH");
 						break;
 					}
 			}
-			game.display.baseTextChunkyAttract(builder.ToString(), game.TCMoffwhite, game.TCMblack, -5, 0f, 7, builder4.ToString(), "right", 190, 160 + (i * 80), 0, 0.5, 8.5);
-			game.display.baseTextChunkyAttract(builder2.ToString(), game.TCMoffwhite, game.TCMblack, -5, 0f, 7, nameScore, "left", 230, 160 + (i * 80), 0, 0.5, 8.5);
+			game.display.baseTextChunkyAttract(placeName.ToString(), game.TCMoffwhite, game.TCMblack, -5, 0f, 7, place.ToString(), "right", 190, 160 + (i * 80), 0, 0.5, 8.5);
+			game.display.baseTextChunkyAttract(playerName.ToString(), game.TCMoffwhite, game.TCMblack, -5, 0f, 7, nameScore, "left", 230, 160 + (i * 80), 0, 0.5, 8.5);
             
-            game.display.baseTextChunkyAttract(builder3.ToString(), game.TCMoffwhite, game.TCMblack, -5, 0f, 7, Convert.ToDecimal(numberScore).ToString("#,##0"), "right", 1200, 160 + (i * 80), 0, 0.5, 8.5);
+            game.display.baseTextChunkyAttract(scoreName.ToString(), game.TCMoffwhite, game.TCMblack, -5, 0f, 7, Convert.ToDecimal(numberScore).ToString("#,##0"), "right", 1200, 160 + (i * 80), 0, 0.5, 8.5);
 		}
 		game.coindropmode.update_display();
 		return true;
@@ -325,15 +325,15 @@ public class myAttractMode : Mode
 		{
 			if (highscoreHandler.last_scores[i] > 0L)
 			{
-				int j = i + 1;
-				StringBuilder builder = new StringBuilder("_last_player");
-				builder.Append(j.ToString());
-				StringBuilder builder2 = new StringBuilder("_last_p_score");
-				builder2.Append(j.ToString());
-				StringBuilder builder3 = new StringBuilder("PLAYER ");
-				builder3.Append(j.ToString());
-				game.display.baseTextChunkyAttract(builder.ToString(), game.TCMoffwhite, game.TCMblack, -5, 0f, 8, builder3.ToString(), "left", 120, 260 + (i * 100), 0, 0.5, 6.5);
-				game.display.baseTextChunkyAttract(builder2.ToString(), game.TCMoffwhite, game.TCMblack, -5, 0f, 8, Convert.ToDecimal(highscoreHandler.last_scores[i]).ToString("#,##0"), "right", 1200, 260 + (i * 100), 0, 0.5, 6.5);
+				int playerNumber = i + 1;
+				StringBuilder playerName = new StringBuilder("_last_player");
+				playerName.Append(playerNumber.ToString());
+				StringBuilder scoreName = new StringBuilder("_last_p_score");
+				scoreName.Append(playerNumber.ToString());
+				StringBuilder playerLabel = new StringBuilder("PLAYER ");
+				playerLabel.Append(playerNumber.ToString());
+				game.display.baseTextChunkyAttract(playerName.ToString(), game.TCMoffwhite, game.TCMblack, -5, 0f, 8, playerLabel.ToString(), "left", 120, 260 + (i * 100), 0, 0.5, 6.5);
+				game.display.baseTextChunkyAttract(scoreName.ToString(), game.TCMoffwhite, game.TCMblack, -5, 0f, 8, Convert.ToDecimal(highscoreHandler.last_scores[i]).ToString("#,##0"), "right", 1200, 260 + (i * 100), 0, 0.5, 6.5);
 			}
 		}
 		game.coindropmode.update_display();
@@ -347,15 +347,15 @@ public class myAttractMode : Mode
 		{
 			if (highscoreHandler.last_scores[i] > 0L)
 			{
-				int j = i + 1;
-				StringBuilder builder = new StringBuilder("_last_player");
-				builder.Append(j.ToString());
-				StringBuilder builder2 = new StringBuilder("_last_p_score");
-				builder2.Append(j.ToString());
-				StringBuilder builder3 = new StringBuilder("PLAYER ");
-				builder3.Append(j.ToString());
-				game.display.baseTextChunkyAttract(builder.ToString(), game.TCMoffwhite, game.TCMblack, -5, 0f, 8, builder3.ToString(), "left", 120, 260 + (i * 100), 0, 0.5, 14.5);
-				game.display.baseTextChunkyAttract(builder2.ToString(), game.TCMoffwhite, game.TCMblack, -5, 0f, 8, Convert.ToDecimal(highscoreHandler.last_scores[i]).ToString("#,##0"), "right", 1200, 260 + (i * 100), 0, 0.5, 14.5);
+				int playerNumber = i + 1;
+				StringBuilder playerName = new StringBuilder("_last_player");
+				playerName.Append(playerNumber.ToString());
+				StringBuilder scoreName = new StringBuilder("_last_p_score");
+				scoreName.Append(playerNumber.ToString());
+				StringBuilder playerLabel = new StringBuilder("PLAYER ");
+				playerLabel.Append(playerNumber.ToString());
+				game.display.baseTextChunkyAttract(playerName.ToString(), game.TCMoffwhite, game.TCMblack, -5, 0f, 8, playerLabel.ToString(), "left", 120, 260 + (i * 100), 0, 0.5, 14.5);
+				game.display.baseTextChunkyAttract(scoreName.ToString(), game.TCMoffwhite, game.TCMblack, -5, 0f, 8, Convert.ToDecimal(highscoreHandler.last_scores[i]).ToString("#,##0"), "right", 1200, 260 + (i * 100), 0, 0.5, 14.5);
 			}
 		}
 		game.coindropmode.update_display();
