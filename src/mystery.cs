@@ -77,7 +77,7 @@ public class mystery : Mode {
         pinAPI.led_color("mystery_scoop", game.arrowColorModeActive, 1);
 
         for (int i = 0; i < 6; i++) {
-            slotMoney[i] = (int)UnityEngine.Random.Range(1, 5);
+            slotMoney[i] = UnityEngine.Random.Range(1, 5);
             slotAward[i] = 0;
             awards.Add("$" + slotMoney[i].ToString("0.00"));
         }
@@ -86,12 +86,12 @@ public class mystery : Mode {
 
         if (game.getPlayerCount() > 1 && whichPlayerHasLeastPoints() == game.getCurrentPlayer()) multiplier = 2;
         for (int i = 6; i < 12; i++) {
-            int r = UnityEngine.Random.Range(1, 6) * 1000000;
-            r = r * game.ball;
-            r = r * multiplier;
+            int points = UnityEngine.Random.Range(1, 6) * 1000000;
+            points = points * game.ball;
+            points = points * multiplier;
             slotAward[i] = 1;
-            slotPoints[i] = r;
-            awards.Add(game.convertScore(r));
+            slotPoints[i] = points;
+            awards.Add(game.convertScore(points));
         }
 
 
@@ -376,10 +376,10 @@ public class mystery : Mode {
 
     public void splashBlood() {
 
-        float r = UnityEngine.Random.Range(-180f, 180f);
-        int opacity = UnityEngine.Random.Range(100, 300);
+        float rotation = UnityEngine.Random.Range(-180f, 180f);
+        int offsetX = UnityEngine.Random.Range(100, 300);
         int height = UnityEngine.Random.Range(300, 700);
-        game.display.baseImage("blood_splatter", "blood" + bloodCount, (int)sawX - opacity, height, -3, r, 0, 65535, 0, 0, false, false, 100f);
+        game.display.baseImage("blood_splatter", "blood" + bloodCount, (int)sawX - offsetX, height, -3, rotation, 0, 65535, 0, 0, false, false, 100f);
         audioHelper.playSFX("bloodSplat" + bloodSound, -1, false, 1, 0.5f);
         bloodCount++;
 
