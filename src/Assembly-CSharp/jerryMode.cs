@@ -59,10 +59,10 @@ public class jerryMode : Mode
 		game.logicMode.progressDisable();
 		game.logicMode.pauseSelection();
 		// lamps
-		for (int arrowHandler = 0; arrowHandler < 14;) //arrowListLength
+		for (int arrow = 0; arrow < 14;) //arrowListLength
 		{
-			this.game.arrows[arrowHandler].modeOff();
-			arrowHandler++;
+			this.game.arrows[arrow].modeOff();
+			arrow++;
 		}
 		this.game.doorMode.changeDoor("close", true);
 		game.basegamemode.LCDstate = basegameMode.gameStates.modeActive;
@@ -207,11 +207,11 @@ public class jerryMode : Mode
 
 	public void spawnFreezerBuildShots()
 	{
-		for (int tvs = 0; tvs < 9;)
+		for (int shot = 0; shot < 9;)
 		{
-			game.arrows[valueBuildShots[tvs]].modeHandler(game.arrowColorBuild, "blinking", ((byte)4), new arrowHandler((int shotValue, int unused1, int unused2) => freezerBuildShotMade(shotValue)), true, valueBuildValue[tvs], 0, 0); // create build arrow handler
-			game.arrows[valueBuildShots[tvs]].showSplat = true;
-			tvs++;
+			game.arrows[valueBuildShots[shot]].modeHandler(game.arrowColorBuild, "blinking", ((byte)4), new arrowHandler((int shotValue, int unused1, int unused2) => freezerBuildShotMade(shotValue)), true, valueBuildValue[shot], 0, 0); // create build arrow handler
+			game.arrows[valueBuildShots[shot]].showSplat = true;
+			shot++;
 		}
 		valueBuildShotCount = 9;
 		pinAPI.pulseLight("door_kill_square", game.arrowColorJackpot, (byte)1, true);
@@ -449,15 +449,15 @@ public class jerryMode : Mode
 
 	public void lightComboArrows(bool onOff)
 	{
-		for (int armexbox = 0; armexbox < 9; armexbox++)
+		for (int arrow = 0; arrow < 9; arrow++)
 		{
 			if (onOff)
 			{
-				game.arrows[comboArrowIndex[armexbox]].modeSet(this, game.arrowColorModeActive, "pulsing", (byte)1, false);
+				game.arrows[comboArrowIndex[arrow]].modeSet(this, game.arrowColorModeActive, "pulsing", (byte)1, false);
 			}
 			else
 			{
-				game.arrows[comboArrowIndex[armexbox]].modeOff();
+				game.arrows[comboArrowIndex[arrow]].modeOff();
 			}
 		}
 	}
@@ -604,8 +604,8 @@ public class jerryMode : Mode
 
 	public void drawProgress()
 	{
-		StringBuilder jerryoombo = new StringBuilder("PROGRESS "); jerryoombo.Append(findProgress); jerryoombo.Append("/"); jerryoombo.Append(findTarget);
-		game.display.baseTextChunky("prompt3", game.TCMoffwhite, game.TCMblack, -10, 0, 10, jerryoombo.ToString(), 640, 475, 0, "TCM_1", "center");
+		StringBuilder progressText = new StringBuilder("PROGRESS "); progressText.Append(findProgress); progressText.Append("/"); progressText.Append(findTarget);
+		game.display.baseTextChunky("prompt3", game.TCMoffwhite, game.TCMblack, -10, 0, 10, progressText.ToString(), 640, 475, 0, "TCM_1", "center");
 	}
 
 	public void updateTimerText()
@@ -695,8 +695,8 @@ public class jerryMode : Mode
 
 	public void drawTimer()
 	{
-		StringBuilder jerryoombo = new StringBuilder("NEXT COMBO: "); jerryoombo.Append(game.convertScore(comboValue));
-		game.display.baseTextChunky("nextCombo_D", game.TCMyellow, game.TCMblack, -10, 0, 7, jerryoombo.ToString(), 640, 80, 0, "TCM_1", "center");
+		StringBuilder nextComboText = new StringBuilder("NEXT COMBO: "); nextComboText.Append(game.convertScore(comboValue));
+		game.display.baseTextChunky("nextCombo_D", game.TCMyellow, game.TCMblack, -10, 0, 7, nextComboText.ToString(), 640, 80, 0, "TCM_1", "center");
 		if (game.logicMode.modSpeedBooster > 0)
 		{
 			game.display.baseTextChunky("JERRY_speed_boost", game.TCMyellow, game.TCMblack, -10, 0, 5, "SPEED BOOST ACTIVE", 640, 140, 4, "TCM_1", "center");
@@ -709,8 +709,8 @@ public class jerryMode : Mode
 	public void drawTimerJackpot()
 	{
 		int currentJackpot = jerryJackpotValue * (game.logicMode.pamWins + 1);
-		StringBuilder jerryoombo = new StringBuilder("NEXT JACKPOT: "); jerryoombo.Append(game.convertScore(currentJackpot));
-		game.display.baseTextChunky("nextCombo_D", game.TCMyellow, game.TCMblack, -10, 0, 8, jerryoombo.ToString(), 640, 100, 0, "TCM_1", "center");
+		StringBuilder nextJackpotText = new StringBuilder("NEXT JACKPOT: "); nextJackpotText.Append(game.convertScore(currentJackpot));
+		game.display.baseTextChunky("nextCombo_D", game.TCMyellow, game.TCMblack, -10, 0, 8, nextJackpotText.ToString(), 640, 100, 0, "TCM_1", "center");
 		game.display.baseTextChunky("timer_left", game.TCMoffwhite, game.TCMred, -10, 0, 8, secondsCounter.ToString(), 85, 100, 0, "TCM_1", "center"); // timer
 		game.display.baseTextChunky("timer_right", game.TCMoffwhite, game.TCMred, -10, 0, 8, secondsCounter.ToString(), 1195, 100, 0, "TCM_1", "center"); // timer
 		updateTimerText();
@@ -720,8 +720,8 @@ public class jerryMode : Mode
 	{
 		game.display.baseTextChunky("prompt1", game.TCMoffwhite, game.TCMblack, -10, 0, 8, doWhat + " COMBOS TO FIND HOUSE", 640, 395, 0, "TCM_1", "center");
 		game.display.addAnimatedText(new textAnimate(game, "prompt1", "chunky", 640, 395, 630, 650, "hori", "single"), "base");
-		StringBuilder jerryoombo = new StringBuilder("COMBO PROGRESS "); jerryoombo.Append(findProgress); jerryoombo.Append("/"); jerryoombo.Append(findTarget);
-		game.display.baseTextChunky("prompt2", game.TCMyellow, game.TCMblack, -10, 0, 8, jerryoombo.ToString(), 640, 490, 0, "TCM_1", "center");
+		StringBuilder progressText = new StringBuilder("COMBO PROGRESS "); progressText.Append(findProgress); progressText.Append("/"); progressText.Append(findTarget);
+		game.display.baseTextChunky("prompt2", game.TCMyellow, game.TCMblack, -10, 0, 8, progressText.ToString(), 640, 490, 0, "TCM_1", "center");
 	}
 
 	public void update_display(int listStartAt = -1)
