@@ -124,8 +124,8 @@ public class gasStationMode : Mode
 
         audioHelper.speechRange("gas_station_start_", 4, false, false, false);
         game.modeEndSpeechOverride = true;
-        double bd = game.logicMode.inflationRate - 1.0;
-        inflationRateText = ((bd * 100.0).ToString("0") + "%");
+        double inflationIncrease = game.logicMode.inflationRate - 1.0;
+        inflationRateText = ((inflationIncrease * 100.0).ToString("0") + "%");
 
         if ((game.logicMode.gasStationWins & 1) == 1)
         {
@@ -317,18 +317,18 @@ public class gasStationMode : Mode
                 switch (whichType)
                 {
                     case 1:
-                        game.arrows[productLoc[i]].modeHandler(game.arrowColorJackpot, "blinking", 2, delegate (int s, int m, int r) {
-                            sellItem("SODA", 0.2, s);
+                        game.arrows[productLoc[i]].modeHandler(game.arrowColorJackpot, "blinking", 2, delegate (int productSlot, int unused1, int unused2) {
+                            sellItem("SODA", 0.2, productSlot);
                         }, true, productLoc[i]);
                         break;
                     case 2:
-                        game.arrows[productLoc[i]].modeHandler(game.arrowColorSuper, "blinking", 2, delegate (int s, int m, int r) {
-                            sellItem("BBQ", 1.2, s);
+                        game.arrows[productLoc[i]].modeHandler(game.arrowColorSuper, "blinking", 2, delegate (int productSlot, int unused1, int unused2) {
+                            sellItem("BBQ", 1.2, productSlot);
                         }, true, productLoc[i]);
                         break;
                     case 3:
-                        game.arrows[productLoc[i]].modeHandler(game.arrowColorModeActive, "blinking", 2, delegate (int s, int m, int r) {
-                            sellItem("SOUVENIR", 2.0, s);
+                        game.arrows[productLoc[i]].modeHandler(game.arrowColorModeActive, "blinking", 2, delegate (int productSlot, int unused1, int unused2) {
+                            sellItem("SOUVENIR", 2.0, productSlot);
                         }, true, productLoc[i]);
                         break;
                 }
