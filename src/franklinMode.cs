@@ -367,14 +367,14 @@ public class franklinMode : Mode
                 checkChaseShot(whichShot);
             }, true, chasePath);
 
-            int targ = (chasePath * 2) + 1;
+            int pixel = (chasePath * 2) + 1;
             rgbMode.setAll("topper", game.kitOff);
-            rgbMode.setPixel("topper", (byte)targ, game.kitBlue);
-            rgbMode.setPixel("topper", (byte)(targ + 1), game.kitBlue);
+            rgbMode.setPixel("topper", (byte)pixel, game.kitBlue);
+            rgbMode.setPixel("topper", (byte)(pixel + 1), game.kitBlue);
 
-            targ = 12 - targ;
-            rgbMode.setPixel("topper", (byte)(targ + 14), game.kitBlue);
-            rgbMode.setPixel("topper", (byte)(targ + 15), game.kitBlue);
+            pixel = 12 - pixel;
+            rgbMode.setPixel("topper", (byte)(pixel + 14), game.kitBlue);
+            rgbMode.setPixel("topper", (byte)(pixel + 15), game.kitBlue);
                        
 
             game.display.clearArrowsLCD();           
@@ -625,12 +625,12 @@ public class franklinMode : Mode
 
     public void newSliceSort(bool enableDoorShot = false) {
         currentSliceCount = totalSliceCount;
-        int tmp = currentSliceCount;
+        int shotsToLight = currentSliceCount;
 
         sliceShots.Clear();
 
         for (int i = 0; i < 6; i++) {
-            if (tmp-- > 0) {
+            if (shotsToLight-- > 0) {
                 sliceShots.Add(1);
             } else {
                 sliceShots.Add(0);
@@ -653,7 +653,7 @@ public class franklinMode : Mode
     public void addSliceShot_ViaDoor() {
         doorAddsShot = false;
 
-        int offset = 0;
+        int addedSlot = 0;
 
         sliceAddDirection = !sliceAddDirection;
         if (sliceAddDirection)
@@ -663,7 +663,7 @@ public class franklinMode : Mode
                 if (sliceShots[i] == 0)
                 {
                     sliceShots[i] = 1;
-                    offset = i;
+                    addedSlot = i;
                     break;
                 }
             }
@@ -675,7 +675,7 @@ public class franklinMode : Mode
                 if (sliceShots[i] == 0)
                 {
                     sliceShots[i] = 1;
-                    offset = i;
+                    addedSlot = i;
                     break;
                 }
             }
@@ -710,7 +710,7 @@ public class franklinMode : Mode
 
         if (delaySystem.getRemainingTime("updateSliceArrowsBB", this.Name) == 0.0f)
         {
-            game.lightShows.cookZoom[sliceZoomShot[offset]].play(2);
+            game.lightShows.cookZoom[sliceZoomShot[addedSlot]].play(2);
 
             delaySystem.delay("updateSliceArrowsDDD", this.Name, 1, delegate() {
                 drawSlices();
@@ -813,11 +813,11 @@ public class franklinMode : Mode
 
         this.game.arrows[franklinSlotLoc[whichSlice]].modeTemp(255, 255, 255, "blinking", 1, 25);
 
-        int fin = 0;
+        int slicedCount = 0;
         for (int i = 0; i < 6; i++)
         {
             if (sliceShots[i] == 10) {
-                fin++;
+                slicedCount++;
             }
         }
 
@@ -825,7 +825,7 @@ public class franklinMode : Mode
             update_display();
         });
 
-        if (fin == currentSliceCount) {
+        if (slicedCount == currentSliceCount) {
             if (game.logicMode.franklinActive == 1) {
                 game.logicMode.franklinActive = 2;
                 game.logicMode.update_lamps();
@@ -1223,9 +1223,9 @@ public class franklinMode : Mode
 
     public int addModeScore(int points, double theDelay = 0.0, bool canShowRecord = true)
     {
-        int points2 = (int)(points * leatherMux);
+        int scaledPoints = (int)(points * leatherMux);
 
-        modeTotalScore += points2;
+        modeTotalScore += scaledPoints;
         if (modeTotalScore > modeTopScore)
         {
             modeTopScore = modeTotalScore;
@@ -1239,9 +1239,9 @@ public class franklinMode : Mode
             }
         }
 
-        game.addScore(points2, theDelay);
+        game.addScore(scaledPoints, theDelay);
 
-        return points2;
+        return scaledPoints;
     }
 
     public bool evt_resume_game()
