@@ -117,10 +117,7 @@ public class grandpaMode : Mode
         player_name = "PLAYER " + game.getCurrentPlayer().ToString();
 
         modeScoreObject = highscoreHandler.getModeScoreObject("GRANDPA");
-        (string status, long topScore) = highscoreHandler.getRecordsFromMode(modeScoreObject);
-
-        modeTopName = status;
-        modeTopScore = topScore;
+        (modeTopName, modeTopScore) = highscoreHandler.getRecordsFromMode(modeScoreObject);
 
         winStatusString = "TOTAL WINS: " + game.logicMode.grandpaWins.ToString();
 
@@ -1048,16 +1045,16 @@ public class grandpaMode : Mode
     }
     void drawbloodRow(int whatRow, byte whatColor, byte g = 0, byte b = 0)
     {
-        byte[] list = grandpaRows[whatRow];
-        for (int i = 0;i < list.Length; i++)        
+        byte[] leds = grandpaRows[whatRow];
+        for (int i = 0;i < leds.Length; i++)        
         {
             if (whatColor == 0)
             {
-                pinAPI.led_disable(list[i], 1, false);
+                pinAPI.led_disable(leds[i], 1, false);
             }
             else
             {
-                pinAPI.led_color_send(list[i], whatColor, g, b, 1, false);
+                pinAPI.led_color_send(leds[i], whatColor, g, b, 1, false);
             }
         }
     }
