@@ -126,8 +126,8 @@ public class hookLockMB : Mode {
                 } else {
                     //countdown is in progress
                     game.display.videoSplash("door_" + doorSeconds, 100, 0, false, true);
-                    int chunk1 = 6 - doorSeconds;
-                    game.display.splashTextChunky("promptSeconds", game.TCMoffwhite, game.TCMblack, 0, 18, chunk1 + "", 640, 180, 0, 0, 1999, "center", -5);
+                    int secondsLeft = 6 - doorSeconds;
+                    game.display.splashTextChunky("promptSeconds", game.TCMoffwhite, game.TCMblack, 0, 18, secondsLeft + "", 640, 180, 0, 0, 1999, "center", -5);
                     game.display.splashTextChunky("promptAAA", game.TCMoffwhite, game.TCMblack, 0, 14, "SHOOT THE DOOR", 640, 360, 2, 0, 1999, "center", -5);
 
                     StringBuilder tempString = new StringBuilder("TIME BONUS: ");
@@ -292,9 +292,7 @@ public class hookLockMB : Mode {
         player_name = "PLAYER " + game.getCurrentPlayer();
         // gets the name of the leader and their value for progress lamp
         modeScoreObject = highscoreHandler.getModeScoreObject("HOOK MULTIBALL");
-        var x = highscoreHandler.getRecordsFromMode(modeScoreObject);
-        modeTopName = x.Item1;
-        modeTopScore = x.Item2;
+        (modeTopName, modeTopScore) = highscoreHandler.getRecordsFromMode(modeScoreObject);
         winStatusString = "TOTAL WINS: " + game.players[game.getCurrentPlayer()-1].hookMBwins;
 
         game.display.Text("Starting STANDALONE Hook Lock MB");
@@ -404,9 +402,7 @@ public class hookLockMB : Mode {
         player_name = "PLAYER " + game.getCurrentPlayer();
         // gets the name of the leader and their value for progress lamp
         modeScoreObject = highscoreHandler.getModeScoreObject("HOOK MULTIBALL");
-        var x = highscoreHandler.getRecordsFromMode(modeScoreObject);
-        modeTopName = x.Item1;
-        modeTopScore = x.Item2;
+        (modeTopName, modeTopScore) = highscoreHandler.getRecordsFromMode(modeScoreObject);
         winStatusString = "TOTAL WINS: " + game.players[game.getCurrentPlayer()-1].hookMBwins;
 
         hookStackedMB = false;
@@ -548,7 +544,7 @@ public class hookLockMB : Mode {
                 //turn on yellow arrows
                 for (i = 0; i < 8; i++) {
                     if (bucketLocYellow[i] == 1) {
-                        game.arrows[bucketLoc[i]].modeHandler(bucketColors[1], "pulsing", 1, new arrowHandler((p0, p1, p2) => bucketShotJackpot(p0, p1)), shotsClearAfterHit, i, 1);
+                        game.arrows[bucketLoc[i]].modeHandler(bucketColors[1], "pulsing", 1, new arrowHandler((whichShot, whichColor, unused) => bucketShotJackpot(whichShot, whichColor)), shotsClearAfterHit, i, 1);
                     }
                 }
             break;
@@ -556,7 +552,7 @@ public class hookLockMB : Mode {
                 //turn on white arrows
                 for (i = 0; i < 8; i++) {
                     if (bucketLocWhite[i] == 1) {
-                        game.arrows[bucketLoc[i]].modeHandler(bucketColors[2], "pulsing", 1, new arrowHandler((p0, p1, p2) => bucketShotJackpot(p0, p1)), shotsClearAfterHit, i, 2);
+                        game.arrows[bucketLoc[i]].modeHandler(bucketColors[2], "pulsing", 1, new arrowHandler((whichShot, whichColor, unused) => bucketShotJackpot(whichShot, whichColor)), shotsClearAfterHit, i, 2);
                     }
                 }
             break;
@@ -564,7 +560,7 @@ public class hookLockMB : Mode {
                 //turn on red arrows
                 for (i = 0; i < 8; i++) {
                     if (bucketLocRed[i] == 1) {
-                        game.arrows[bucketLoc[i]].modeHandler(bucketColors[3], "pulsing", 1, new arrowHandler((p0, p1, p2) => bucketShotJackpot(p0, p1)), shotsClearAfterHit, i, 3);
+                        game.arrows[bucketLoc[i]].modeHandler(bucketColors[3], "pulsing", 1, new arrowHandler((whichShot, whichColor, unused) => bucketShotJackpot(whichShot, whichColor)), shotsClearAfterHit, i, 3);
                     }
                 }
             break;
@@ -839,14 +835,14 @@ public class hookLockMB : Mode {
         
 
         game.display.splashTextChunky("totalBucketX", game.TCMoffwhite, game.TCMblack, 0, 12, "TOTAL BUCKET VALUE", 640, 360, 0, 0, 1999, "center", -5);
-        var x = game.display.addAnimatedText(new textAnimate(
+        var totalTextAnimation = game.display.addAnimatedText(new textAnimate(
             game, "totalBucketX", "chunky", 640, 360, 5, 100, "zoom", "single"),
             "splash");
-            x.setScaleTime(0.2, true);
+            totalTextAnimation.setScaleTime(0.2, true);
         game.display.splashTextChunky("totalValueY", bucketColors[selectLock], game.TCMblack, 0, 20, game.convertScore(bucketsThisCycle), 640, 550, 2, 0, 1999, "center", -5);
         game.display.addAnimatedText(new textAnimate(
             game, "totalValueY", "chunky", 640, 550, 0, 100, "zoom", "chainStart"), "splash");
-            x.setScaleTime(0.4, true);
+            totalTextAnimation.setScaleTime(0.4, true);
         game.display.addAnimatedText(new textAnimate(
             game, "totalValueY", "chunky", 640, 550, 5, 5, "shake", "chainEnd"),
             "splash");
@@ -1382,14 +1378,14 @@ public class hookLockMB : Mode {
         //figure out dual color state and handle it
         int oldSelect = selectLock;
         bool up = true; //true move up, false move down
-        int lockedState = 0;
+        int lockedCount = 0;
         //is it locked, make sure a new bucket is selected
         for (int i = 1; i < 4; i++) {
             if (game.hookLockMode.lockState[i] == 10) {
-                lockedState++;
+                lockedCount++;
             }
         }       
-        if (lockedState > 1) {
+        if (lockedCount > 1) {
             return true;
         } else {
             changeTimer = 25;   
