@@ -410,7 +410,7 @@ public class gasChaseMode : Mode
 
             game.display.splashTextChunky("victimSlowedValue", game.TCMyellow, game.TCMblack, 0f, 16,
                 game.convertScore(value * 2), 640, 600, 2, 0, 1999, "center", -5);
-            addModeScore(value * 2, (double)0);
+            addModeScore(value * 2, 0);
 
             chasePhase2StartA();
 
@@ -427,7 +427,7 @@ public class gasChaseMode : Mode
 
             game.display.splashTextChunky("victimSlowedValue", game.TCMyellow, game.TCMblack, 0f, 16,
                 game.convertScore(value), 640, 600, 2, 0, 1999, "center", -5);
-            addModeScore(value, (double)0);
+            addModeScore(value, 0);
 
             secondsCounter += 7;
 
@@ -482,13 +482,13 @@ public class gasChaseMode : Mode
                     update_display();
                 });
 
-                addModeScore(150000, (double)0);
+                addModeScore(150000, 0);
 
                 tiedUpState[whichShot] = 10;
                 break;
             case 10:
                 audioHelper.playSFX("wrong_path", -1, false, 1f, 0.5f);
-                addModeScore(valueGet / 6, (double)0);
+                addModeScore(valueGet / 6, 0);
                 break;
         }
         if (tiedShotsMade >= tieUpsNeeded)
@@ -540,13 +540,13 @@ public class gasChaseMode : Mode
         {
             setupLeftPath();
         }
-        game.arrows[8].modeHandler(game.arrowColorBuild, "blinking", 2, (arrowHandler)delegate (int p, int p2, int p3)
+        game.arrows[8].modeHandler(game.arrowColorBuild, "blinking", 2, (arrowHandler)delegate (int buildValue, int unused1, int unused2)
         {
-            jackpotBuildScreen(p);
+            jackpotBuildScreen(buildValue);
         }, false, (50000 * jackpotBuildScaler));
-        game.arrows[22].modeHandler(game.arrowColorBuild, "blinking", 2, (arrowHandler)delegate (int p, int p2, int p3)
+        game.arrows[22].modeHandler(game.arrowColorBuild, "blinking", 2, (arrowHandler)delegate (int buildValue, int unused1, int unused2)
         {
-            jackpotBuildScreen(p);
+            jackpotBuildScreen(buildValue);
         }, false, (50000 * jackpotBuildScaler));
         nextJackpotBoost = 50000 * jackpotBuildScaler;
         updateNightChaseInfoPhase1();
@@ -570,13 +570,13 @@ public class gasChaseMode : Mode
         game.arrows[22].modeHandlerOff();
         game.arrows[10].modeSet(this, game.arrowColorModeActive, "blinking", 4, false);
 
-        game.arrows[1].modeHandler(game.arrowColorBuild, "blinking", 2, (arrowHandler)delegate (int p, int p2, int p3)
+        game.arrows[1].modeHandler(game.arrowColorBuild, "blinking", 2, (arrowHandler)delegate (int buildValue, int unused1, int unused2)
         {
-            jackpotBuildScreen(p);
+            jackpotBuildScreen(buildValue);
         }, false, 30000 * jackpotBuildScaler);
-        game.arrows[2].modeHandler(game.arrowColorBuild, "blinking", 2, (arrowHandler)delegate (int p, int p2, int p3)
+        game.arrows[2].modeHandler(game.arrowColorBuild, "blinking", 2, (arrowHandler)delegate (int buildValue, int unused1, int unused2)
         {
-            jackpotBuildScreen(p);
+            jackpotBuildScreen(buildValue);
         }, false, 30000 * jackpotBuildScaler);
         nextJackpotBoost = 30000 * jackpotBuildScaler;
 
@@ -649,19 +649,19 @@ public class gasChaseMode : Mode
         for (int theSpawn = 0; theSpawn < tieUpsNeeded; theSpawn++)
         {
             tiedUpState[tieUpSpawns[theSpawn]] = 1;
-            game.arrows[tiedUpShots[tieUpSpawns[theSpawn]]].modeHandler(game.arrowColorBlue, "blinking", 4, (arrowHandler)delegate (int p, int p2, int p3)
+            game.arrows[tiedUpShots[tieUpSpawns[theSpawn]]].modeHandler(game.arrowColorBlue, "blinking", 4, (arrowHandler)delegate (int whichShot, int unused1, int unused2)
             {
-                tiedUpShotCheck(p);
+                tiedUpShotCheck(whichShot);
             }, true, tieUpSpawns[theSpawn]);
         }
 
-        game.arrows[8].modeHandler(game.arrowColorBuild, "blinking", 2, (arrowHandler)delegate (int p, int p2, int p3)
+        game.arrows[8].modeHandler(game.arrowColorBuild, "blinking", 2, (arrowHandler)delegate (int buildValue, int unused1, int unused2)
         {
-            jackpotBuildScreen(p);
+            jackpotBuildScreen(buildValue);
         }, false, 70000 * jackpotBuildScaler);
-        game.arrows[22].modeHandler(game.arrowColorBuild, "blinking", 2, (arrowHandler)delegate (int p, int p2, int p3)
+        game.arrows[22].modeHandler(game.arrowColorBuild, "blinking", 2, (arrowHandler)delegate (int buildValue, int unused1, int unused2)
         {
-            jackpotBuildScreen(p);
+            jackpotBuildScreen(buildValue);
         }, false, 70000 * jackpotBuildScaler);
         nextJackpotBoost = 70000 * jackpotBuildScaler;
 
@@ -691,13 +691,13 @@ public class gasChaseMode : Mode
 
         game.lightShows.doorPrompt.play(2, true);
 
-        game.arrows[1].modeHandler(game.arrowColorBuild, "blinking", 2, (arrowHandler)delegate (int p, int p2, int p3)
+        game.arrows[1].modeHandler(game.arrowColorBuild, "blinking", 2, (arrowHandler)delegate (int buildValue, int unused1, int unused2)
         {
-            jackpotBuildScreen(p);
+            jackpotBuildScreen(buildValue);
         }, false, 60000 * jackpotBuildScaler);
-        game.arrows[2].modeHandler(game.arrowColorBuild, "blinking", 2, (arrowHandler)delegate (int p, int p2, int p3)
+        game.arrows[2].modeHandler(game.arrowColorBuild, "blinking", 2, (arrowHandler)delegate (int buildValue, int unused1, int unused2)
         {
-            jackpotBuildScreen(p);
+            jackpotBuildScreen(buildValue);
         }, false, 60000 * jackpotBuildScaler);
         nextJackpotBoost = 60000 * jackpotBuildScaler;
 
@@ -927,12 +927,12 @@ public class gasChaseMode : Mode
         {
             case 1:
                 game.doorMode.changeDoor("closed", true);
-                game.arrows[0].modeHandler(game.arrowColorJackpot, "blinking", 4, (arrowHandler)delegate (int p, int p2, int p3)
+                game.arrows[0].modeHandler(game.arrowColorJackpot, "blinking", 4, (arrowHandler)delegate (int unused0, int unused1, int unused2)
                 {
                     jackpotCollect(3);
                 });
                 game.arrows[0].showSplat = true;
-                game.arrows[3].modeHandler(game.arrowColorJackpot, "blinking", 4, (arrowHandler)delegate (int p, int p2, int p3)
+                game.arrows[3].modeHandler(game.arrowColorJackpot, "blinking", 4, (arrowHandler)delegate (int unused0, int unused1, int unused2)
                 {
                     jackpotCollect(3);
                 });
@@ -940,12 +940,12 @@ public class gasChaseMode : Mode
                 break;
             case 2:
 
-                game.arrows[1].modeHandler(game.arrowColorJackpot, "blinking", 4, (arrowHandler)delegate (int p, int p2, int p3)
+                game.arrows[1].modeHandler(game.arrowColorJackpot, "blinking", 4, (arrowHandler)delegate (int unused0, int unused1, int unused2)
                 {
                     jackpotCollect(1);
                 });
                 game.arrows[1].showSplat = true;
-                game.arrows[2].modeHandler(game.arrowColorJackpot, "blinking", 4, (arrowHandler)delegate (int p, int p2, int p3)
+                game.arrows[2].modeHandler(game.arrowColorJackpot, "blinking", 4, (arrowHandler)delegate (int unused0, int unused1, int unused2)
                 {
                     jackpotCollect(1);
                 });
@@ -953,12 +953,12 @@ public class gasChaseMode : Mode
                 break;
             case 3:
 
-                game.arrows[9].modeHandler(game.arrowColorJackpot, "blinking", 4, (arrowHandler)delegate (int p, int p2, int p3)
+                game.arrows[9].modeHandler(game.arrowColorJackpot, "blinking", 4, (arrowHandler)delegate (int unused0, int unused1, int unused2)
                 {
                     jackpotCollect(2);
                 });
                 game.arrows[9].showSplat = true;
-                game.arrows[11].modeHandler(game.arrowColorJackpot, "blinking", 4, (arrowHandler)delegate (int p, int p2, int p3)
+                game.arrows[11].modeHandler(game.arrowColorJackpot, "blinking", 4, (arrowHandler)delegate (int unused0, int unused1, int unused2)
                 {
                     jackpotCollect(2);
                 });
@@ -966,7 +966,7 @@ public class gasChaseMode : Mode
                 break;
             case 4:
                 game.doorMode.changeDoor("open", true);
-                game.arrows[10].modeHandler(game.arrowColorSuper, "blinking", 4, (arrowHandler)delegate (int p, int p2, int p3)
+                game.arrows[10].modeHandler(game.arrowColorSuper, "blinking", 4, (arrowHandler)delegate (int unused0, int unused1, int unused2)
                 {
                     jackpotCollect(4, true);
                 });
@@ -1688,7 +1688,7 @@ public class gasChaseMode : Mode
 
     public int addModeScore(int points, double theDelay = 0, bool canShowRecord = true)
     {
-        int newScore = (int)((float)points * thisCharMux);
+        int newScore = (int)(points * thisCharMux);
 
         modeTotalScore += newScore;
         if (modeTotalScore > modeTopScore)
