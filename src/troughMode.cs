@@ -246,8 +246,8 @@ public int troTiltWindow;
         //checks those trough switches that have fired after cooling period
         public void drainScan()
         {
-            int sc=0;
-            while(sc<7)
+            int scans=0;
+            while(scans<7)
             {
                 if(drainSwitch_number>7)
                 {
@@ -273,13 +273,13 @@ public int troTiltWindow;
                         checkForSaves();
                     }
                 }
-                sc+=1;
+                scans+=1;
             }
 
-            foreach(string f in scanCompleteFunctionCalls)
+            foreach(string eventName in scanCompleteFunctionCalls)
             {
-                game.display.Text("BALL SETTLE DONE: calling: evt_"+f+"()");
-                game.callEvent(f);
+                game.display.Text("BALL SETTLE DONE: calling: evt_"+eventName+"()");
+                game.callEvent(eventName);
             }
             scanCompleteFunctionCalls.Clear();
             
@@ -687,14 +687,14 @@ public int troTiltWindow;
         {
             int answer=0;
             StringBuilder ascii = new StringBuilder("");
-            int j=7;
-            while(j>0)
+            int troughNumber=7;
+            while(troughNumber>0)
             {
-                StringBuilder theswitch = new StringBuilder("trough"+j.ToString());
+                StringBuilder theswitch = new StringBuilder("trough"+troughNumber.ToString());
                 if(game.getSwitchState(theswitch.ToString())==1)
                 {
                     answer+=1;
-                    if(drainSwitch_number==j)
+                    if(drainSwitch_number==troughNumber)
                     {
                         ascii.Append("*");
                     }
@@ -705,7 +705,7 @@ public int troTiltWindow;
                 }
                 else
                 {
-                    if(drainSwitch_number==j)
+                    if(drainSwitch_number==troughNumber)
                     {
                         ascii.Append("+");
                     }
@@ -714,7 +714,7 @@ public int troTiltWindow;
                         ascii.Append("-");
                     }
                 }
-                j-=1;
+                troughNumber-=1;
             }
 
             if(game.getSwitchState("troughjam")==1)
