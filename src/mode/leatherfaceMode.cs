@@ -79,9 +79,7 @@ public class leatherfaceMode : Mode {
 
         // setup the scorekeeper
         modeScoreObject = highscoreHandler.getModeScoreObject("LEATHERFACE");
-        (string X, long Y) = highscoreHandler.getRecordsFromMode(modeScoreObject);
-        modeTopName = X;
-        modeTopScore = Y;
+        (modeTopName, modeTopScore) = highscoreHandler.getRecordsFromMode(modeScoreObject);
         winStatusString = "TOTAL WINS: " + game.logicMode.leatherfaceWins;
 
         // normal mode class variables
@@ -108,15 +106,14 @@ public class leatherfaceMode : Mode {
 
         // Leatherface character bonuses
         if (game.logicMode.getCharacter() == "leatherface") {
-            float PCT = 0.10f * (game.logicMode.leatherfaceWins + 1);
-            leatherMux = 1f + PCT;
-            var charMultiplier = (int)(PCT * 100);
+            float lfMux = 0.10f * (game.logicMode.leatherfaceWins + 1);
+            leatherMux = 1f + lfMux;
+            var charMultiplier = (int)(lfMux * 100);
 
             game.display.splashTextChunky("LFBonusA", game.TCMyellow, game.TCMblack, 0f, 8, "LEATHERFACE", 640, 540, 0, 3, 1999, "center", -5);
             game.display.splashTextChunky("LFBonusB", game.TCMyellow, game.TCMblack, 0f, 8, "CHARACTER BONUS: +" + charMultiplier + "%", 640, 630, 4, 3, 1999, "center", -5);
 
-            var CB = charMultiplier + "%";
-            game.basegamemode.changeScoreModifier("LEATHERFACE BONUS " + CB);
+            game.basegamemode.changeScoreModifier("LEATHERFACE BONUS " + charMultiplier + "%");
         }
 
         delaySystem.delay("first_videoAAX", Name, 4.5, delegate {
@@ -317,16 +314,16 @@ public class leatherfaceMode : Mode {
         audioHelper.fadeSFXChannelTo(8, idleVolume, 1);
 
         // kill the ding
-        var X = "leatherfaceChop";
+        var chopVideo = "leatherfaceChop";
         if (doorChops == doorChopsTarget - 1) {
             game.arrows[5].modeOff();
-            X += "Final";
+            chopVideo += "Final";
         }
         else {
             var doorChopL = Math.Min(doorChops, 5);
-            X += doorChopL;
+            chopVideo += doorChopL;
         }
-        game.display.videoSplash(X, 100, 0, false, true);
+        game.display.videoSplash(chopVideo, 100, 0, false, true);
 
         // chop report
         audioHelper.playSFX("doorChop" + doorChopSound);
@@ -414,20 +411,20 @@ public class leatherfaceMode : Mode {
         audioHelper.playSFX("doorChop" + doorChopSound);
         if (++doorChopSound > 3) { doorChopSound = 1; }
 
-        var X = new System.Text.StringBuilder("leatherfaceKill");
-        X.Append(victimGender);
-        X.Append(game.logicMode.violence);
-        game.display.videoSplash(X.ToString(), 100, 0, false, true);
+        var killClip = new System.Text.StringBuilder("leatherfaceKill");
+        killClip.Append(victimGender);
+        killClip.Append(game.logicMode.violence);
+        game.display.videoSplash(killClip.ToString(), 100, 0, false, true);
         game.display.splashTextChunky("killValueX", game.TCMyellow, game.TCMblack, 0f, 6, "LEATHERFACE KILLS BOOST COOK VALUE", 640, 80, 0, 0, 1999, "center", -5);
         if (superBonus > 0) {
-            var Y = new System.Text.StringBuilder("SUPER CHAINSAW BONUS: ");
-            Y.Append(game.convertScore(superBonus));
-            game.display.splashTextChunky("chainsawValue", game.TCMyellow, game.TCMblack, 0f, 8, Y.ToString(), 640, 80, 0, 0, 1999, "center", -5);
+            var chainsawText = new System.Text.StringBuilder("SUPER CHAINSAW BONUS: ");
+            chainsawText.Append(game.convertScore(superBonus));
+            game.display.splashTextChunky("chainsawValue", game.TCMyellow, game.TCMblack, 0f, 8, chainsawText.ToString(), 640, 80, 0, 0, 1999, "center", -5);
         }
         game.display.splashTextChunky("killValueA", game.TCMred, game.TCMblack, 0, 10, "KILL TOTAL", 640, 450, 0, 0, 1999, "center", -5);
         game.display.splashTextChunky("killValueB", game.TCMred, game.TCMblack, 0, 16, game.convertScore(leatherfaceKillTotal), 640, 600, 2, 0, 1999, "center", -5);
 
-        audioHelper.playSFX(X.ToString());
+        audioHelper.playSFX(killClip.ToString());
 
         doorKnockEnable = false;
 
@@ -527,9 +524,9 @@ public class leatherfaceMode : Mode {
 
         if (continueLit) {
             superValue += superValueInc;
-            var X = new System.Text.StringBuilder("SUPER VALUE NOW ");
-            X.Append(game.convertScore(superValue));
-            game.display.splashTextChunky("totalPeepsC", game.TCMmagenta, game.TCMblack, 0f, 8, X.ToString(), 640, 640, 0, 0, 1999, "center", -5);
+            var superText = new System.Text.StringBuilder("SUPER VALUE NOW ");
+            superText.Append(game.convertScore(superValue));
+            game.display.splashTextChunky("totalPeepsC", game.TCMmagenta, game.TCMblack, 0f, 8, superText.ToString(), 640, 640, 0, 0, 1999, "center", -5);
         }
 
         overtimeChops++;
@@ -564,17 +561,17 @@ public class leatherfaceMode : Mode {
     }
     public void showVictimData() {
         game.display.videoSplash("leatherfaceStats", 100, 0, false, true);
-        var X = killCount + 1;
+        var round = killCount + 1;
 
         game.display.splashTextChunky("lf_mode0", game.TCMoffwhite, game.TCMred, 0f, 10, "LEATHERFACE", 640, 125, 0, 0, 1999, "center", -5);
 
-        var Y = new System.Text.StringBuilder("ROUND ");
-        Y.Append(X);
-        game.display.splashTextChunky("lf_modeA", game.TCMoffwhite, game.TCMred, 0f, 14, Y.ToString(), 640, 250, 4, 0, 1999, "center", -5);
+        var roundText = new System.Text.StringBuilder("ROUND ");
+        roundText.Append(round);
+        game.display.splashTextChunky("lf_modeA", game.TCMoffwhite, game.TCMred, 0f, 14, roundText.ToString(), 640, 250, 4, 0, 1999, "center", -5);
 
-        var Y2 = new System.Text.StringBuilder(modeMultiplier.ToString());
-        Y2.Append("X MODE MULTIPLIER");
-        game.display.splashTextChunky("lf_modeB", game.TCMoffwhite, game.TCMred, 0f, 8, Y2.ToString(), 640, 500, 0, 0, 1999, "center", -5);
+        var multiplierText = new System.Text.StringBuilder(modeMultiplier.ToString());
+        multiplierText.Append("X MODE MULTIPLIER");
+        game.display.splashTextChunky("lf_modeB", game.TCMoffwhite, game.TCMred, 0f, 8, multiplierText.ToString(), 640, 500, 0, 0, 1999, "center", -5);
         game.display.splashTextChunky("lf_modeC", game.TCMoffwhite, game.TCMred, 0f, 10, "FROM WOODS CHASE", 640, 600, 0, 0, 1999, "center", -5);
         delaySystem.delay("first_video", Name, 2.8, delegate { {
                 game.combomode.showTopModeScoreSlice(modeScoreObject.modeName, modeTopName, modeTopScore);
@@ -593,9 +590,9 @@ public class leatherfaceMode : Mode {
         game.display.splashTextChunky("totalPeepsX2", game.TCMyellow, game.TCMblack, 0f, 13, game.convertScore(victimValue), 640, 590, 2, 0, 1999, "center", -5);
     }
     public void leatherfaceExtra(int value) {
-        var X = new System.Text.StringBuilder("leatherfaceSlam");
-        X.Append(slamCount);
-        audioHelper.playSFX(X.ToString());
+        var slamSound = new System.Text.StringBuilder("leatherfaceSlam");
+        slamSound.Append(slamCount);
+        audioHelper.playSFX(slamSound.ToString());
         addModeScore(value * slamCount);
 
         if (++slamCount > 6) { slamCount = 6; }
@@ -786,12 +783,12 @@ public class leatherfaceMode : Mode {
         return true;
     }
     public void updateChopProgressText(bool isNew) {
-        var X = new System.Text.StringBuilder("DOOR CHOPS ");
-        X.Append(doorChops);
-        X.Append("/");
-        X.Append(doorChopsTarget);
-        if (isNew) { game.display.baseTextChunky("combo_progress", game.TCMyellow, game.TCMred, -10, 0, 16, X.ToString(), 640, 275, 0); }
-        else { game.display.update_chunky_text("combo_progress", X.ToString()); }
+        var progressText = new System.Text.StringBuilder("DOOR CHOPS ");
+        progressText.Append(doorChops);
+        progressText.Append("/");
+        progressText.Append(doorChopsTarget);
+        if (isNew) { game.display.baseTextChunky("combo_progress", game.TCMyellow, game.TCMred, -10, 0, 16, progressText.ToString(), 640, 275, 0); }
+        else { game.display.update_chunky_text("combo_progress", progressText.ToString()); }
     }
     public void updateTimerText() {
         game.display.update_chunky_text("timer_left", secondsCounter.ToString());
@@ -810,11 +807,11 @@ public class leatherfaceMode : Mode {
         game.display.baseTextChunky("text_1A", game.TCMoffwhite, game.TCMred, -10, 0, 9, "SMASH DOOR", 640, 375);
         game.display.addAnimatedText(new textAnimate(game, "text_1A", "chunky", 640, 375, 4, 4, "shake", "single"), "base");
 
-        var X = new System.Text.StringBuilder("DOOR PROGRESS ");
-        X.Append(doorChops);
-        X.Append("/");
-        X.Append(doorChopsTarget);
-        game.display.baseTextChunky("text_2A", game.TCMoffwhite, game.TCMred, -10, 0, 8, X.ToString(), 640, 475, 0);
+        var progressText = new System.Text.StringBuilder("DOOR PROGRESS ");
+        progressText.Append(doorChops);
+        progressText.Append("/");
+        progressText.Append(doorChopsTarget);
+        game.display.baseTextChunky("text_2A", game.TCMoffwhite, game.TCMred, -10, 0, 8, progressText.ToString(), 640, 475, 0);
 
         game.basegamemode.draw_base_scores();
         return true;
@@ -833,10 +830,10 @@ public class leatherfaceMode : Mode {
         game.display.baseTextChunky("text_1B", game.TCMyellow, game.TCMred, -10, 0, 8, "ORBITS BUILD VALUE", 640, 375);
         game.display.addAnimatedText(new textAnimate(game, "text_1B", "chunky", 640, 375, 630, 650, "hori", "single"), "base");
 
-        var X = new System.Text.StringBuilder("NEXT SMASH: ");
-        X.Append(game.convertScore(victimValue));
+        var nextSmashText = new System.Text.StringBuilder("NEXT SMASH: ");
+        nextSmashText.Append(game.convertScore(victimValue));
 
-        game.display.baseTextChunky("text_2B", game.TCMoffwhite, game.TCMred, -10, 0, 8, X.ToString(), 640, 475, 0);
+        game.display.baseTextChunky("text_2B", game.TCMoffwhite, game.TCMred, -10, 0, 8, nextSmashText.ToString(), 640, 475, 0);
 
         game.basegamemode.draw_base_scores();
         return true;
@@ -854,11 +851,11 @@ public class leatherfaceMode : Mode {
         game.display.baseTextChunky("text_1C", game.TCMoffwhite, game.TCMred, -10, 0, 9, "SMASH DROP TARGET", 640, 375);
         game.display.addAnimatedText(new textAnimate(game, "text_1C", "chunky", 640, 375, 4, 4, "shake", "single"), "base");
 
-        var X = new System.Text.StringBuilder("DOOR PROGRESS ");
-        X.Append(doorChops);
-        X.Append("/");
-        X.Append(doorChopsTarget);
-        game.display.baseTextChunky("text_2C", game.TCMoffwhite, game.TCMred, -10, 0, 8, X.ToString(), 640, 475, 0);
+        var progressText = new System.Text.StringBuilder("DOOR PROGRESS ");
+        progressText.Append(doorChops);
+        progressText.Append("/");
+        progressText.Append(doorChopsTarget);
+        game.display.baseTextChunky("text_2C", game.TCMoffwhite, game.TCMred, -10, 0, 8, progressText.ToString(), 640, 475, 0);
 
         game.basegamemode.draw_base_scores();
         return true;
@@ -875,10 +872,10 @@ public class leatherfaceMode : Mode {
             game.display.baseTextChunky("text_1", game.TCMred, game.TCMblack, -10, 0, 8, "RED ARROWS BUILD SUPER", 640, 370, 4);
             game.display.addAnimatedText(new textAnimate(game, "text_1", "chunky", 640, 370, 4, 4, "shake", "single"), "base");
 
-            var X = new System.Text.StringBuilder("NEXT SUPER ");
-            X.Append(game.convertScore(superValue));
+            var superText = new System.Text.StringBuilder("NEXT SUPER ");
+            superText.Append(game.convertScore(superValue));
 
-            game.display.baseTextChunky("text_2", game.TCMmagenta, game.TCMblack, -10, 0, 8, X.ToString(), 640, 470, 0);
+            game.display.baseTextChunky("text_2", game.TCMmagenta, game.TCMblack, -10, 0, 8, superText.ToString(), 640, 470, 0);
         }
         else {
             game.display.baseTextChunky("text_0", game.TCMmagenta, game.TCMblack, -10, 0, 8, chopsNeeded + " MORE TO LITE DOOR", 640, 80, 0);
@@ -889,9 +886,9 @@ public class leatherfaceMode : Mode {
             game.display.baseTextChunky("text_1", game.TCMred, game.TCMblack, -10, 0, 8, "RED ARROWS CHOP MEAT", 640, 370, 6);
             game.display.addAnimatedText(new textAnimate(game, "text_1", "chunky", 640, 370, 4, 4, "shake", "single"), "base");
 
-            var X = new System.Text.StringBuilder("NEXT SLICE: ");
-            X.Append(game.convertScore(chopValue));
-            game.display.baseTextChunky("text_2", game.TCMoffwhite, game.TCMred, -10, 0, 8, X.ToString(), 640, 470, 0);
+            var sliceText = new System.Text.StringBuilder("NEXT SLICE: ");
+            sliceText.Append(game.convertScore(chopValue));
+            game.display.baseTextChunky("text_2", game.TCMoffwhite, game.TCMred, -10, 0, 8, sliceText.ToString(), 640, 470, 0);
         }
 
         game.display.baseTextChunky("timer_left", game.TCMoffwhite, game.TCMred, -10, 0, 8, secondsCounter.ToString(), 120, 80, 0);
@@ -910,10 +907,10 @@ public class leatherfaceMode : Mode {
             game.display.baseTextChunky("text_1", game.TCMred, game.TCMblack, -10, 0, 8, "RED ARROWS BUILD SUPER", 640, 370, 4);
             game.display.addAnimatedText(new textAnimate(game, "text_1", "chunky", 640, 370, 4, 4, "shake", "single"), "base");
 
-            var X = new System.Text.StringBuilder("NEXT SUPER ");
-            X.Append(game.convertScore(superValue));
+            var superText = new System.Text.StringBuilder("NEXT SUPER ");
+            superText.Append(game.convertScore(superValue));
 
-            game.display.baseTextChunky("text_2", game.TCMmagenta, game.TCMblack, -10, 0, 8, X.ToString(), 640, 470, 0);
+            game.display.baseTextChunky("text_2", game.TCMmagenta, game.TCMblack, -10, 0, 8, superText.ToString(), 640, 470, 0);
         }
         else {
             game.display.baseTextChunky("text_0", game.TCMmagenta, game.TCMblack, -10, 0, 8, chopsNeeded + " MORE TO LITE DOOR", 640, 80, 0);
@@ -924,9 +921,9 @@ public class leatherfaceMode : Mode {
             game.display.baseTextChunky("text_1", game.TCMred, game.TCMblack, -10, 0, 8, "RED ARROWS CHOP MEAT", 640, 370, 6);
             game.display.addAnimatedText(new textAnimate(game, "text_1", "chunky", 640, 370, 4, 4, "shake", "single"), "base");
 
-            var X = new System.Text.StringBuilder("NEXT SLICE: ");
-            X.Append(game.convertScore(chopValue));
-            game.display.baseTextChunky("text_2", game.TCMoffwhite, game.TCMred, -10, 0, 8, X.ToString(), 640, 470, 0);
+            var sliceText = new System.Text.StringBuilder("NEXT SLICE: ");
+            sliceText.Append(game.convertScore(chopValue));
+            game.display.baseTextChunky("text_2", game.TCMoffwhite, game.TCMred, -10, 0, 8, sliceText.ToString(), 640, 470, 0);
         }
 
         game.display.baseTextChunky("timer_left", game.TCMoffwhite, game.TCMred, -10, 0, 8, secondsCounter.ToString(), 120, 80, 0);
