@@ -21,7 +21,7 @@ public class freezerMode : Mode
 	public bool freezerDoorActive;
 	public int freezerDoorAngle;
 	public int freezerDoorTarget;
-	private int p;
+	private int playerIndex;
 	public bool targetAltUse;
 	public int targetAltTimer;
 	public bool clearCheck;
@@ -233,15 +233,15 @@ public class freezerMode : Mode
 
 	public bool evt_player_added()
     {
-		this.p = this.game.getCurrentPlayer()-1;
-		this.game.players[this.p].pamSwitchIncrease = 1100;
+		this.playerIndex = this.game.getCurrentPlayer()-1;
+		this.game.players[this.playerIndex].pamSwitchIncrease = 1100;
 
 		return true;
     }
 
 	public bool evt_ball_started()
     {
-		this.p = this.game.getCurrentPlayer()-1;
+		this.playerIndex = this.game.getCurrentPlayer()-1;
 		freezerLightsClear();
 		laneSaveEnable = true;
 		buildValueEnable = false;
@@ -250,7 +250,7 @@ public class freezerMode : Mode
 
 	public bool evt_ball_ending()
     {
-		int p = game.getCurrentPlayer();
+		int currentPlayer = game.getCurrentPlayer();
 		
 		return true;
     }
@@ -527,18 +527,18 @@ public class freezerMode : Mode
     {
 		// Pam Switch Increase
 		int[,] positions = new int[3,2]{ { 964, 440 }, { 873, 281 }, { 964, 32 } };
-		int check = 0;
+		int targetsBuilt = 0;
 		for(int i=0;i<3;i++)
         {
 			if(freezeSwitch[i] == 10)
             {
-				check++;
+				targetsBuilt++;
             }
         }
 
-		if(check == 3)
+		if(targetsBuilt == 3)
         {
-			game.players[p].pamSwitchIncrease += 1100;
+			game.players[playerIndex].pamSwitchIncrease += 1100;
 
 			if (!game.logicMode.standupMaskSwitch && game.display.videoSplash("freezerShotsCollected", 90))
 			{
@@ -546,7 +546,7 @@ public class freezerMode : Mode
 				game.display.splashTextChunky("pambuildA", game.TCMyellow, game.TCMblack, 0, 12, "PAM VALUE", 443, 176, 0, 0, 1999, "center", -5);
 				game.display.splashTextChunky("pambuildB", game.TCMoffwhite, game.TCMblack, 0, 17, "ADVANCED", 443, 360, 0, 0, 1999, "center", -5);
 				game.display.addAnimatedText(new textAnimate(game, "pambuildB", "chunky", 443, 360, 4, 4, "shake", "single"), "splash");
-				game.display.splashTextChunky("pambuildC", game.TCMyellow, game.TCMblack, 0, 13, game.convertScore(game.players[p].pamSwitchIncrease), 443, 529, 4, 0, 1999, "center", -5);
+				game.display.splashTextChunky("pambuildC", game.TCMyellow, game.TCMblack, 0, 13, game.convertScore(game.players[playerIndex].pamSwitchIncrease), 443, 529, 4, 0, 1999, "center", -5);
 
 			}
 
@@ -587,22 +587,22 @@ public class freezerMode : Mode
 
 	public int getPamSwitchIncrease()
     {
-		return game.players[p].pamSwitchIncrease;
+		return game.players[playerIndex].pamSwitchIncrease;
     }
 
 	public void checkForLaneSave(int which, int points)
     {
 		// Super Lane shot
 		int[,] positions = new int[3, 2] { { 964, 440 }, { 873, 281 }, { 964, 32 } };
-		int check = 0;
+		int targetsLit = 0;
 		for (int i = 0; i < 3; i++)
 		{
 			if (freezeSwitch[i] == 1)
 			{
-				check++;
+				targetsLit++;
 			}
 		}
-		if (check == 3)
+		if (targetsLit == 3)
 		{
 			if(shatz)
             {
