@@ -271,23 +271,23 @@ public class showTotalsMode : Mode
       return;
     }
 
-    string text = null;
+    string promptText = null;
 
     if (what == "STORE")
     {
-      text = "VISIT STORE";
+      promptText = "VISIT STORE";
     }
     else if (what == "CHARACTER")
     {
-      text = "SELECT CHARACTER";
+      promptText = "SELECT CHARACTER";
     }
     else if (what == "MYSTERY")
     {
-      text = "MYSTERY MEAT";
+      promptText = "MYSTERY MEAT";
     }
     else
     {
-      text = "NOT ACTIVE";
+      promptText = "NOT ACTIVE";
     }
 
     game.combomode.startSlice(50);
@@ -296,7 +296,7 @@ public class showTotalsMode : Mode
 
     game.display.sliceImage("center_slice", 640, 340, 0, 0.0f, 0, 65535);
     game.display.sliceText(750, 280, 0.0f, -1, 12, "nextlit_NAME", "center", game.TCMblack, "FRONT SCOOP", "TCM_1", 0, 65535, false, false, false, 5);
-    game.display.sliceText(750, 400, 0.0f, -1, 10, "nextlit_READY", "center", game.TCMblack, text, "TCM_1", 0, 65535, true, false, false, 2);
+    game.display.sliceText(750, 400, 0.0f, -1, 10, "nextlit_READY", "center", game.TCMblack, promptText, "TCM_1", 0, 65535, true, false, false, 2);
   }
 
   public bool evt_sliceEnded()
