@@ -252,11 +252,11 @@ public class menuCoilTest : Mode
 			// then test the next coil
 			nextCoilAutoTest();
 		}, null);
-		StringBuilder x =  new StringBuilder("CYCLE ");
-		x.Append(cycleTestCount);
-		x.Append(" / ");
-		x.Append(cycleTestTarget);
-		game.display.update_flat_text("cycleText5", x.ToString());
+		StringBuilder cycleText =  new StringBuilder("CYCLE ");
+		cycleText.Append(cycleTestCount);
+		cycleText.Append(" / ");
+		cycleText.Append(cycleTestTarget);
+		game.display.update_flat_text("cycleText5", cycleText.ToString());
 	}
 
 	public void testCoilManual()
