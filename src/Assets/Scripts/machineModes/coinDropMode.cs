@@ -321,9 +321,9 @@ public class coinDropMode : Mode
 			string coinText = getCreditDivisor ();
 			if (coinText != ""){
 				game.display.baseTextChunkyCredits ("credits_in", 10, "INSERT COINS", 640, infoPosition - 50, 5);
-				System.Text.StringBuilder aText = new System.Text.StringBuilder ("COINS: ");
-				aText.Append(coinText);
-				game.display.baseTextChunkyCredits ("coins_in", 10, aText.ToString(), 640, infoPosition + 50, 0);
+				System.Text.StringBuilder coinsLine = new System.Text.StringBuilder ("COINS: ");
+				coinsLine.Append(coinText);
+				game.display.baseTextChunkyCredits ("coins_in", 10, coinsLine.ToString(), 640, infoPosition + 50, 0);
 			} else {
 				game.display.baseTextChunkyCredits ("credits_in", 10, "INSERT COINS", 640, infoPosition, 5);
 			}
