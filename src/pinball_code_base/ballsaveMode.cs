@@ -138,7 +138,7 @@ public class ballsaveMode : Mode
 		pinAPI.blinkLight("save_light", game.arrowMBsaveTimer, 4, 1, true);
 		if (game.logicMode.modBallSaver > 0)
 		{
-			time_to_save += (double)(game.logicMode.modBallSaver * 5);
+			time_to_save += game.logicMode.modBallSaver * 5;
 		}
 		if (game.players[game.getCurrentPlayer() - 1].modBallSaverOneShot)
 		{
