@@ -110,8 +110,8 @@ public class menuGameSettings : Mode {
 			items[index].dec(true);
 			update_display();
 			if (items[index].display_string == "APRON BRIGHTNESS") { //update inlane brightness live
-				int temp = game.gameplay_settings.apron_brightness.value;
-				game.apronBrightness = temp * 128/100;
+				int brightnessPercent = game.gameplay_settings.apron_brightness.value;
+				game.apronBrightness = brightnessPercent * 128/100;
 				pinAPI.setGI(24, (byte)game.apronBrightness);
 			}
 			return false;
@@ -131,8 +131,8 @@ public class menuGameSettings : Mode {
 			items[index].inc(true);
 			update_display();
 			if (items[index].display_string == "APRON BRIGHTNESS") { //update inlane brightness live
-				int temp = game.gameplay_settings.apron_brightness.value;
-				game.apronBrightness = temp * 128/100;
+				int brightnessPercent = game.gameplay_settings.apron_brightness.value;
+				game.apronBrightness = brightnessPercent * 128/100;
 				pinAPI.setGI(24, (byte)game.apronBrightness);
 			}
 			return false;
@@ -234,45 +234,45 @@ public class menuGameSettings : Mode {
 		game.display.baseImage("menu_arrow_yellow", -640, 145, -2);
 		game.display.baseImage("menu_arrow_green", -640, 145, -2);
 		
-		int temp_x = index;
+		int itemIndex = index;
 		int ypos = 145;
 		for (int i = 0; i < 10; i++) {
-			if (temp_x == 14) {
-				if (items[temp_x]._getValue().ToString() == "0") { //0 is shown as NEVER
-					game.drawItem(isEditing, ypos, items[temp_x].display_string, "NEVER", " ");
+			if (itemIndex == 14) {
+				if (items[itemIndex]._getValue().ToString() == "0") { //0 is shown as NEVER
+					game.drawItem(isEditing, ypos, items[itemIndex].display_string, "NEVER", " ");
 				} else {
-					game.drawItem(isEditing, ypos, items[temp_x].display_string, items[temp_x]._getValue().ToString(), items[temp_x].value_type);
+					game.drawItem(isEditing, ypos, items[itemIndex].display_string, items[itemIndex]._getValue().ToString(), items[itemIndex].value_type);
 				}
-			} else if (temp_x == 15) {
-				if (items[temp_x]._getValue().ToString() == "0") { //0 is shown as NEVER
-					game.drawItem(isEditing, ypos, items[temp_x].display_string, "NEVER", " ");
+			} else if (itemIndex == 15) {
+				if (items[itemIndex]._getValue().ToString() == "0") { //0 is shown as NEVER
+					game.drawItem(isEditing, ypos, items[itemIndex].display_string, "NEVER", " ");
 				} else {
-					game.drawItem(isEditing, ypos, items[temp_x].display_string, items[temp_x]._getValue().ToString(), items[temp_x].value_type);
+					game.drawItem(isEditing, ypos, items[itemIndex].display_string, items[itemIndex]._getValue().ToString(), items[itemIndex].value_type);
 				}
-			} else if (temp_x == 16) {
-				string temp = items[temp_x]._getValue().ToString();
+			} else if (itemIndex == 16) {
+				string unitsValue = items[itemIndex]._getValue().ToString();
 				string stringValue;
 
-				if (temp == "0") {
+				if (unitsValue == "0") {
 					stringValue = "KELVIN";
-				} else if (temp == "1") {
+				} else if (unitsValue == "1") {
 					stringValue = "CELSIUS";
 				} else {
 					stringValue = "FAHRENHEIT";
 				}
 
-				game.drawItem(isEditing, ypos, items[temp_x].display_string, stringValue, items[temp_x].value_type);
-			} else if (temp_x == 24) {
-				if (items[temp_x]._getValue().ToString() == "0") { //0 is shown as NEVER
-					game.drawItem(isEditing, ypos, items[temp_x].display_string, "NEVER", " ");
+				game.drawItem(isEditing, ypos, items[itemIndex].display_string, stringValue, items[itemIndex].value_type);
+			} else if (itemIndex == 24) {
+				if (items[itemIndex]._getValue().ToString() == "0") { //0 is shown as NEVER
+					game.drawItem(isEditing, ypos, items[itemIndex].display_string, "NEVER", " ");
 				} else {
-					game.drawItem(isEditing, ypos, items[temp_x].display_string, items[temp_x]._getValue().ToString(), items[temp_x].value_type);
+					game.drawItem(isEditing, ypos, items[itemIndex].display_string, items[itemIndex]._getValue().ToString(), items[itemIndex].value_type);
 				}
 			} else {
-				game.drawItem(isEditing, ypos, items[temp_x].display_string, items[temp_x]._getValue().ToString(), items[temp_x].value_type);
+				game.drawItem(isEditing, ypos, items[itemIndex].display_string, items[itemIndex]._getValue().ToString(), items[itemIndex].value_type);
 			}
 			ypos += 50;
-			if (++temp_x == count) {
+			if (++itemIndex == count) {
 				break;
 			}
 		}
