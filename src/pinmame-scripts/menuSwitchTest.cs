@@ -79,9 +79,9 @@ public class menuSwitchTest : Mode
 		switchnames.Add(output.ToString());
 		for (int i=0; i<switchnames.Count; i++)
 		{
-			StringBuilder sb = new StringBuilder("swname_");
-			sb.Append(i);
-			game.display.update_flat_text(sb.ToString(), switchnames[i]);
+			StringBuilder lineName = new StringBuilder("swname_");
+			lineName.Append(i);
+			game.display.update_flat_text(lineName.ToString(), switchnames[i]);
 		}
 		
 		
@@ -149,8 +149,8 @@ public class menuSwitchTest : Mode
 		game.display.baseTextFlat("menu_title", game.TCMoffwhite, -20, 0f, 8f, "SWITCH TEST", 640, 70);
 		for (int i=0; i<switchnames.Count; i++)
 		{
-			StringBuilder sb = new StringBuilder("swname_");
-			sb.Append(i);
+			StringBuilder lineName = new StringBuilder("swname_");
+			lineName.Append(i);
 			
 			int text_size = 3;
 			UnityEngine.Color32 base_color = game.TCMoffwhite;
@@ -159,7 +159,7 @@ public class menuSwitchTest : Mode
 				base_color = game.TCMyellow;
 			}
 			
-			game.display.baseTextFlat(sb.ToString(), base_color, -20, 0f, text_size, " ", 90, 145+(i*50), 0, 0d, 1999d, "left");
+			game.display.baseTextFlat(lineName.ToString(), base_color, -20, 0f, text_size, " ", 90, 145+(i*50), 0, 0d, 1999d, "left");
 		}
 		
 		game.display.baseImage("menu_arrow_yellow", 60, 595, -2);
