@@ -20,37 +20,37 @@ public static class delaySystem
 
     public static void force_delay(string name, string modeName)
     {
-        StringBuilder stringBuilder = new StringBuilder(name);
-        stringBuilder.Append(modeName);
-        foreach (Delayed d in delays.ToArray())
+        StringBuilder fullName = new StringBuilder(name);
+        fullName.Append(modeName);
+        foreach (Delayed delayed in delays.ToArray())
         {
-            if (d.Name == stringBuilder.ToString())
+            if (delayed.Name == fullName.ToString())
             {
-                if (d.Param != null)
+                if (delayed.Param != null)
                 {
-                    d.Handler.DynamicInvoke(new object[]
+                    delayed.Handler.DynamicInvoke(new object[]
                     {
-                        d.Param
+                        delayed.Param
                     });
-                    d.Param = null;
+                    delayed.Param = null;
                 }
                 else
                 {
-                    d.Handler.DynamicInvoke();
+                    delayed.Handler.DynamicInvoke();
                 }
             }
         }
-        delays = delays.Where(x => x.Name != stringBuilder.ToString()).ToList();
+        delays = delays.Where(x => x.Name != fullName.ToString()).ToList();
     }
 
     public static double getRemainingTime(string name, string modeName)
     {
-        StringBuilder stringBuilder = new StringBuilder(name);
-        stringBuilder.Append(modeName);
+        StringBuilder fullName = new StringBuilder(name);
+        fullName.Append(modeName);
         double remaining = 0.0;
         foreach (Delayed delayed in delays)
         {
-            if (delayed.Name == stringBuilder.ToString())
+            if (delayed.Name == fullName.ToString())
             {
                 remaining = delayed.timeInTicks / 50.0;
                 break;
@@ -61,11 +61,11 @@ public static class delaySystem
 
     public static void delay(string Name, string modeName, double Delay, Delegate Handler, object Param = null)
     {
-        StringBuilder stringBuilder = new StringBuilder(Name);
-        stringBuilder.Append(modeName);
+        StringBuilder fullName = new StringBuilder(Name);
+        fullName.Append(modeName);
         foreach (Delayed delayed in delays)
         {
-            if (delayed.Name == stringBuilder.ToString())
+            if (delayed.Name == fullName.ToString())
             {
                 delayed.modeName = modeName;
                 delayed.timeInSeconds = Delay;
@@ -75,7 +75,7 @@ public static class delaySystem
                 return;
             }
         }
-        delays.Add(new Delayed(stringBuilder.ToString(), Delay, Handler, Param, modeName));
+        delays.Add(new Delayed(fullName.ToString(), Delay, Handler, Param, modeName));
     }
 
     public static void delay(string Name, string modeName, double Delay, Action Handler, object Param = null)
@@ -112,9 +112,9 @@ public static class delaySystem
 
     public static void cancel_delayed(string name, string modeName)
     {
-        StringBuilder stringBuilder = new StringBuilder(name);
-        stringBuilder.Append(modeName);
-        delays = delays.Where(x => x.Name != stringBuilder.ToString()).ToList();
+        StringBuilder fullName = new StringBuilder(name);
+        fullName.Append(modeName);
+        delays = delays.Where(x => x.Name != fullName.ToString()).ToList();
     }
 
     public static void cancel_delayed_mode(string killModeName)
