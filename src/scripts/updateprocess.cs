@@ -28,9 +28,9 @@ public class updateprocess : MonoBehaviour {
 		return "'" + value.Replace("'", "'\\''") + "'";
 	}
 
-	public void start_update(updateMode m)
+	public void start_update(updateMode updater)
 	{
-	mode = m;
+	mode = updater;
     string updateFileName = mode.game.updateFileName;   
 
         if(System.IO.File.Exists("/game/media/" + updateFileName))
