@@ -9,10 +9,10 @@ public class addImage : MonoBehaviour
         gameObject.SetActive(true);
     }
 
-   public void spawn_(Sprite s, float x, float y, float duration, int z)
+   public void spawn_(Sprite sprite, float x, float y, float duration, int z)
    {
         sr = gameObject.GetComponent<SpriteRenderer>();
-        sr.sprite = s;
+        sr.sprite = sprite;
    }
 
     // Update is called once per frame
