@@ -124,7 +124,7 @@ public class showTotalsMode : Mode
               totalTimer = 60;
               totalState = 4;
             }
-            else if (total_modeName.Count == 0)  //EOB E127 fix attempt...no more data
+            else if (total_modeName.Count == 0)  //end of ball...no more data
             {
               canUpdate = false;
               totalTimer = 60;
@@ -153,7 +153,7 @@ public class showTotalsMode : Mode
             currentTotalShowing++;
 
             //do one final check to see if no data is loaded...might happen between "last" and new data loaded
-            if (total_modeName.Count == 0) //E127 fix attempt
+            if (total_modeName.Count == 0)
             {
               canUpdate = false;
               totalTimer = 60;
