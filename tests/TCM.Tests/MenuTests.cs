@@ -368,6 +368,8 @@ public class MenuTests : IDisposable
             MenuDriver.Press("startButton", "rightFlipper");
         }
         Assert.True(Machine.SentSince(mark, 0x84, Coil("trough"), 20));   // trough eject, 20 ms
+        coil magnet = coilControl.coils["magnet"];                       // the plain magnet pulse: hold off, duty as a 0-255 PWM
+        Assert.True(Machine.SentSince(mark, 0x8F, Coil("magnet"), magnet.mainPulse, (byte)(magnet.mainDuty * 255 / 100), 0, 0));
         Assert.Equal(20, Machine.Sent.Skip(mark).Where(f => f[1] == 0x84 || f[1] == 0xBF).Select(f => f[2]).Distinct().Count());
         Assert.Equal("CYCLE TEST = PRESS START", MenuDriver.Row);
         mark = Machine.Sent.Count;
