@@ -342,6 +342,13 @@ public class StoryModeTests1
         Assert.True(Shows("digprogress", "DIG PROGRESS 1/2"));
         Scoop();
         Assert.Equal(1, grave.digCount);
+        grave.copLocation = grave.currentGrave + 1;                 // the cop walks onto the grave just dug up
+        grave.copMoveTimer = 1;
+        Machine.Run(0.1);
+        Assert.Equal(grave.currentGrave, grave.copLocation);
+        Assert.Equal(2, grave.graveModePhase);                      // not busted: the next pick comes
+        Machine.Run(3);
+        Assert.Equal(1, grave.graveModePhase);
 
         Play(40);                                                   // the next pick runs out of time
         AssertEnded<graveMode>("GRAVE ROBBING", "MODE COMPLETE", "DIGS STARTED");
