@@ -400,6 +400,7 @@ public class StoryModeTests1
         AssertVideo("generatorFound");
         Machine.Run(3);
         Assert.Equal(2, Field<int>(kirk, "kirkPhase"));
+        Assert.True(Field<int>(kirk, "secondsTimer") < Field<int>(kirk, "jackpotPhase2Seconds"));   // the jackpot build counts down
         Assert.True(Shows("enter_prompt", "ENTER DOOR"));
 
         Assert.Equal(1, Door.doorPosition);                         // a knock on the closed door: the magnet catches
