@@ -32,12 +32,12 @@ public static class Machine
 
         // the port's threads stop, sending what is queued; from here the queues are the harness's
         object manager = typeof(Warden).GetField("serialManager", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        Func<string, object> field = name => manager.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
-        manager.GetType().GetField("isRunning", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, false);
-        ((System.Threading.Thread)field("sendThread")).Join();
-        ((System.Threading.Thread)field("receiveThread")).Join();
-        sendQueue = (Queue<byte[]>)field("sendQueue");
-        receiveQueue = (Queue<byte>)field("receivedDataQueue");
+        Func<string, FieldInfo> field = name => manager.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+        field("isRunning").SetValue(manager, false);
+        ((System.Threading.Thread)field("sendThread").GetValue(manager)).Join();
+        ((System.Threading.Thread)field("receiveThread").GetValue(manager)).Join();
+        sendQueue = (Queue<byte[]>)field("sendQueue").GetValue(manager);
+        receiveQueue = (Queue<byte>)field("receivedDataQueue").GetValue(manager);
         Rest();
         List<byte> early = new List<byte>();
         byte[] chunk = new byte[4096];

@@ -40,6 +40,15 @@ public class PlayerTests
         }
     }
 
+    // the player on a fresh copy of game/ (what the other tests saved stays theirs), as on a new cabinet
+    static Console StartGame(string copyName)
+    {
+        string fresh = Path.Combine(Path.GetTempPath(), copyName + Environment.ProcessId);
+        Process.Start("cp", "-r " + Path.Combine(Machine.Repo, "game") + " " + fresh).WaitForExit();
+        return new Console("unshare", "-m --propagation private sh -c \"mount --bind " + fresh + " $(readlink -f /game) && exec dotnet "
+            + Path.Combine(AppContext.BaseDirectory, "tcm-player.dll") + "\"");
+    }
+
     [Fact]
     public void PlayerBootsToAttractAndStartServesABall()
     {
@@ -49,11 +58,7 @@ public class PlayerTests
         try
         {
             Assert.True(board.WaitFor("READY", 20), board.Text);
-            // the game on a fresh copy of game/ (what the other tests saved stays theirs), as on a new cabinet
-            string fresh = Path.Combine(Path.GetTempPath(), "tcm-player-game-" + Environment.ProcessId);
-            Process.Start("cp", "-r " + Path.Combine(Machine.Repo, "game") + " " + fresh).WaitForExit();
-            game = new Console("unshare", "-m --propagation private sh -c \"mount --bind " + fresh + " $(readlink -f /game) && exec dotnet "
-                + Path.Combine(AppContext.BaseDirectory, "tcm-player.dll") + "\"");
+            game = StartGame("tcm-player-game-");
             Assert.True(game.WaitFor("\"LOADING AUDIO\"", 60), game.Text);
             Assert.True(game.WaitFor("\"INSERT COINS\"", 60), game.Text);       // attract, after the boot ball search
             Assert.True(game.WaitFor("VIDEO base_layer_A: attract_top5.webm", 10));
@@ -87,10 +92,7 @@ public class PlayerTests
         Machine.LinkGame();
         File.Delete("/dev/WARDEN");
         File.Delete("/dev/jalteren");
-        string fresh = Path.Combine(Path.GetTempPath(), "tcm-player-noboard-game-" + Environment.ProcessId);
-        Process.Start("cp", "-r " + Path.Combine(Machine.Repo, "game") + " " + fresh).WaitForExit();
-        Console game = new Console("unshare", "-m --propagation private sh -c \"mount --bind " + fresh + " $(readlink -f /game) && exec dotnet "
-            + Path.Combine(AppContext.BaseDirectory, "tcm-player.dll") + "\"");
+        Console game = StartGame("tcm-player-noboard-game-");
         try
         {
             Assert.True(game.WaitFor("\"HARDWARE CONNECTION ISSUE\"", 60), game.Text);
