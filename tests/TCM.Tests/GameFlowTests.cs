@@ -404,6 +404,10 @@ public class GameFlowTests : IDisposable
         Machine.Tap("standup_Q");
         Machine.Tap("standup_B");
         Assert.True(Shown(Machine.Screen(), "current%_top", "CURRENT MULTIPLIER: 20%"));
+        TMPro.TextMeshPro current = UnityEngine.GameObject.Find("vplayer").GetComponent<vplayer>().findTextObject("current%_top", false).GetComponent<appendTextX>().theText;
+        Assert.Equal(0, current.color.a);                                        // shown 0.4 s into the video
+        Machine.Run(0.4);
+        Assert.Equal(1, current.color.a);
         Machine.Set("drop_target", 1, 2);
         Assert.Contains("collected_BBQ.webm", Machine.Screen());
         Assert.Equal(30, G.bonusMultiplier);

@@ -58,7 +58,7 @@ public class videoHelper
         
         int offsetD = whatSize / 2;
 
-        splashText(driver.currentSplashParentObject, xPos, yPos, 0, thisRotation, whatLayer, whatSize, name + "_top", justified, textColor, theText, "TCM_1", 0, 65535, true, false, false, blinkSpeed, "appendText_DH_flat");
+        splashText(driver.currentSplashParentObject, xPos, yPos, 0, thisRotation, whatLayer, whatSize, name + "_top", justified, textColor, theText, "TCM_1", (int)startTime, (int)endTime, true, false, false, blinkSpeed, "appendText_DH_flat");
 
         string prefabAdd = "appendText_DH_outline_black";
 
@@ -66,8 +66,8 @@ public class videoHelper
         {
             prefabAdd = "appendText_DH_outline_red";
         }
-        splashText(driver.currentSplashParentObject, xPos, yPos, 0, thisRotation, (whatLayer + 1), whatSize, name + "_stroke", justified, dropColor, theText, "TCM_1", 0, 65535, true, false, false, 0, prefabAdd);
-        splashText(driver.currentSplashParentObject, xPos, yPos, offsetD, thisRotation, (whatLayer + 2), whatSize, name + "_drop", justified, dropColor, theText, "TCM_1", 0, 65535, true, false, false, 0, prefabAdd);
+        splashText(driver.currentSplashParentObject, xPos, yPos, 0, thisRotation, (whatLayer + 1), whatSize, name + "_stroke", justified, dropColor, theText, "TCM_1", (int)startTime, (int)endTime, true, false, false, 0, prefabAdd);
+        splashText(driver.currentSplashParentObject, xPos, yPos, offsetD, thisRotation, (whatLayer + 2), whatSize, name + "_drop", justified, dropColor, theText, "TCM_1", (int)startTime, (int)endTime, true, false, false, 0, prefabAdd);
 
 
 

@@ -490,12 +490,12 @@ public class vplayer : MonoBehaviour {
         while(base_trashList_A.Count() > 0) {
             GameObject obj = base_trashList_A[0];
             base_trashList_A.RemoveAt(0);
-            Destroy(obj.gameObject);
+            Destroy(obj);
         }
         while(splash_trashList_B.Count() > 0) {
             GameObject obj = splash_trashList_B[0];
             splash_trashList_B.RemoveAt(0);
-            Destroy(obj.gameObject);
+            Destroy(obj);
         }
     }
 
